@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum EStoreId
+{
+    None,
+    AppStore,
+    GooglePlay,
+    Amazon,
+    Samsung,
+    Windows,
+}

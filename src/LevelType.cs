@@ -1,0 +1,8 @@
+public enum LevelType
+{
+    None,
+	BasicLevel,
+	Survival,
+	FruitNinja,
+	Endless
+}

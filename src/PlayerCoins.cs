@@ -1,0 +1,7 @@
+// ReSharper disable once CheckNamespace
+public class PlayerCoins : PlayerResources
+{
+    public PlayerCoins(int initialAmount) : base(initialAmount)
+    {
+    }
+}

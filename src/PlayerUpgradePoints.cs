@@ -1,0 +1,7 @@
+// ReSharper disable once CheckNamespace
+public class PlayerUpgradePoints : PlayerResources
+{
+    public PlayerUpgradePoints(int initialAmount) : base(initialAmount)
+    {
+    }
+}

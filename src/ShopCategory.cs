@@ -1,0 +1,8 @@
+public enum ShopCategory
+{
+    None,
+    Weapons,
+    Coins,
+    UpgradePoints,
+    Specials
+}

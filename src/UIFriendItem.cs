@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Linq;
+
+public class UIFriendItem : MonoBehaviour {
+
+    public Image avatar;
+    [SerializeField]
+    private Text _name;
+    [SerializeField]
+    private Text _scores;
+    [SerializeField]
+    private Text _stars;
+    [SerializeField]
+    private Text _id;
+    [SerializeField]
+    private Text _level;
+    [SerializeField]
+    private GameObject _footer;
+
+    // Use this for initialization
+    public void Init (GameData pp, int id, bool isLast)
+    {
+        _name.text      = pp.facebookData.first_name;
+        // Best score over all levels, or "0" when there are none.
+        _scores.text    = pp.scoresPerLevel.Count > 0 ? pp.scoresPerLevel.Max().ToString() : 0.ToString();
+        _level.text     = pp.currentMapLevel.ToString();
+        _stars.text     = pp.stars.ToString();
+        _id.text        = id.ToString();
+
+        // The footer is hidden only on the last row.
+        _footer.SetActive(!isLast);
+    }
+}

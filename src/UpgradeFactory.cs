@@ -1,0 +1,36 @@
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
+
+public class UpgradeFactory : MonoBehaviour {
+	[HideInInspector] public UpgradesConfig config;
+	
+	public static UpgradeFactory instance { get; private set; }
+
+	void Awake(){
+		instance = this;
+	}
+	
+	/// <summary>
+	/// Must run before CreateUpgrade; without the resource config stays null and lookups throw.
+	/// </summary>
+	public void Init(){
+		instance = this;	
+		var text = Resources.Load("UpgradesConfig") as TextAsset;
+		if(text != null){
+			config = JsonConvert.DeserializeObject<UpgradesConfig>(text.text);	
+		}
+	}
+
+	public Upgrade CreateUpgrade(string upgradeNameId) {
+		var upgrade = config.upgrades.FirstOrDefault(x => x.upgradeNameId == upgradeNameId);
+		if (upgrade != null){
+		    // The second argument is passed as null.
+		    Upgrade playerUpgrade = new Upgrade(upgrade, null);
+			return playerUpgrade;
+		}
+		
+		Debug.LogError("Upgrade not found: " + upgradeNameId);
+		return null;
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Passive is 0 and so is the default for an unset field.
+/// </summary>
+public enum UpgradeType
+{
+  Passive,
+  OnTimeTick
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Void delegate.
+/// </summary>
+public delegate void VoidDelegate();

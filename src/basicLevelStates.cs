@@ -1,0 +1,13 @@
+/// <summary>
+/// None is 0 and is the default for an unset field of this type.
+/// </summary>
+enum basicLevelStates {
+	None,
+	WaitForEnemiesEliminated,
+	SpawnNewEnemy,
+	EnemiesEliminated,
+	ShowPlot,
+	BossPhase,
+	Victory,
+	Lose
+}
