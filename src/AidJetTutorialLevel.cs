@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using STATE;
 
 /// <summary>
 /// Tutorial level that holds a fixed config and tracks its own enemies and state.

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Text;
 using UnityEngine;
 
-public delegate void VoidDelegate();
 
 /// <summary>
 /// Counts down whole seconds, one step per second of unpaused time; OnTick receives the formatted

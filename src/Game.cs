@@ -1,18 +1,13 @@
 using Facebook.Unity;
-using CaldeNex;
 using Newtonsoft.Json;
-using Rewarded_Video;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using Tapjoy_Unity.Code;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using YandexMobileMetrica;
-using RequestEnums;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class GameRecordsStorage

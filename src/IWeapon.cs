@@ -20,7 +20,7 @@ public interface IWeapon
     /// <summary>
     /// Damage depends on the distance to the target, so splash weapons can fall off with range.
     /// </summary>
-    float getDamage(float distance);
+    float getDamage(float distance = 0);
     float getDamageRadius();
     float getAttackRange();
     float getCooldown();

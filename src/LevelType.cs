@@ -4,5 +4,7 @@ public enum LevelType
 	BasicLevel,
 	Survival,
 	FruitNinja,
-	Endless
+	Endless,
+	Tutorial,
+	VERYFIRST_1
 }

@@ -16,7 +16,7 @@ public class ModProperty
     private List<float> _additiveMods = new List<float>();
     private List<float> _multiplyMods = new List<float>();
 
-    public ModProperty(bool canBeNegative)
+    public ModProperty(bool canBeNegative = true)
     {
         _canBeNegative = canBeNegative;
     }

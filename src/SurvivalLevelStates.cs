@@ -1,7 +1,7 @@
 /// <summary>
 /// The first member, None, is 0 and so is the value of an unset field of this type.
 /// </summary>
-enum SurvivalLevelStates {
+public enum SurvivalLevelStates {
   None,
   SpawnNewEnemy,
   InProgress,

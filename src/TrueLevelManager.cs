@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Phantom.AircraftDomain.Model.Interfaces;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
 
-public delegate void NewWaveDelegate(LevelWave wave, int index, int reward);
 
 
 public class TrueLevelManager : MonoBehaviour
@@ -326,9 +324,10 @@ public class TrueLevelManager : MonoBehaviour
 
                 // The new-enemy preview leads into the enemy details popup, and only then into
                 // battle preparation.
-                Game.ui.newEntityPreviewPopup.Show(() => Game.ui.newEnemyPopup.Show(() => prepareForBattle(config), enemyConfig)
-    ,headerItem: STRING.Get(StringIDs.new_enemy.ToString()), itemName: LocalizationData.AircraftsDictionary[enemyConfig.simpleName],
-    buttonCaption: STRING.Get(StringIDs.details.ToString()),  
+                System.Action showDetails = () => Game.ui.newEnemyPopup.Show(() => prepareForBattle(config), enemyConfig);
+                Game.ui.newEntityPreviewPopup.Show(showDetails, showDetails
+    ,headerText: STRING.Get(StringIDs.new_enemy.ToString()), nameText: LocalizationData.AircraftsDictionary[enemyConfig.simpleName],
+    okText: STRING.Get(StringIDs.details.ToString()),  
     sprite: SpriteHolder.GetSprite(enemyConfig.simpleName));
             }
             else

@@ -164,7 +164,7 @@ public class UIHUDLayout : MonoBehaviour
         {
             if (Game.TrueLevelManager.currentLevel != null && !Game.playerBase.isDead && canSetPause)
             {
-                Game.SetPause(isPaused: true);
+                Game.SetPause(true);
                 Game.ui.shop.Show(Game.ui.hud);
             }
         });

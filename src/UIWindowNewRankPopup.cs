@@ -22,7 +22,7 @@ public class UIWindowNewRankPopup : UIWindow {
         int rank = Game.data.earnedRanks < Config<RanksConfig>.instance.ranks.Count
             ? Game.data.earnedRanks.GetDecrypted()
             : Config<RanksConfig>.instance.ranks.Count - 1;
-        Game.ui.rankPopup.Show(openRanksPopup:true, rankConfig:Config<RanksConfig>.instance.ranks[rank], showAnimationParticles: true);
+        Game.ui.rankPopup.Show(isNewRank:true, configParam:Config<RanksConfig>.instance.ranks[rank], isEarned: true);
         Game.ui.ranksPopup.Show();
     }
 }

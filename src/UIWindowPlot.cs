@@ -71,7 +71,7 @@ public class UIWindowPlot : UIWindow {
         }
     }
 
-    public void show(System.Action closeCallback, Plot plotParam, bool isFade, UIWindow callerWindow = null) {
+    public void show(System.Action closeCallback, Plot plotParam, bool isFade = false, UIWindow callerWindow = null) {
         Show();
 
         if (storyImage != null) Destroy(storyImage);
@@ -166,7 +166,7 @@ public class UIWindowPlot : UIWindow {
 
         // On the very first level with no stars yet, the tutorial starts right after the story.
         if (Game.TrueLevelManager.currentLevel != null 
-            && Game.TrueLevelManager.currentLevel.getConfig().levelType == LevelConfig.LevelType.VERYFIRST_1
+            && Game.TrueLevelManager.currentLevel.getConfig().levelType == LevelType.VERYFIRST_1
             && Game.data.starsPerLevel != null && Game.data.starsPerLevel.Count < 1) {
             Game.ui.tutorial.enableFirstStage();
             Game.ui.tutorial.onSkipClick();

@@ -183,7 +183,7 @@ public class UIWindowResources : UIWindow
 
 	public void shakeLackOfResources(PlayerResourceType resource)
 	{
-		Animator animator = resource == PlayerResourceType.Coins ? _coinsAnimator : _upgradePointsAnimator;
+		Animator animator = resource == PlayerResourceType.COINS ? _coinsAnimator : _upgradePointsAnimator;
 		animator.SetTrigger("lack");
 	}
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// None is 0 and is the default for an unset field of this type.
 /// </summary>
-enum basicLevelStates {
+public enum basicLevelStates {
 	None,
 	WaitForEnemiesEliminated,
 	SpawnNewEnemy,
