@@ -114,6 +114,12 @@ namespace UnityEngine
 
         public float speed = 1f;
 
+        public static int StringToHash(string name) { return name.GetHashCode(); }
+
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        public void SetBool(int id, bool value) { _parameters["#" + id] = value; }
+
         public void SetTrigger(string triggerName)
         {
             _parameters[triggerName] = true;
@@ -276,6 +282,37 @@ namespace UnityEngine
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal EmissionModule(ParticleSystem system) { _system = system; }
+
+            public bool enabled { get { return _system._emissionEnabled; } set { _system._emissionEnabled = value; } }
+        }
+
+        public struct SizeOverLifetimeModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal SizeOverLifetimeModule(ParticleSystem system) { _system = system; }
+
+            public float xMultiplier { get { return _system._sizeXMultiplier; } set { _system._sizeXMultiplier = value; } }
+        }
+
+        public struct ShapeModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal ShapeModule(ParticleSystem system) { _system = system; }
+
+            public float radius { get { return _system._shapeRadius; } set { _system._shapeRadius = value; } }
+        }
+
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+        public SizeOverLifetimeModule sizeOverLifetime { get { return new SizeOverLifetimeModule(this); } }
+        public ShapeModule shape { get { return new ShapeModule(this); } }
+
         public struct MainModule
         {
             private readonly ParticleSystem _system;
@@ -294,6 +331,9 @@ namespace UnityEngine
         public float _startSpeedMultiplier = 1f;
         public float _simulationSpeed = 1f;
         public bool _loop;
+        public bool _emissionEnabled = true;
+        public float _sizeXMultiplier = 1f;
+        public float _shapeRadius = 1f;
     }
 
     public class AudioClip : Object

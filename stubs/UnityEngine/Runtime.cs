@@ -284,6 +284,13 @@ namespace UnityEngine
             if (!File.Exists(file)) return null;
             return new TextAsset(File.ReadAllText(file)) { name = path };
         }
+
+        /// <summary>Art and sound are missing: a sprite or clip is a blank object named as asked.</summary>
+        public static T Load<T>(string path) where T : Object, new()
+        {
+            if (typeof(T) == typeof(TextAsset)) return Load(path) as T;
+            return new T { name = path.Substring(path.LastIndexOf('/') + 1) };
+        }
     }
 
     public class YieldInstruction

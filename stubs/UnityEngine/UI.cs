@@ -22,6 +22,8 @@ namespace UnityEngine
         public RenderMode renderMode;
         public int sortingOrder;
         public bool overrideSorting;
+
+        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Component
@@ -197,6 +199,7 @@ namespace UnityEngine.UI
     {
         public string text = string.Empty;
         public int fontSize = 14;
+        public bool supportRichText = true;
     }
 
     public class Shadow : UIBehaviour
@@ -306,7 +309,21 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
+        public enum MovementType
+        {
+            Unrestricted = 0,
+            Elastic = 1,
+            Clamped = 2
+        }
+
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
         public RectTransform content;
+        public MovementType movementType = MovementType.Elastic;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public float horizontalNormalizedPosition;
         public float verticalNormalizedPosition;
         public Vector2 velocity;
@@ -328,6 +345,8 @@ namespace UnityEngine.UI
         public RectOffset padding = new RectOffset();
 
         public virtual void SetLayoutHorizontal() { }
+
+        public virtual void SetLayoutVertical() { }
     }
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
