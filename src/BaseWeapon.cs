@@ -69,8 +69,8 @@ public class WeaponAmmoList
         if ( OnAmmoChange != null )
             OnAmmoChange();
 
-        // Above 5 homing missiles, the low-ammo HUD warning and the alarm are cleared.
-        if ( wt == WeaponType.Homing )
+        // Above 5 basic rockets, the low-ammo HUD warning and the alarm are cleared.
+        if ( wt == WeaponType.Rocket0 )
         {
             if (getAmmoByType( wt ) > 5)
             {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Central boss gun: a damageable module with its own hp, which counts only exact bullet hits as
+/// Central boss gun: a damageable module with its own hp, which counts only exact basic-rocket hits as
 /// one point each.
 /// </summary>
 public class BossMainWeapon : MonoBehaviour, IDamageReceiver
@@ -37,9 +37,9 @@ public class BossMainWeapon : MonoBehaviour, IDamageReceiver
             return;
         }
 
-        // Only a Bullet hit whose damage equals the weapon's base damage counts, and counts as 1,
-        // so moduleHp is the number of bullet hits needed; everything else is ignored.
-        if (sourceWeapon.getWeaponType() == WeaponType.Bullet && sourceWeapon.getDamage(0) == damage)
+        // Only a basic-rocket hit whose damage equals the weapon's base damage counts, and counts as 1,
+        // so moduleHp is the number of basic-rocket hits needed; everything else is ignored.
+        if (sourceWeapon.getWeaponType() == WeaponType.Rocket0 && sourceWeapon.getDamage(0) == damage)
         {
             damage = 1;
         }

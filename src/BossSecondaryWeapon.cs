@@ -37,9 +37,9 @@ public class BossSecondaryWeapon : MonoBehaviour, IDamageReceiver
             return;
         }
 
-        // Only exact bullet hits count, one point each; other weapons and modified damage are
+        // Only exact basic-rocket hits count, one point each; other weapons and modified damage are
         // ignored.
-        if (sourceWeapon.getWeaponType() == WeaponType.Bullet && sourceWeapon.getDamage(0) == damage)
+        if (sourceWeapon.getWeaponType() == WeaponType.Rocket0 && sourceWeapon.getDamage(0) == damage)
         {
             damage = 1;
         }

@@ -214,8 +214,8 @@ public class Projectile : MonoBehaviour
 			_deployedCloud.Deploy(targets, weapon);
 		}
 
-		// Combo and streak tracking apply only to regular bombs, and not on the level named "-2".
-		if (weapon.getWeaponType() == WeaponType.RegularBomb && Game.TrueLevelManager.currentLevel != null && Game.TrueLevelManager.currentLevel.getConfig().name != "-2")
+		// Combo and streak tracking apply only to basic rockets, and not on the level named "-2".
+		if (weapon.getWeaponType() == WeaponType.Rocket0 && Game.TrueLevelManager.currentLevel != null && Game.TrueLevelManager.currentLevel.getConfig().name != "-2")
 		{
 			CheckCombos(hits);
 			checkHitSequence(hits);

@@ -55,9 +55,9 @@ public class ProjectileWeapon : BaseWeapon
 
 	protected override void OnFire(Vector3 from, Vector2 to, IDamageReceiver target = null)
 	{
-		// The warning repeats on every regular-bomb shot while ammo is 5 or less. It is skipped
+		// The warning repeats on every basic-rocket shot while ammo is 5 or less. It is skipped
 		// with infinite ammo, with no level, or in tutorials.
-		if (!Game.ActiveEquipment.IsInfinityAmmo() && _weaponType == WeaponType.RegularBomb &&
+		if (!Game.ActiveEquipment.IsInfinityAmmo() && _weaponType == WeaponType.Rocket0 &&
 			getAmmo() <= ammoThreshold && Game.TrueLevelManager.currentLevel != null &&
 			Game.TrueLevelManager.currentLevel.getConfig().levelType != LevelType.Tutorial)
 		{

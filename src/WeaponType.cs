@@ -40,8 +40,5 @@ public enum WeaponType {
   BossSecondary1 = 24,
   BossMain2 = 25,
   BossSecondary2 = 26,
-  Homing,
-  RegularBomb,
-  Bullet,
   None = 9999
 }

@@ -24,6 +24,7 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<Object, float>> _destroys = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static readonly List<KeyValuePair<string, AsyncOperation>> _pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
+        private static Transform _templates;
         private static int _hold;
         private static int _order;
         private static float _fixedAccumulator;
@@ -31,6 +32,14 @@ namespace UnityEngine
 
         /// <summary>Name of the scene last loaded.</summary>
         public static string activeScene { get; private set; }
+
+        /// <summary>Where the blank children that fill a component's references go; by default
+        /// under the component's own object. The start may place them elsewhere, as its scenes
+        /// are laid out.</summary>
+        public static Func<Component, Transform> blankChildParent = c => c.transform;
+
+        /// <summary>Whether a scene leaves a component's reference empty (None) rather than set.</summary>
+        public static Func<Component, string, bool> leaveEmpty = (c, field) => false;
 
         /// <summary>Set by Application.Quit: the start ends its run.</summary>
         public static bool quitRequested { get; internal set; }
@@ -149,7 +158,7 @@ namespace UnityEngine
                 Type ft = f.FieldType;
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (Object.IsAlive(value as Object)) continue;
+                    if (Object.IsAlive(value as Object) || leaveEmpty(component, f.Name)) continue;
                     if (ft == typeof(GameObject))
                     {
                         f.SetValue(component, NewChild(component, f.Name));
@@ -173,10 +182,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A blank child for a reference; a reference to a prefab gets a template under
+        /// an inactive root instead, as an asset that never runs.</summary>
         private static GameObject NewChild(Component owner, string name)
         {
             var child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
+            bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            if (prefab && !Object.IsAlive(_templates))
+            {
+                _templates = new GameObject("Prefab templates").transform;
+                _templates.gameObject.SetActive(false);
+            }
+            child.transform.SetParent(prefab ? _templates : blankChildParent(owner), false);
             return child;
         }
 
@@ -387,7 +404,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (owner.gameObject == null || !owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' (" + owner.GetType().Name + ") is inactive!");
                 return null;
             }
             var co = new Coroutine(owner, routine);

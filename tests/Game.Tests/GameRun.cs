@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the game as a user starts it: the start (host/) with a script of commands and a data
+/// folder of its own. Each run loads the game's assemblies afresh, so nothing of a run is left for
+/// the next.
+/// </summary>
+public sealed class GameRun
+{
+    public string DataDir { get; private set; }
+    public string Output { get; private set; }
+    public string Log { get; private set; }
+
+    public static string NewDataDir()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>Plays the script; before, if given, runs in the fresh game's load context first.</summary>
+    public static GameRun Play(string script, string dataDir = null, Action<Func<string, Type>> before = null)
+    {
+        dataDir = dataDir ?? NewDataDir();
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        var context = new RunContext();
+        Func<string, Type> type = name =>
+        {
+            string[] parts = name.Split(',');
+            return context.LoadFromAssemblyName(new AssemblyName(parts[1].Trim())).GetType(parts[0].Trim(), true);
+        };
+        before?.Invoke(type);
+        var output = new StringWriter();
+        var log = new StringWriter();
+        TextWriter error = Console.Error;
+        Console.SetError(log);
+        try
+        {
+            type("Program, Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(script), output });
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        return new GameRun { DataDir = dataDir, Output = output.ToString(), Log = log.ToString() };
+    }
+
+    public JObject Prefs
+    {
+        get { return JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "prefs.json"))); }
+    }
+
+    /// <summary>The saved profile (GameData as the game stores it).</summary>
+    public JObject Data
+    {
+        get { return JObject.Parse((string)Prefs["GameData"]); }
+    }
+
+    private sealed class RunContext : AssemblyLoadContext
+    {
+        private static readonly string[] Own = { "Host", "Game", "UnityEngine", "Sdks" };
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            if (Array.IndexOf(Own, name.Name) < 0) return null;
+            return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+}
