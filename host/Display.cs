@@ -10,10 +10,22 @@ using UnityEngine.UI;
 
 public static class Display
 {
+    /// <summary>The object's path of names, without the windows' "content" objects; a name that
+    /// siblings share gets its index among them, as "level(Clone)[3]".</summary>
     public static string PathOf(Transform t)
     {
         var names = new List<string>();
-        for (; t != null; t = t.parent) names.Insert(0, t.gameObject.name);
+        for (; t != null; t = t.parent)
+        {
+            if (t.gameObject.name == "content" && t.parent != null && t.parent.GetComponent<UIWindow>() != null) continue;
+            string name = t.gameObject.name;
+            if (t.parent != null)
+            {
+                List<Transform> same = t.parent.Cast<Transform>().Where(s => s.gameObject.name == name).ToList();
+                if (same.Count > 1) name += "[" + same.IndexOf(t) + "]";
+            }
+            names.Insert(0, name);
+        }
         return string.Join("/", names);
     }
 
@@ -52,6 +64,7 @@ public static class Display
                 string name = PathOf(c.transform).Substring(PathOf(window.transform).Length).TrimStart('/');
                 if (c is Text text && !string.IsNullOrEmpty(text.text)) output.WriteLine("  text " + name + ": " + text.text.Replace("\n", " "));
                 else if (c is Button button) output.WriteLine("  button " + name + (button.IsInteractable() ? string.Empty : " (disabled)"));
+                else if (c is UILivesPanel panel) output.WriteLine("  lives " + panel.GetComponentsInChildren<Image>().Count(i => i.gameObject.name == "heart" && i.fillAmount >= 1f) + "/5");
                 else if (c is Toggle toggle) output.WriteLine("  toggle " + name + (toggle.isOn ? " [on]" : " [off]") + (toggle.IsInteractable() ? string.Empty : " (disabled)"));
             }
         }

@@ -238,6 +238,8 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
+        /// <summary>This object is always searched; its children only when active, unless
+        /// includeInactive.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var result = new List<T>();
@@ -247,11 +249,10 @@ namespace UnityEngine
 
         private static void Collect<T>(GameObject go, bool includeInactive, List<T> result)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
             result.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.transform)
             {
-                Collect(child.gameObject, includeInactive, result);
+                if (includeInactive || child.gameObject.activeSelf) Collect(child.gameObject, includeInactive, result);
             }
         }
 

@@ -28,6 +28,9 @@ public sealed class GameRun
     /// <summary>Plays the script; before, if given, runs in the fresh game's load context first.</summary>
     public static GameRun Play(string script, string dataDir = null, Action<Func<string, Type>> before = null)
     {
+        // The game's web requests run on the thread pool while the frames go on; the test runner
+        // holds pool threads of its own, so there must be room for them.
+        System.Threading.ThreadPool.SetMinThreads(16, 16);
         dataDir = dataDir ?? NewDataDir();
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         var context = new RunContext();

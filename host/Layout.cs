@@ -1,0 +1,162 @@
+// The start's window layouts: the parts of windows and of their prefabs that the code reaches
+// through other objects (a component on the same object, a parent panel, a child by index).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    /// <summary>A child of parent named after owner's field, carrying T, set into the field.</summary>
+    private static T Part<T>(Component owner, string field, Transform parent) where T : Component
+    {
+        var part = Add<T>(field, parent);
+        Set(owner, field, part);
+        return part;
+    }
+
+    /// <summary>A child object named after owner's field, set into the field.</summary>
+    private static GameObject PartObject(Component owner, string field, Transform parent, bool active = true)
+    {
+        GameObject part = Obj(field, parent, active);
+        Set(owner, field, part);
+        return part;
+    }
+
+    /// <summary>A part inside a panel of its own, for code that shows or hides its parent.</summary>
+    private static T PanelPart<T>(Component owner, string field, Transform parent) where T : Component
+    {
+        return Part<T>(owner, field, Obj(field + " panel", parent).transform);
+    }
+
+    private static void LayOutWindows(WindowManager ui)
+    {
+        LayOutHud(ui.hud);
+
+        // The tutorials' steps, each with its tooltip.
+        var tutorial = ui.tutorial;
+        GameObject[] states = States(tutorial, 7);
+        for (int i = 1; i <= 4; i++) Part<Text>(tutorial, "tooltip" + i, states[i].transform);
+        Text lastTooltip = Part<Text>(tutorial, "_lastTooltip", states[6].transform);
+        lastTooltip.gameObject.AddComponent<Animator>();
+        lastTooltip.gameObject.AddComponent<CanvasGroup>();
+
+        States(ui.freezerTutorial, 5);
+
+        GameObject storyImage = Template("storyImagePrefab");
+        storyImage.AddComponent<Animator>();
+        Add<Image>("image", storyImage.transform);
+        Set(ui.plot, "storyImagePrefab", storyImage);
+
+        Set(ui.rankPopup, "closeButton", Add<Button>("closeButton", ui.rankPopup.content.transform).gameObject);
+
+        var victory = ui.victoryPopup;
+        GameObject rewardIcon = Template("rewardIconPrefab");
+        rewardIcon.AddComponent<UIPanelReward>();
+        Add<Shadow>("shadow", rewardIcon.transform);
+        Set(victory, "rewardIconPrefab", rewardIcon);
+        Set(victory, "levelInfoImageHolder", Add<HorizontalLayoutGroup>("levelInfoImageHolder", victory.content.transform).transform);
+        Set(victory, "levelInfoQuestHolder", Add<VerticalLayoutGroup>("levelInfoQuestHolder", victory.content.transform).transform);
+        Set(victory, "winStars", Enumerable.Range(1, 3).Select(i => Obj("star " + i, victory.content.transform, false)).ToList());
+
+        foreach (UIWindowLevelInfo info in new UIWindowLevelInfo[] { ui.popupLevelInfo, ui.popupTimedLevelInfo, ui.popupEndlessLevelInfo })
+        {
+            Set(info, "levelInfoQuestHolder", Add<VerticalLayoutGroup>("levelInfoQuestHolder", info.content.transform).transform);
+            GameObject enemyImage = Template("levelInfoImagePrefab");
+            enemyImage.AddComponent<Image>();
+            Set(info, "levelInfoImagePrefab", enemyImage);
+        }
+
+        var ranks = ui.ranksPopup;
+        Set(ranks, "ranksHolder", Add<HorizontalLayoutGroup>("ranksHolder", ranks.content.transform).transform);
+        GameObject rankTemplate = Template("rankPrefab");
+        PanelPart<Text>(rankTemplate.AddComponent<UIRank>(), "starsAmount", rankTemplate.transform).transform.parent.gameObject.AddComponent<HorizontalLayoutGroup>();
+        Set(ranks, "rankPrefab", rankTemplate);
+
+        PanelPart<Text>(ui.armoryUpgrade, "ammo", ui.armoryUpgrade.content.transform).transform.parent.gameObject.AddComponent<HorizontalLayoutGroup>();
+
+        var ammo = new[] { ("_basicRocket", WeaponType.Rocket0, UnlockList.Unlock01), ("_freezerRocket", WeaponType.Rocket1, UnlockList.Unlock02),
+            ("_heavyRocket", WeaponType.Rocket2, UnlockList.Unlock03), ("_emp", WeaponType.EMP, UnlockList.Unlock04) };
+        foreach (var (field, weapon, unlock) in ammo)
+        {
+            var element = Part<UIShopWeaponAmmo>(ui.resources, field, ui.resources.content.transform);
+            Set(element, "weapon", weapon);
+            Set(element, "unlock", unlock);
+        }
+
+        LayOutMap(ui.map);
+        LayOutShop(ui.shop);
+    }
+
+    private static void LayOutHud(HUD hud)
+    {
+        Transform content = hud.content.transform;
+        PanelPart<Text>(hud, "_wave", content);
+        PanelPart<Text>(hud, "_timeLeftText", content);
+        Add<Text>("seconds", PartObject(hud, "_finalCountdown", content, false).transform);
+
+        var layout = Part<UIHUDLayout>(hud, "_landscapePanel", content);
+        Transform panel = layout.transform;
+        PanelPart<Transform>(layout, "_regularWeaponsContainer", panel);
+        PanelPart<Transform>(layout, "_specialWeaponsContainer", panel);
+        PanelPart<Text>(layout, "_moduleStatus", panel).transform.parent.gameObject.AddComponent<Animator>();
+        PartObject(layout, "_lowAmmo", panel, false);
+
+        GameObject slot = Template("weapon slot");
+        var weaponSlot = slot.AddComponent<UIWeaponSlot>();
+        Set(weaponSlot, "toggle", slot.AddComponent<Toggle>());
+        PanelPart<Text>(weaponSlot, "hintText", slot.transform);
+        Set(layout, "_slotPrefab", weaponSlot);
+
+        // The tower's HP bar is part of the HUD.
+        PlayerBase playerBase = _playerBase;
+        playerBase._hpBar = Add<Image>("hp bar", panel);
+        playerBase._hpDrop = Add<Image>("hp drop", panel);
+        playerBase._hpDropText = Add<Text>("hp drop text", panel);
+    }
+
+    private static GameObject[] States(UIWindow window, int count)
+    {
+        GameObject[] states = Enumerable.Range(0, count).Select(i => Obj("state " + i, window.content.transform, false)).ToArray();
+        Set(window, "_states", states);
+        return states;
+    }
+
+    /// <summary>The lives panel: a holder with an image for each of the five hearts (child i is
+    /// heart i), then the button that opens the refill popup.</summary>
+    private static UILivesPanel LivesPanel(Transform parent)
+    {
+        var panel = Add<UILivesPanel>("livesPanel", parent);
+        Set(panel, "_lives", Enumerable.Range(1, 5).Select(i => Add<Image>("heart", Obj("heart " + i, panel.transform).transform)).ToArray());
+        Set(panel, "_lives3D", Enumerable.Range(1, 5).Select(i => Obj("heart 3D " + i, panel.transform)).ToArray());
+        GameObject heartUp = Template("heartUp");
+        Add<ParticleSystem>("sparkles", heartUp.transform);
+        Set(panel, "heartUp", heartUp);
+        Add<Button>("refill", panel.transform);
+        return panel;
+    }
+
+    private static void LayOutMap(UIWindowMap map)
+    {
+        GameObject button = Template("level");
+        var levelButton = button.AddComponent<UIButtonLevel>();
+        Set(levelButton, "_button", button.AddComponent<Button>());
+        Set(levelButton, "stars", Enumerable.Range(1, 3).Select(i => Obj("star " + i, button.transform, false)).ToArray());
+        Set(map, "_levelPrefab", levelButton);
+
+        var frame = Part<UICurrentLevel>(map, "_currentLevelFrame", map.content.transform);
+        Add<Image>("frame", frame.transform);
+        Set(frame, "fadeCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0f)));
+        Set(frame, "revealCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
+    }
+
+    private static void LayOutShop(UIWindowShop shop)
+    {
+        foreach (string field in new[] { "_cardWeaponPrefab", "_cardGearsPrefab", "_cardCoinsPrefab" })
+        {
+            GameObject card = Template(field);
+            var shopCard = card.AddComponent<UIShopCard>();
+            Set(shopCard, "_animator", card.AddComponent<Animator>());
+            Set(shop, field, shopCard);
+        }
+    }
+}
