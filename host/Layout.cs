@@ -83,6 +83,21 @@ public static partial class Scenes
             Set(element, "unlock", unlock);
         }
 
+        foreach (string tab in new[] { "_base", "_rockets", "_special" })
+        {
+            var view = Part<ScrollRect>(ui.armory, tab + "View", ui.armory.content.transform);
+            Part<Transform>(ui.armory, tab == "_rockets" ? "_rocketContainer" : tab + "Container", view.transform);
+        }
+
+        GameObject card = Template("_cardPrefab");
+        card.AddComponent<Animator>();
+        Set(ui.armory, "_cardPrefab", card.AddComponent<UIArmoryCard>());
+
+        GameObject row = Template("_modificatorPrefab");
+        var modificator = row.AddComponent<UIModificator>();
+        Set(modificator, "_squares", Enumerable.Range(1, 3).Select(i => Add<Image>("square " + i, row.transform)).ToList());
+        Set(ui.armoryUpgrade, "_modificatorPrefab", modificator);
+
         LayOutMap(ui.map);
         LayOutShop(ui.shop);
     }

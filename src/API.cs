@@ -12,7 +12,7 @@ using UnityEngine;
 using Debug = UnityEngine.Debug;
 
 public class API : MonoBehaviour {
-    public const string API_URL = "http://game-api.example:4354";
+    public static readonly string API_URL = Environment.GetEnvironmentVariable("GAME_API_URL") ?? "http://game-api.example:4354";
     public const int API_LEVEL = 20;
     public const string RESOURCE = "/ara/";
     public bool API_IS_VALID { get; private set; }
@@ -278,7 +278,7 @@ public class API : MonoBehaviour {
 
         for (var i = 0; i < request.Parameters.Count; i++) {
             if (request.Parameters[i].Type == ParameterType.RequestBody) {
-                var parsed = JsonConvert.DeserializeObject((string) request.Parameters[i].Value);
+                var parsed = request.Parameters[i].Value;
                 var str = JsonConvert.SerializeObject(parsed, Formatting.Indented);
 
                 strBuilder.Append(str);
@@ -352,6 +352,7 @@ public class API : MonoBehaviour {
     }
 
     private static T ParseResponse<T>(string json) {
+        if (typeof(T) == typeof(GameData)) return (T)(object)GameDataJson.Unwrap(json);
         return JsonConvert.DeserializeObject<T>(json, new JsonSerializerSettings {MissingMemberHandling = MissingMemberHandling.Ignore});
     }
 

@@ -149,6 +149,18 @@ namespace UnityEngine.EventSystems
         /// the next frame.</summary>
         public static void Click(GameObject target)
         {
+            try
+            {
+                Press(target);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        private static void Press(GameObject target)
+        {
             _pointerOver = target;
             _pointerFrame = Time.frameCount + 1;
             var data = new PointerEventData { position = Input.mousePosition, pointerPress = target };
@@ -216,6 +228,12 @@ namespace UnityEngine.UI
         {
             get { return targetGraphic as Image; }
             set { targetGraphic = value; }
+        }
+
+        /// <summary>As the editor makes a button or toggle: an Image is its target graphic.</summary>
+        protected virtual void Awake()
+        {
+            if (targetGraphic == null) targetGraphic = GetComponent<Graphic>() ?? gameObject.AddComponent<Image>();
         }
 
         public bool IsInteractable()

@@ -25,8 +25,22 @@ public sealed class GameRun
         return dir;
     }
 
-    /// <summary>Plays the script; before, if given, runs in the fresh game's load context first.</summary>
-    public static GameRun Play(string script, string dataDir = null, Action<Func<string, Type>> before = null)
+    /// <summary>A data folder whose tutorial is done, with the saved profile changed by edit.</summary>
+    public static string PreparedDataDir(Action<JObject> edit = null)
+    {
+        GameRun first = Play("wait 1\nquit\n");
+        JObject prefs = first.Prefs;
+        JObject data = first.Data;
+        edit?.Invoke(data);
+        prefs["GameData"] = data.ToString(Newtonsoft.Json.Formatting.None);
+        prefs["IS_FIRST_LAUNCH"] = 0;
+        File.WriteAllText(Path.Combine(first.DataDir, "prefs.json"), prefs.ToString());
+        return first.DataDir;
+    }
+
+    /// <summary>Plays the script; before, if given, runs in the fresh game's load context first;
+    /// at a line "# NAME" of the script (a comment to the start), onMark(NAME) runs.</summary>
+    public static GameRun Play(string script, string dataDir = null, Action<Func<string, Type>> before = null, Action<string> onMark = null)
     {
         // The game's web requests run on the thread pool while the frames go on; the test runner
         // holds pool threads of its own, so there must be room for them.
@@ -46,7 +60,7 @@ public sealed class GameRun
         Console.SetError(log);
         try
         {
-            type("Program, Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(script), output });
+            type("Program, Host").GetMethod("Run").Invoke(null, new object[] { new Script(script, onMark), output });
         }
         finally
         {
@@ -64,6 +78,23 @@ public sealed class GameRun
     public JObject Data
     {
         get { return JObject.Parse((string)Prefs["GameData"]); }
+    }
+
+    private sealed class Script : StringReader
+    {
+        private readonly Action<string> _onMark;
+
+        public Script(string text, Action<string> onMark) : base(text)
+        {
+            _onMark = onMark;
+        }
+
+        public override string ReadLine()
+        {
+            string line = base.ReadLine();
+            if (line != null && line.StartsWith("# ")) _onMark?.Invoke(line.Substring(2));
+            return line;
+        }
     }
 
     private sealed class RunContext : AssemblyLoadContext

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>The online jobs against the game server's stand-in, each checked by what the server
+/// recorded.</summary>
+public class OnlineTests
+{
+    private static string DeviceId(string dataDir)
+    {
+        return File.ReadAllText(Path.Combine(dataDir, "device-id")).Trim();
+    }
+
+    [Fact]
+    public void BootOnlineSavesProgressAndTheIdComesBack()
+    {
+        using (new ApiServer())
+        {
+            GameRun run = GameRun.Play("wait 12\nscreen\n");
+
+            JsonObject player = GameServer.Players[DeviceId(run.DataDir)];
+            Assert.StartsWith("player-", (string)player["id"]);
+            Assert.Equal((string)player["id"], (string)run.Data["id"]);
+        }
+    }
+
+    [Fact]
+    public void PurchaseIsSavedAndItsRecordUploaded()
+    {
+        using (new ApiServer())
+        {
+            string dir = GameRun.PreparedDataDir(d => { d["coins"] = 500; d["availableArmory"] = 2; });
+            GameRun run = GameRun.Play("wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\n", dir);
+
+            JsonObject player = GameServer.Players[DeviceId(dir)];
+            Assert.Equal(3, (int)player["unlocks"]);
+            Assert.Equal(400, (int)player["coins"]);
+            Assert.Contains(GameServer.Records, r => (string)r["deviceId"] == DeviceId(dir) && (string)r["action"] == "unlock_player_freezer_rocket");
+        }
+    }
+
+    [Fact]
+    public void RecordsAreKeptWhileTheServerIsDownAndUploadedLater()
+    {
+        const string Unlock = "click _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\n";
+        var server = new ApiServer();
+        string dir = GameRun.PreparedDataDir(d => { d["coins"] = 500; d["availableArmory"] = 2; });
+        GameRun run = GameRun.Play("wait 12\n# server down\n" + Unlock + "quit\n", dir, onMark: mark => server.Dispose());
+
+        string device = DeviceId(dir);
+        Func<JsonObject, bool> unlockRecord = r => (string)r["deviceId"] == device && (string)r["action"] == "unlock_player_freezer_rocket";
+        Assert.DoesNotContain(GameServer.Records, r => unlockRecord(r));
+        Assert.Contains("unlock_player_freezer_rocket", (string)run.Prefs["records_location"]);
+
+        using (new ApiServer())
+        {
+            run = GameRun.Play("wait 12\nquit\n", dir);
+        }
+        Assert.Contains(GameServer.Records, r => unlockRecord(r));
+        Assert.DoesNotContain("unlock_player_freezer_rocket", (string)run.Prefs["records_location"]);
+    }
+
+    [Fact]
+    public void FacebookLoginAndLogoutLinkAndClearTheProfile()
+    {
+        using (new ApiServer())
+        {
+            string dir = GameRun.PreparedDataDir();
+            string linked = null;
+            GameRun run = GameRun.Play("wait 12\nclick _profile\nwait 1\nclick _facebookLoginButton\nwait 2\nscreen\n# linked\nclick _facebookLogoutButton\nwait 2\nscreen\n", dir,
+                onMark: mark => linked = (string)GameServer.Players[DeviceId(dir)]["facebookData"]["id"]);
+
+            Assert.Equal("1000001", linked);
+            string[] screens = run.Output.Split("== screen");
+            Assert.Contains("button _facebookLogoutButton", screens[1]);
+            Assert.Contains("button _facebookLoginButton", screens[2]);
+            Assert.Null((string)GameServer.Players[DeviceId(dir)]["facebookData"]?["id"]);
+        }
+    }
+
+    [Fact]
+    public void WithoutServerTheBootFallsBackToOffline()
+    {
+        Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:9");
+        try
+        {
+            string dir = GameRun.PreparedDataDir();
+            GameRun run = GameRun.Play("wait 12\nscreen\n", dir);
+            Assert.Contains("[main]", run.Output);
+            Assert.Null((string)run.Data["id"]);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_API_URL", null);
+        }
+    }
+}
