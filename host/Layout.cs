@@ -98,6 +98,9 @@ public static partial class Scenes
         Set(modificator, "_squares", Enumerable.Range(1, 3).Select(i => Add<Image>("square " + i, row.transform)).ToList());
         Set(ui.armoryUpgrade, "_modificatorPrefab", modificator);
 
+        PanelPart<Text>(ui.losePopup, "refillAmmo", ui.losePopup.content.transform);
+        PanelPart<Text>(ui.main, "_debugText", ui.main.content.transform).transform.parent.gameObject.SetActive(false);
+
         LayOutMap(ui.map);
         LayOutShop(ui.shop);
     }

@@ -38,9 +38,10 @@ public sealed class GameRun
         return first.DataDir;
     }
 
-    /// <summary>Plays the script; before, if given, runs in the fresh game's load context first;
-    /// at a line "# NAME" of the script (a comment to the start), onMark(NAME) runs.</summary>
-    public static GameRun Play(string script, string dataDir = null, Action<Func<string, Type>> before = null, Action<string> onMark = null)
+    /// <summary>Plays the script; before, if given, runs in the fresh game's load context first.
+    /// At a line "# NAME" of the script (a comment to the start), onMark(NAME, output so far) runs
+    /// and the commands it returns are played next.</summary>
+    public static GameRun Play(string script, string dataDir = null, Action<Func<string, Type>> before = null, Func<string, string, string> onMark = null)
     {
         // The game's web requests run on the thread pool while the frames go on; the test runner
         // holds pool threads of its own, so there must be room for them.
@@ -60,7 +61,7 @@ public sealed class GameRun
         Console.SetError(log);
         try
         {
-            type("Program, Host").GetMethod("Run").Invoke(null, new object[] { new Script(script, onMark), output });
+            type("Program, Host").GetMethod("Run").Invoke(null, new object[] { new Script(script, onMark, output), output });
         }
         finally
         {
@@ -80,21 +81,53 @@ public sealed class GameRun
         get { return JObject.Parse((string)Prefs["GameData"]); }
     }
 
-    private sealed class Script : StringReader
+    private sealed class Script : TextReader
     {
-        private readonly Action<string> _onMark;
+        private readonly System.Collections.Generic.List<string> _lines;
+        private readonly Func<string, string, string> _onMark;
+        private readonly StringWriter _output;
 
-        public Script(string text, Action<string> onMark) : base(text)
+        public Script(string text, Func<string, string, string> onMark, StringWriter output)
         {
+            _lines = new System.Collections.Generic.List<string>(text.Split('\n'));
             _onMark = onMark;
+            _output = output;
         }
 
         public override string ReadLine()
         {
-            string line = base.ReadLine();
-            if (line != null && line.StartsWith("# ")) _onMark?.Invoke(line.Substring(2));
+            if (_lines.Count == 0) return null;
+            string line = _lines[0];
+            _lines.RemoveAt(0);
+            if (line.StartsWith("# ") && _onMark != null)
+            {
+                string more = _onMark(line.Substring(2), _output.ToString());
+                if (!string.IsNullOrEmpty(more)) _lines.InsertRange(0, more.TrimEnd('\n').Split('\n'));
+            }
             return line;
         }
+    }
+
+    /// <summary>The last screen printed so far.</summary>
+    public static string LastScreen(string output)
+    {
+        int at = output.LastIndexOf("== screen", StringComparison.Ordinal);
+        return at < 0 ? string.Empty : output.Substring(at);
+    }
+
+    /// <summary>Aiming as a player does: at each "# aim" mark, a tap just ahead of the first
+    /// aircraft on the last screen, then another look, until the window named by stop shows or
+    /// the taps run out.</summary>
+    public static Func<string, string, string> Aim(string stop, int taps)
+    {
+        return (mark, output) =>
+        {
+            string screen = LastScreen(output);
+            if (mark != "aim" || screen.Contains("[" + stop + "]") || taps-- <= 0) return null;
+            var aircraft = System.Text.RegularExpressions.Regex.Match(screen, @"aircraft \S+ at \(([-\d.]+), ([-\d.]+)\)");
+            string tap = aircraft.Success ? "tap " + (float.Parse(aircraft.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) + 0.8f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + aircraft.Groups[2].Value + "\n" : string.Empty;
+            return tap + "wait 0.5\nscreen\n# aim\n";
+        };
     }
 
     private sealed class RunContext : AssemblyLoadContext

@@ -48,7 +48,7 @@ public class OnlineTests
         const string Unlock = "click _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\n";
         var server = new ApiServer();
         string dir = GameRun.PreparedDataDir(d => { d["coins"] = 500; d["availableArmory"] = 2; });
-        GameRun run = GameRun.Play("wait 12\n# server down\n" + Unlock + "quit\n", dir, onMark: mark => server.Dispose());
+        GameRun run = GameRun.Play("wait 12\n# server down\n" + Unlock + "quit\n", dir, onMark: (mark, output) => { server.Dispose(); return null; });
 
         string device = DeviceId(dir);
         Func<JsonObject, bool> unlockRecord = r => (string)r["deviceId"] == device && (string)r["action"] == "unlock_player_freezer_rocket";
@@ -71,7 +71,7 @@ public class OnlineTests
             string dir = GameRun.PreparedDataDir();
             string linked = null;
             GameRun run = GameRun.Play("wait 12\nclick _profile\nwait 1\nclick _facebookLoginButton\nwait 2\nscreen\n# linked\nclick _facebookLogoutButton\nwait 2\nscreen\n", dir,
-                onMark: mark => linked = (string)GameServer.Players[DeviceId(dir)]["facebookData"]["id"]);
+                onMark: (mark, output) => { linked = (string)GameServer.Players[DeviceId(dir)]["facebookData"]["id"]; return null; });
 
             Assert.Equal("1000001", linked);
             string[] screens = run.Output.Split("== screen");
