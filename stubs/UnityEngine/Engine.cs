@@ -182,6 +182,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A curve the scene leaves without keys rises linearly from 0 to 1 in a second.</summary>
+        private static void FillCurve(AnimationCurve curve)
+        {
+            if (curve.keys == null || curve.keys.Length == 0) curve.keys = new[] { new Keyframe(0f, 0f), new Keyframe(1f, 1f) };
+        }
+
         /// <summary>A blank child for a reference; a reference to a prefab gets a template under
         /// an inactive root instead, as an asset that never runs.</summary>
         private static GameObject NewChild(Component owner, string name)
@@ -214,6 +220,7 @@ namespace UnityEngine
 
         private static void FillData(object data, int depth)
         {
+            if (data is AnimationCurve curve) FillCurve(curve);
             Type type = data.GetType();
             if (type.IsValueType || data is string || data is Array || data is IList || type.Assembly == typeof(Object).Assembly) return;
             if (!type.IsDefined(typeof(SerializableAttribute), false) || depth >= FillDepth) return;

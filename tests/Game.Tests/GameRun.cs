@@ -115,18 +115,36 @@ public sealed class GameRun
         return at < 0 ? string.Empty : output.Substring(at);
     }
 
-    /// <summary>Aiming as a player does: at each "# aim" mark, a tap just ahead of the first
-    /// aircraft on the last screen, then another look, until the window named by stop shows or
-    /// the taps run out.</summary>
-    public static Func<string, string, string> Aim(string stop, int taps)
+    /// <summary>Fighting as a player does: at each "# aim" mark, a look at the last screen: a story
+    /// is read on, a new enemy's popups are closed, and a tap goes just ahead of the boss or of
+    /// the first aircraft; then another look, until the window named by stop shows or the looks
+    /// run out.</summary>
+    public static Func<string, string, string> Aim(string stop, int looks)
     {
         return (mark, output) =>
         {
             string screen = LastScreen(output);
-            if (mark != "aim" || screen.Contains("[" + stop + "]") || taps-- <= 0) return null;
-            var aircraft = System.Text.RegularExpressions.Regex.Match(screen, @"aircraft \S+ at \(([-\d.]+), ([-\d.]+)\)");
-            string tap = aircraft.Success ? "tap " + (float.Parse(aircraft.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) + 0.8f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + aircraft.Groups[2].Value + "\n" : string.Empty;
-            return tap + "wait 0.5\nscreen\n# aim\n";
+            if (mark != "aim" || screen.Contains("[" + stop + "]") || looks-- <= 0) return null;
+            string command = string.Empty;
+            if (screen.Contains("[plot]")) command = "click nextButton\n";
+            else if (screen.Contains("[newEntityPreviewPopup]")) command = "click newEntityPreviewPopup/_okButton\n";
+            else if (screen.Contains("[newEnemyPopup]")) command = "click newEnemyPopup/_backButton\n";
+            else
+            {
+                var aircraft = System.Text.RegularExpressions.Regex.Match(screen, @"aircraft boss\S* at \(([-\d.]+), ([-\d.]+)\)");
+                float ahead = 0f;
+                if (!aircraft.Success)
+                {
+                    aircraft = System.Text.RegularExpressions.Regex.Match(screen, @"aircraft \S+ at \(([-\d.]+), ([-\d.]+)\)");
+                    ahead = 0.8f;
+                }
+                if (aircraft.Success)
+                {
+                    float x = float.Parse(aircraft.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) + ahead;
+                    command = "tap " + x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + aircraft.Groups[2].Value + "\n";
+                }
+            }
+            return command + "wait 0.5\nscreen\n# aim\n";
         };
     }
 
