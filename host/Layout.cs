@@ -32,15 +32,16 @@ public static partial class Scenes
     {
         LayOutHud(ui.hud);
 
-        // The tutorials' steps, each with its tooltip.
+        // The tutorials' steps: each is a tap that moves the tutorial on, with its tooltip.
         var tutorial = ui.tutorial;
-        GameObject[] states = States(tutorial, 7);
-        for (int i = 1; i <= 4; i++) Part<Text>(tutorial, "tooltip" + i, states[i].transform);
+        GameObject[] states = States(tutorial, 7, tutorial.onSkipClick);
+        for (int i = 1; i <= 4; i++) Part<Text>(tutorial, "tooltip" + i, states[i + 1].transform);
         Text lastTooltip = Part<Text>(tutorial, "_lastTooltip", states[6].transform);
+        Part<Button>(tutorial, "_shootButton", states[4].transform);
         lastTooltip.gameObject.AddComponent<Animator>();
         lastTooltip.gameObject.AddComponent<CanvasGroup>();
 
-        States(ui.freezerTutorial, 5);
+        States(ui.freezerTutorial, 5, ui.freezerTutorial.onSkipClick);
 
         GameObject storyImage = Template("storyImagePrefab");
         storyImage.AddComponent<Animator>();
@@ -132,9 +133,10 @@ public static partial class Scenes
         playerBase._hpDropText = Add<Text>("hp drop text", panel);
     }
 
-    private static GameObject[] States(UIWindow window, int count)
+    private static GameObject[] States(UIWindow window, int count, UnityEngine.Events.UnityAction onTap)
     {
         GameObject[] states = Enumerable.Range(0, count).Select(i => Obj("state " + i, window.content.transform, false)).ToArray();
+        foreach (GameObject state in states) state.AddComponent<Button>().onClick.AddListener(onTap);
         Set(window, "_states", states);
         return states;
     }

@@ -4,7 +4,5 @@ public enum LevelType
 	BasicLevel,
 	Survival,
 	FruitNinja,
-	Endless,
-	Tutorial,
-	VERYFIRST_1
+	Endless
 }

@@ -59,7 +59,7 @@ public class ProjectileWeapon : BaseWeapon
 		// with infinite ammo, with no level, or in tutorials.
 		if (!Game.ActiveEquipment.IsInfinityAmmo() && _weaponType == WeaponType.Rocket0 &&
 			getAmmo() <= ammoThreshold && Game.TrueLevelManager.currentLevel != null &&
-			Game.TrueLevelManager.currentLevel.getConfig().levelType != LevelType.Tutorial)
+			Game.TrueLevelManager.currentLevel.getConfig().levelType != LevelType.None)
 		{
 			Game.ui.hud.landscapePanel.lowAmmo.SetActive(true);
 			Game.sound.PlayAmmoAlarm();

@@ -28,7 +28,7 @@ public class UIWindowConfirmExitPopup : UIWindow
 
     private void exit()
     {
-        Hide();
+        Hide(false);
         // The game is unpaused before going to the main screen.
         Game.SetPause(false);
         // Endless levels cost no life, which matches the lives panel being hidden for them.

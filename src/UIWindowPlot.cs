@@ -166,7 +166,7 @@ public class UIWindowPlot : UIWindow {
 
         // On the very first level with no stars yet, the tutorial starts right after the story.
         if (Game.TrueLevelManager.currentLevel != null 
-            && Game.TrueLevelManager.currentLevel.getConfig().levelType == LevelType.VERYFIRST_1
+            && Game.TrueLevelManager.currentLevel.getConfig().levelType == LevelType.None
             && Game.data.starsPerLevel != null && Game.data.starsPerLevel.Count < 1) {
             Game.ui.tutorial.enableFirstStage();
             Game.ui.tutorial.onSkipClick();

@@ -18,7 +18,7 @@ public class BattleTests
     public void CampaignLevelIsWonAndTheNextLevelOpens()
     {
         string dir = GameRun.PreparedDataDir();
-        GameRun run = GameRun.Play(OpenLevel1 + "screen\n# aim\nscreen\nclick victoryPopup/_okButton\nwait 3\nscreen\n", dir, onMark: GameRun.Aim("victoryPopup", 120));
+        GameRun run = GameRun.Play(OpenLevel1 + "screen\n# aim\nscreen\nclick victoryPopup/_okButton\nwait 3\nscreen\n", dir, onMark: GameRun.Aim("[victoryPopup]", 120));
 
         JObject data = run.Data;
         Assert.Equal(3, (int)data["starsPerLevel"].Single(s => (int)s["levelNumber"] == 1)["stars"]);
@@ -34,7 +34,7 @@ public class BattleTests
     public void BossLevelEndsWithTheBossShotDown()
     {
         string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(9)));
-        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[9]\nwait 2\nclick popupLevelInfo/_okButton\nwait 4\nscreen\n# aim\nscreen\n", dir, onMark: GameRun.Aim("victoryPopup", 400));
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[9]\nwait 2\nclick popupLevelInfo/_okButton\nwait 4\nscreen\n# aim\nscreen\n", dir, onMark: GameRun.Aim("[victoryPopup]", 400));
 
         Assert.Contains("aircraft boss1!z", run.Output);
         Assert.Contains("[victoryPopup]", GameRun.LastScreen(run.Output));

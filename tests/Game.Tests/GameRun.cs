@@ -117,14 +117,14 @@ public sealed class GameRun
 
     /// <summary>Fighting as a player does: at each "# aim" mark, a look at the last screen: a story
     /// is read on, a new enemy's popups are closed, and a tap goes just ahead of the boss or of
-    /// the first aircraft; then another look, until the window named by stop shows or the looks
+    /// the first aircraft; then another look, until the screen shows the text stop or the looks
     /// run out.</summary>
     public static Func<string, string, string> Aim(string stop, int looks)
     {
         return (mark, output) =>
         {
             string screen = LastScreen(output);
-            if (mark != "aim" || screen.Contains("[" + stop + "]") || looks-- <= 0) return null;
+            if (mark != "aim" || screen.Contains(stop) || looks-- <= 0) return null;
             string command = string.Empty;
             if (screen.Contains("[plot]")) command = "click nextButton\n";
             else if (screen.Contains("[newEntityPreviewPopup]")) command = "click newEntityPreviewPopup/_okButton\n";
