@@ -54,7 +54,7 @@ public static class Display
 
     public static void Print(TextWriter output)
     {
-        output.WriteLine("== screen at " + F(Time.time) + " s ==");
+        output.WriteLine("== screen at " + F(Time.time) + " s ==" + (Game.pause ? " (paused)" : string.Empty));
         foreach (UIWindow window in VisibleWindows())
         {
             output.WriteLine("[" + window.gameObject.name + "]");

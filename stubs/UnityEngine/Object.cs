@@ -115,7 +115,6 @@ namespace UnityEngine
                 .Where(g => g.activeInHierarchy)
                 .SelectMany(g => typeof(T) == typeof(GameObject) ? new Object[] { g } : g._components.Cast<Object>())
                 .OfType<T>()
-                .Where(o => !(o is Behaviour b) || b.enabled)
                 .ToArray();
         }
 

@@ -131,7 +131,7 @@ namespace UnityEngine
 
         private static List<Collider2D> ActiveColliders()
         {
-            return Object.FindObjectsOfType<Collider2D>().ToList();
+            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)

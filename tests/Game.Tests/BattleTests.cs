@@ -57,4 +57,118 @@ public class BattleTests
         Assert.Contains("[fatalityPopup]", screens[3]);
         Assert.Equal(0, (int)run.Data["lives"]);
     }
+
+    [Fact]
+    public void PauseResumeRestartAndExitThroughTheConfirmPopup()
+    {
+        string dir = GameRun.PreparedDataDir();
+        const string Pause = "click _pauseButton\nwait 1\n";
+        GameRun run = GameRun.Play(OpenLevel1 + Pause + "screen\nclick muteSound\nclick muteMusic\nwait 2\nscreen\nclick pausePopup/_backButton\nwait 2\nscreen\n"
+            + Pause + "click _restartButton\nwait 1\nscreen\nclick popupLevelInfo/_okButton\nwait 2\n"
+            + Pause + "click _menuButton\nwait 1\nscreen\nclick confirmExitPopup/_okButton\nwait 2\nscreen\n", dir);
+
+        string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
+        Assert.Contains("(paused)", screens[0]);
+        Assert.Contains("toggle muteSound [on]", screens[0]);
+        Assert.Contains("toggle muteSound [off]", screens[1]);
+        Assert.Contains("(paused)", screens[1]);
+        Assert.DoesNotContain("(paused)", screens[2]);
+        Assert.DoesNotContain("[pausePopup]", screens[2]);
+        Assert.Contains("[popupLevelInfo]", screens[3]);
+        Assert.Contains("[confirmExitPopup]", screens[4]);
+        Assert.Contains("[main]", screens[5]);
+        Assert.DoesNotContain("[pausePopup]", screens[5]);
+        Assert.DoesNotContain("[hud]", screens[5]);
+        Assert.Equal(0, (int)run.Prefs["sound_enabled"]);
+        Assert.Equal(0, (int)run.Prefs["music_enabled"]);
+        Assert.Equal(4, (int)run.Data["lives"]);
+    }
+
+    private const string Slots = "_landscapePanel/_regularWeaponsContainer panel/_regularWeaponsContainer/weapon slot(Clone)";
+
+    [Fact]
+    public void WeaponSlotsSwitchAndSpecialWeaponsFire()
+    {
+        string dir = GameRun.PreparedDataDir(d =>
+        {
+            d["starsPerLevel"] = JArray.Parse(Passed(2));
+            d["unlocks"] = 1 | 2 | 8;
+            d["weaponsAmmo"] = JObject.Parse("{\"weaponsAmmo\":[{\"weaponType\":0,\"ammoCount\":30},{\"weaponType\":1,\"ammoCount\":10},{\"weaponType\":17,\"ammoCount\":5}]}");
+        });
+        const string Start = "wait 12\nclick level(Clone)[2]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\nwait 2\n";
+        GameRun run = GameRun.Play(Start + "click " + Slots + "[1]\nwait 1\nscreen\ntap 2 5\nwait 2\n"
+            + "click _specialWeaponsContainer/weapon slot(Clone)[0]\nwait 1\nscreen\ntap -2 5\nwait 2\nscreen\n", dir);
+
+        string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
+        Assert.Contains("toggle " + Slots + "[1] [on]", screens[0]);
+        Assert.Contains("toggle " + Slots + "[0] [off]", screens[0]);
+        Assert.Contains("_specialWeaponsContainer/weapon slot(Clone)[0] [on]", screens[1]);
+        Assert.Contains("_specialWeaponsContainer/weapon slot(Clone)[0]/Ammo: 4", screens[2]);
+        Assert.Contains(Slots + "[1]/Ammo: 9", screens[2]);
+    }
+
+    [Fact]
+    public void ModulesAidJetsAndTheSuperPlaneHelpInBattle()
+    {
+        string dir = GameRun.PreparedDataDir(d =>
+        {
+            d["starsPerLevel"] = JArray.Parse(Passed(5));
+            d["unlocks"] = 1 | 512 | 1024 | 2048 | 4096;
+        });
+        const string Start = "wait 12\nclick level(Clone)[5]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
+        string script = Start + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 25));
+        int healed = 0;
+        GameRun run = GameRun.Play(script, dir, onMark: (mark, output) =>
+        {
+            string screen = GameRun.LastScreen(output);
+            var box = System.Text.RegularExpressions.Regex.Match(screen, @"projectile AidBox0 at \(([-\d.]+), ([-\d.]+)\)");
+            if (!box.Success || healed++ > 0) return null;
+            return "tap " + box.Groups[1].Value + " " + box.Groups[2].Value + "\nwait 0.5\nscreen\n";
+        });
+
+        Assert.Contains("_moduleStatus: Shield enabled", run.Output);
+        Assert.Matches("_moduleStatus: \\w+ disabled", run.Output);
+        Assert.Contains("aircraft aid-jet!z", run.Output);
+        Assert.Contains("aircraft plane1!i", run.Output);
+        var hp = System.Text.RegularExpressions.Regex.Matches(run.Output, @"tower hp (\d+)/").Select(m => int.Parse(m.Groups[1].Value)).ToList();
+        Assert.Contains(hp.Zip(hp.Skip(1)), pair => pair.Second > pair.First);
+    }
+
+    [Fact]
+    public void SurvivalLevelIsWonByLastingItsTime()
+    {
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(6)));
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[6]\nwait 2\nscreen\nclick popupTimedLevelInfo/_okButton\nwait 2\nscreen\n# aim\n", dir, onMark: GameRun.Aim("[victoryPopup]", 200));
+
+        Assert.Contains("Withstand 30 seconds", run.Output);
+        Assert.Contains("Survive until the end", GameRun.LastScreen(run.Output));
+        Assert.Contains(run.Data["starsPerLevel"], s => (int)s["levelNumber"] == 7);
+    }
+
+    [Fact]
+    public void FruitNinjaLevelIsWonByShootingItsGroups()
+    {
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(8)));
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[8]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nscreen\n# aim\n", dir, onMark: GameRun.Aim("[victoryPopup]", 300));
+
+        Assert.Contains("[victoryPopup]", GameRun.LastScreen(run.Output));
+        Assert.Contains(run.Data["starsPerLevel"], s => (int)s["levelNumber"] == 9);
+    }
+
+    [Fact]
+    public void EndlessModeEndsWithItsHighScoresAndStatistics()
+    {
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(new JArray(Enumerable.Range(0, 35).Select(i => new JObject { ["levelNumber"] = i, ["stars"] = 3 })).ToString()));
+        GameRun run = GameRun.Play("wait 12\nclick _endlessLevel\nwait 2\nclick popupEndlessLevelInfo/_okButton\nwait 3\nscreen\n# aim\nclick infoButton\nwait 1\nscreen\n", dir, onMark: GameRun.Aim("New high score!", 600));
+
+        Assert.Contains("text _waveRewardEndless: +", run.Output);
+        string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
+        string finish = screens[screens.Length - 2];
+        Assert.Contains("text header: New high score!", finish);
+        Assert.Contains("[endlessStatistics]", screens[screens.Length - 1]);
+        JObject data = run.Data;
+        Assert.True((int)data["highScoreEndless"] > 0);
+        Assert.True((int)data["killsEndless"] > 0);
+        Assert.True((int)data["rewardsEndless"] > 0);
+    }
 }

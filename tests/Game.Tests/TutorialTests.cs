@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -17,5 +19,26 @@ public class TutorialTests
         Assert.Contains("[victoryPopup]", end);
         Assert.DoesNotContain("[tutorial]", end);
         Assert.Equal(2, (int)run.Data["kills"]);
+    }
+
+    [Fact]
+    public void FreezerTutorialFollowsUnlockingTheFreezerRocket()
+    {
+        string dir = GameRun.PreparedDataDir(d =>
+        {
+            d["coins"] = 500;
+            d["availableArmory"] = 2;
+            d["starsPerLevel"] = JArray.Parse("[{\"levelNumber\":1,\"stars\":3},{\"levelNumber\":2,\"stars\":3}]");
+        });
+        const string Unlock = "wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 3\nscreen\n";
+        GameRun run = GameRun.Play(Unlock + "click freezerTutorial/_skipButton\nwait 2\nclick freezerTutorial/_shootButton\nwait 3\nscreen\nclick freezerTutorial/_skipButton\nwait 2\nscreen\n", dir);
+
+        string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
+        Assert.Contains("[freezerTutorial]", screens[0]);
+        Assert.Equal(3, Regex.Matches(screens[0], "aircraft plane1!z").Count);
+        Assert.Matches("aircraft plane1!z at \\([^)]*\\) hp 25.0", screens[1]);
+        Assert.DoesNotContain("[freezerTutorial]", screens[2]);
+        Assert.Contains("text _weaponName: Freezer rocket", screens[2]);
+        Assert.Contains("text _freezerRocket/_textCounter/_text:  5 ", screens[2]);
     }
 }
