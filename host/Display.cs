@@ -64,6 +64,7 @@ public static class Display
                 string name = PathOf(c.transform).Substring(PathOf(window.transform).Length).TrimStart('/');
                 if (c is Text text && !string.IsNullOrEmpty(text.text)) output.WriteLine("  text " + name + ": " + text.text.Replace("\n", " "));
                 else if (c is Button button) output.WriteLine("  button " + name + (button.IsInteractable() ? string.Empty : " (disabled)"));
+                else if (c is UIButtonLevel level && level.stars.Any(st => st.activeInHierarchy)) output.WriteLine("  stars " + name + ": " + level.stars.Count(st => st.activeInHierarchy));
                 else if (c is UILivesPanel panel) output.WriteLine("  lives " + panel.GetComponentsInChildren<Image>().Count(i => i.gameObject.name == "heart" && i.fillAmount >= 1f) + "/5");
                 else if (c is Toggle toggle) output.WriteLine("  toggle " + name + (toggle.isOn ? " [on]" : " [off]") + (toggle.IsInteractable() ? string.Empty : " (disabled)"));
             }

@@ -84,6 +84,7 @@ public static partial class Scenes
             Set(element, "unlock", unlock);
         }
 
+        Tabs(ui.armory, "_base", "_rockets", "_special");
         foreach (string tab in new[] { "_base", "_rockets", "_special" })
         {
             var view = Part<ScrollRect>(ui.armory, tab + "View", ui.armory.content.transform);
@@ -101,6 +102,16 @@ public static partial class Scenes
 
         PanelPart<Text>(ui.losePopup, "refillAmmo", ui.losePopup.content.transform);
         PanelPart<Text>(ui.main, "_debugText", ui.main.content.transform).transform.parent.gameObject.SetActive(false);
+
+        // The language toggles are named after their language codes.
+        var languages = Add<ToggleGroup>("languages", ui.settings.content.transform);
+        foreach (var (field, code) in new[] { ("enLanguage", "en"), ("deLanguage", "de") })
+        {
+            var toggle = Add<Toggle>(code, languages.transform);
+            toggle.group = languages;
+            toggle.isOn = code == "en";
+            Set(ui.settings, field, toggle);
+        }
 
         LayOutMap(ui.map);
         LayOutShop(ui.shop);
@@ -160,7 +171,8 @@ public static partial class Scenes
         GameObject button = Template("level");
         var levelButton = button.AddComponent<UIButtonLevel>();
         Set(levelButton, "_button", button.AddComponent<Button>());
-        Set(levelButton, "stars", Enumerable.Range(1, 3).Select(i => Obj("star " + i, button.transform, false)).ToArray());
+        GameObject starsHolder = PartObject(levelButton, "starsHolder", button.transform, false);
+        Set(levelButton, "stars", Enumerable.Range(1, 3).Select(i => Obj("star " + i, starsHolder.transform, false)).ToArray());
         Set(map, "_levelPrefab", levelButton);
 
         var frame = Part<UICurrentLevel>(map, "_currentLevelFrame", map.content.transform);
@@ -169,8 +181,19 @@ public static partial class Scenes
         Set(frame, "revealCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
     }
 
+    /// <summary>Tab toggles of one window, of which one is on at a time.</summary>
+    private static void Tabs(UIWindow window, params string[] fields)
+    {
+        var group = Add<ToggleGroup>("tabs", window.content.transform);
+        foreach (string field in fields) Part<Toggle>(window, field, group.transform).group = group;
+    }
+
     private static void LayOutShop(UIWindowShop shop)
     {
+        Tabs(shop, "_rockets", "_coins", "_specials");
+        Part<Transform>(shop, "_weaponsContainer", Part<ScrollRect>(shop, "_rocketsTab", shop.content.transform).transform);
+        Part<Transform>(shop, "_coinsContainer", Part<ScrollRect>(shop, "_coinsTab", shop.content.transform).transform);
+
         foreach (string field in new[] { "_cardWeaponPrefab", "_cardGearsPrefab", "_cardCoinsPrefab" })
         {
             GameObject card = Template(field);

@@ -619,7 +619,7 @@ public class GameData
 
     /// <summary>
     /// Subscribes Save to ammo changes so that ammo edits are persisted. SilentSet and Load replace
-    /// _weaponsAmmo later, and the replacement does not carry this subscription.
+    /// _weaponsAmmo later and subscribe the replacement too.
     /// </summary>
     public GameData()
     {
@@ -657,6 +657,7 @@ public class GameData
         _starsPerLevel = gd.starsPerLevel;
         _facebookData = gd.facebookData;
         _weaponsAmmo = gd.weaponsAmmo;
+        _weaponsAmmo.OnAmmoChange += Save;
         _upgrades = gd.upgrades;
         _endlessAircrafts = gd.endlessAircrafts;
         _lastModifiedAt = gd.lastModifiedAt;
@@ -720,9 +721,9 @@ public class GameData
         // called yet.
         result._lives = GameData.MaxLives;
 
-        // Replaces the list created by the constructor. The new list has no OnAmmoChange
-        // subscription.
+        // Replaces the list created by the constructor, with the same OnAmmoChange subscription.
         result._weaponsAmmo = new WeaponAmmoList();
+        result._weaponsAmmo.OnAmmoChange += result.Save;
         // Starting ammo comes from the first regular weapon entry in WeaponsConfig.
         result._weaponsAmmo.AddAmmo(WeaponType.Rocket0, Config<WeaponsConfig>.instance.regular[0].startAmmo);
 

@@ -43,6 +43,7 @@ public class UIWindowBonus : UIWindow
 
     protected override void OnInitialize()
     {
+        base.OnInitialize();
         box.onClick.AddListener(openChest);
     }
 

@@ -33,6 +33,7 @@ public class UIWindowSettings : UIWindow
 
     protected override void OnInitialize()
     {
+        base.OnInitialize();
         version.text = "v" + Application.version;
 
         openLevels.onClick.AddListener(OpenAll);
