@@ -51,7 +51,8 @@ namespace UTNotifications
 
         public void CancelNotification(int id)
         {
-            if (scheduled.Remove(id)) Debug.Log("Notification cancelled " + id);
+            scheduled.Remove(id);
+            Debug.Log("Notification cancelled " + id);
         }
 
         public void CancelAllNotifications()

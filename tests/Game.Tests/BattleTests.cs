@@ -116,13 +116,16 @@ public class BattleTests
             d["unlocks"] = 1 | 512 | 1024 | 2048 | 4096;
         });
         const string Start = "wait 12\nclick level(Clone)[5]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
-        string script = Start + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 25));
-        int healed = 0;
+        string script = Start + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 35));
+        bool tapped = false, picked = false;
         GameRun run = GameRun.Play(script, dir, onMark: (mark, output) =>
         {
-            string screen = GameRun.LastScreen(output);
-            var box = System.Text.RegularExpressions.Regex.Match(screen, @"projectile AidBox0 at \(([-\d.]+), ([-\d.]+)\)");
-            if (!box.Success || healed++ > 0) return null;
+            // The first aid box is tapped until it has landed and is picked up; the tower is then
+            // left to the enemies.
+            var box = System.Text.RegularExpressions.Regex.Match(GameRun.LastScreen(output), @"projectile AidBox0 at \(([-\d.]+), ([-\d.]+)\)");
+            picked |= tapped && !box.Success;
+            if (picked || !box.Success) return null;
+            tapped = true;
             return "tap " + box.Groups[1].Value + " " + box.Groups[2].Value + "\nwait 0.5\nscreen\n";
         });
 
