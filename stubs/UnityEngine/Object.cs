@@ -124,16 +124,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags
-    {
-        None = 0
-    }
-
-    public enum PrimitiveType
-    {
-        Quad = 5
-    }
-
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> _components = new List<Component>();
@@ -264,11 +254,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default(T);
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
         }
     }
 

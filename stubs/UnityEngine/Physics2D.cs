@@ -18,7 +18,6 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useFullKinematicContacts;
         public CollisionDetectionMode2D collisionDetectionMode;
-        public Vector2 velocity;
     }
 
     public abstract class Collider2D : Behaviour
@@ -69,23 +68,6 @@ namespace UnityEngine
         {
             float reach = WorldRadius + r;
             return (Center - point).sqrMagnitude <= reach * reach;
-        }
-    }
-
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size = Vector2.one;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                var b = new Bounds(transform.TransformPoint(offset + new Vector2(-size.x, -size.y) / 2f), Vector3.zero);
-                b.Encapsulate(transform.TransformPoint(offset + new Vector2(size.x, -size.y) / 2f));
-                b.Encapsulate(transform.TransformPoint(offset + new Vector2(-size.x, size.y) / 2f));
-                b.Encapsulate(transform.TransformPoint(offset + new Vector2(size.x, size.y) / 2f));
-                return b;
-            }
         }
     }
 

@@ -54,10 +54,6 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-    }
-
     /// <summary>Blank art: a sprite has a name and nothing to draw.</summary>
     public class Sprite : Object
     {
@@ -82,15 +78,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material;
-        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
 
     public struct AnimatorStateInfo
@@ -126,15 +119,7 @@ namespace UnityEngine
             Play(triggerName);
         }
 
-        public void ResetTrigger(string triggerName) { _parameters.Remove(triggerName); }
-
         public void SetBool(string paramName, bool value) { _parameters[paramName] = value; }
-
-        public bool GetBool(string paramName)
-        {
-            object value;
-            return _parameters.TryGetValue(paramName, out value) && value is bool b && b;
-        }
 
         public void SetFloat(string paramName, float value) { _parameters[paramName] = value; }
 
@@ -143,8 +128,6 @@ namespace UnityEngine
             object value;
             return _parameters.TryGetValue(paramName, out value) && value is float f ? f : 0f;
         }
-
-        public void SetInteger(string paramName, int value) { _parameters[paramName] = value; }
 
         public void Play(string stateName)
         {
@@ -363,8 +346,6 @@ namespace UnityEngine
         public void Stop() { _startedAt = float.NegativeInfinity; }
 
         public void PlayOneShot(AudioClip oneShot) { }
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
     }
 
     public class Light : Behaviour

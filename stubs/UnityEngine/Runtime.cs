@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -29,7 +28,6 @@ namespace UnityEngine
             unscaledDeltaTime = frameTime;
             deltaTime = frameTime * timeScale;
             time += deltaTime;
-            unscaledTime += frameTime;
             realtimeSinceStartup += frameTime;
         }
     }
@@ -41,22 +39,6 @@ namespace UnityEngine
         Return = 13,
         Escape = 27,
         Space = 32
-    }
-
-    public enum TouchPhase
-    {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
-    }
-
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position;
-        public TouchPhase phase;
     }
 
     /// <summary>Input that the start feeds for the next frame: a tap is a press of the left
@@ -71,17 +53,9 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount { get { return _mouseDown ? 1 : 0; } }
 
-        public static Touch GetTouch(int index)
-        {
-            return new Touch { fingerId = index, position = mousePosition, phase = TouchPhase.Began };
-        }
-
         public static bool GetMouseButtonDown(int button) { return button == 0 && _mouseDown; }
-        public static bool GetMouseButton(int button) { return button == 0 && _mouseDown; }
-        public static bool GetMouseButtonUp(int button) { return false; }
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return _keys.Contains(key); }
-        public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
 
         public static void Tap(Vector3 screenPosition)
         {
@@ -128,14 +102,11 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static readonly List<string> _openedUrls = new List<string>();
-
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static string version { get { return "1.0"; } }
         public static int targetFrameRate { get; set; }
-        public static IReadOnlyList<string> openedUrls { get { return _openedUrls; } }
 
         public static string persistentDataPath
         {
@@ -150,7 +121,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            _openedUrls.Add(url);
             Debug.Log("Application.OpenURL " + url);
         }
 
@@ -244,19 +214,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) _dirty = true;
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            _dirty = true;
-        }
-
         public static void Save()
         {
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values, new JsonSerializerOptions { WriteIndented = true }));
@@ -344,7 +301,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     /// <summary>Form fields for a WWW post.</summary>
@@ -413,12 +369,6 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args)
         {
             Debug.Log("AndroidJava Call " + _className + "." + methodName);
-        }
-
-        public T CallStatic<T>(string methodName, params object[] args)
-        {
-            Debug.Log("AndroidJava CallStatic " + _className + "." + methodName);
-            return default(T);
         }
 
         public void Dispose() { }

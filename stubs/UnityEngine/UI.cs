@@ -21,7 +21,6 @@ namespace UnityEngine
         public Camera worldCamera;
         public RenderMode renderMode;
         public int sortingOrder;
-        public bool overrideSorting;
 
         public static void ForceUpdateCanvases() { }
     }
@@ -30,7 +29,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public static class RectTransformUtility
@@ -58,8 +56,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { _listeners.Add(call); }
         public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
-        public void RemoveAllListeners() { _listeners.Clear(); }
-        public int listenerCount { get { return _listeners.Count; } }
 
         public void Invoke()
         {
@@ -74,7 +70,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
-        public void RemoveAllListeners() { _listeners.Clear(); }
 
         public void Invoke(T0 arg0)
         {
@@ -99,11 +94,6 @@ namespace UnityEngine.EventSystems
         void OnPointerUp(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
     public interface IBeginDragHandler : IEventSystemHandler
     {
         void OnBeginDrag(PointerEventData eventData);
@@ -117,7 +107,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public Vector2 position;
-        public int pointerId;
         public GameObject pointerPress;
     }
 
@@ -170,7 +159,6 @@ namespace UnityEngine.EventSystems
             if (Object.IsAlive(target))
             {
                 foreach (var handler in target.GetComponents<IPointerUpHandler>()) handler.OnPointerUp(data);
-                foreach (var handler in target.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(data);
             }
         }
     }
@@ -182,7 +170,6 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
 
         public virtual void SetNativeSize() { }
     }
@@ -216,7 +203,6 @@ namespace UnityEngine.UI
 
     public class Shadow : UIBehaviour
     {
-        public Color effectColor = Color.black;
     }
 
     public class Selectable : UIBehaviour
@@ -343,10 +329,6 @@ namespace UnityEngine.UI
         public MovementType movementType = MovementType.Elastic;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public float horizontalNormalizedPosition;
-        public float verticalNormalizedPosition;
-        public Vector2 velocity;
-
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     [Serializable]
