@@ -31,6 +31,16 @@ public class BattleTests
     }
 
     [Fact]
+    public void ReplayingALevelPaysHalfItsReward()
+    {
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(1)));
+        GameRun run = GameRun.Play(OpenLevel1 + "screen\n# aim\nscreen\n", dir, onMark: GameRun.Aim("[victoryPopup]", 120));
+
+        Assert.Contains("[victoryPopup]", GameRun.LastScreen(run.Output));
+        Assert.Equal(1, (int)run.Data["upgradePoints"]);
+    }
+
+    [Fact]
     public void BossLevelEndsWithTheBossShotDown()
     {
         string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(9)));
