@@ -16,6 +16,8 @@ public sealed class ApiServer : IDisposable
         listener.Stop();
         _app = GameServer.Build(new[] { "--urls", Url, "--Logging:LogLevel:Default=Warning" });
         _app.StartAsync().GetAwaiter().GetResult();
+        // A first call readies the server, so the game's first call is answered at once.
+        using (var client = new System.Net.Http.HttpClient()) client.GetAsync(Url + "/ara/api").GetAwaiter().GetResult();
         Environment.SetEnvironmentVariable("GAME_API_URL", Url);
     }
 

@@ -14,6 +14,8 @@ using Xunit;
 /// </summary>
 public sealed class GameRun
 {
+    public const string OfflineUrl = "http://127.0.0.1:9";
+
     public string DataDir { get; private set; }
     public string Output { get; private set; }
     public string Log { get; private set; }
@@ -48,6 +50,9 @@ public sealed class GameRun
         System.Threading.ThreadPool.SetMinThreads(16, 16);
         dataDir = dataDir ?? NewDataDir();
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        // Without a server of the test's own, the game server's address is a closed port of this
+        // machine, so the game plays offline.
+        if (Environment.GetEnvironmentVariable("GAME_API_URL") == null) Environment.SetEnvironmentVariable("GAME_API_URL", OfflineUrl);
         var context = new RunContext();
         Func<string, Type> type = name =>
         {
@@ -66,6 +71,7 @@ public sealed class GameRun
         finally
         {
             Console.SetError(error);
+            if (Environment.GetEnvironmentVariable("GAME_API_URL") == OfflineUrl) Environment.SetEnvironmentVariable("GAME_API_URL", null);
         }
         return new GameRun { DataDir = dataDir, Output = output.ToString(), Log = log.ToString() };
     }

@@ -84,17 +84,12 @@ public class OnlineTests
     [Fact]
     public void WithoutServerTheBootFallsBackToOffline()
     {
-        Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:9");
-        try
-        {
-            string dir = GameRun.PreparedDataDir();
-            GameRun run = GameRun.Play("wait 12\nscreen\n", dir);
-            Assert.Contains("[main]", run.Output);
-            Assert.Null((string)run.Data["id"]);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_API_URL", null);
-        }
+        string dir = GameRun.PreparedDataDir(d => { d["coins"] = 500; d["availableArmory"] = 2; });
+        GameRun run = GameRun.Play("wait 12\nscreen\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nquit\n", dir);
+
+        Assert.Contains("[main]", run.Output);
+        Assert.Null((string)run.Data["id"]);
+        Assert.Equal(400, (int)run.Data["coins"]);
+        Assert.Equal("[]", (string)run.Prefs["records_location"]);
     }
 }
