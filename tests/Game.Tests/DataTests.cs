@@ -11,14 +11,9 @@ public class DataTests
     [Fact]
     public void ConfigsLoadAndTheirReferencesResolve()
     {
-        RanksConfig.Init();
-        LevelsConfig.Init();
-        BonusConfigs.Init();
-        QuestsConfig.Init();
-        EnemiesConfig.Init();
-        ModulesConfig.Init();
-        WeaponsConfig.Init();
-        ShopItemsConfig.Init();
+        // The preloader's own loading of the configs.
+        typeof(UIWindowPreloader).GetMethod("LoadConfigs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(UIWindowPreloader)), null);
 
         LevelConfig[] levels = LevelsConfig.instance.levels;
         Assert.Equal(LevelType.Endless, levels[levels.Length - 1].levelType);
