@@ -45,7 +45,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new System.Random(Environment.GetEnvironmentVariable("GAME_RANDOM_SEED") is string s && int.TryParse(s, out int seed) ? seed : Environment.TickCount);
+        private static System.Random _random = new System.Random();
 
         public static float value { get { return (float)_random.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
