@@ -19,6 +19,11 @@ public class ReinforcementsModule : BaseModule {
 			return;
 		}
 		currentWeapon.Update(Time.deltaTime);
+
+		ILevel level = Game.TrueLevelManager.currentLevel;
+		if (level != null && level.totalEnemiesSpawned > level.totalEnemiesEliminated) {
+			destroyEnemies();
+		}
 	}
 
 	public override ModuleType getModuleType() {

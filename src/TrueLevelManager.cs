@@ -523,6 +523,7 @@ public class TrueLevelManager : MonoBehaviour
 
         Action action = (() =>
         {
+            Game.SetPause(false);
             prepareForBattle(currentLevel.getConfig());
             Restart();
         });

@@ -36,7 +36,6 @@ public class UIWindowEndlessLevelInfo : UIWindowLevelInfo
     protected override void OnInitialize()
     {
         base.OnInitialize();
-        _okButton.onClick.AddListener(OnOkClick);
 		infoButton.onClick.AddListener(showStatistics);
     }
 

@@ -121,11 +121,11 @@ public class UIWindowLevelInfo : UIWindow
 
     protected void OnOkClick()
     {
+        Hide(false);
         if (_callbackOk != null)
         {
             _callbackOk.Invoke();
         }
-        Hide(false);
     }
 
     protected override void OnBackClick()

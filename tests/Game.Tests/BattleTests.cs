@@ -74,7 +74,7 @@ public class BattleTests
         string dir = GameRun.PreparedDataDir();
         const string Pause = "click _pauseButton\nwait 1\n";
         GameRun run = GameRun.Play(OpenLevel1 + Pause + "screen\nclick muteSound\nclick muteMusic\nwait 2\nscreen\nclick pausePopup/_backButton\nwait 2\nscreen\n"
-            + Pause + "click _restartButton\nwait 1\nscreen\nclick popupLevelInfo/_okButton\nwait 2\n"
+            + Pause + "click _restartButton\nwait 1\nscreen\nclick popupLevelInfo/_okButton\nwait 10\nscreen\ntap 0 6\nwait 1\nscreen\n"
             + Pause + "click _menuButton\nwait 1\nscreen\nclick confirmExitPopup/_okButton\nwait 2\nscreen\n", dir);
 
         string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
@@ -85,10 +85,14 @@ public class BattleTests
         Assert.DoesNotContain("(paused)", screens[2]);
         Assert.DoesNotContain("[pausePopup]", screens[2]);
         Assert.Contains("[popupLevelInfo]", screens[3]);
-        Assert.Contains("[confirmExitPopup]", screens[4]);
-        Assert.Contains("[main]", screens[5]);
-        Assert.DoesNotContain("[pausePopup]", screens[5]);
-        Assert.DoesNotContain("[hud]", screens[5]);
+        Assert.DoesNotContain("(paused)", screens[4]);
+        Assert.Contains("aircraft plane1!z", screens[4]);
+        Assert.Contains(Slots + "[0]/Ammo: 30", screens[4]);
+        Assert.Contains(Slots + "[0]/Ammo: 29", screens[5]);
+        Assert.Contains("[confirmExitPopup]", screens[6]);
+        Assert.Contains("[main]", screens[7]);
+        Assert.DoesNotContain("[pausePopup]", screens[7]);
+        Assert.DoesNotContain("[hud]", screens[7]);
         Assert.Equal(0, (int)run.Prefs["sound_enabled"]);
         Assert.Equal(0, (int)run.Prefs["music_enabled"]);
         Assert.Equal(4, (int)run.Data["lives"]);
@@ -117,6 +121,8 @@ public class BattleTests
         Assert.Contains(Slots + "[1]/Ammo: 9", screens[2]);
     }
 
+    private const string OpenLevel6 = "wait 12\nclick level(Clone)[5]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
+
     [Fact]
     public void ModulesAidJetsAndTheSuperPlaneHelpInBattle()
     {
@@ -125,8 +131,7 @@ public class BattleTests
             d["starsPerLevel"] = JArray.Parse(Passed(5));
             d["unlocks"] = 1 | 512 | 1024 | 2048 | 4096;
         });
-        const string Start = "wait 12\nclick level(Clone)[5]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
-        string script = Start + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 35));
+        string script = OpenLevel6 + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 35));
         bool tapped = false, picked = false;
         GameRun run = GameRun.Play(script, dir, onMark: (mark, output) =>
         {
@@ -145,6 +150,22 @@ public class BattleTests
         Assert.Contains("aircraft plane1!i", run.Output);
         var hp = System.Text.RegularExpressions.Regex.Matches(run.Output, @"tower hp (\d+)/").Select(m => int.Parse(m.Groups[1].Value)).ToList();
         Assert.Contains(hp.Zip(hp.Skip(1)), pair => pair.Second > pair.First);
+    }
+
+    [Fact]
+    public void ReinforcementsShootDownTheAircraftInFlight()
+    {
+        string dir = GameRun.PreparedDataDir(d =>
+        {
+            d["starsPerLevel"] = JArray.Parse(Passed(5));
+            d["unlocks"] = 1 | 4096;
+        });
+        GameRun run = GameRun.Play(OpenLevel6 + "wait 6\nscreen\n", dir);
+
+        string screen = GameRun.LastScreen(run.Output);
+        Assert.Contains("_moduleStatus: Reinforcements enabled", screen);
+        Assert.Contains("_kills: KILLS 1", screen);
+        Assert.Contains("_coinsText: +", screen);
     }
 
     [Fact]
