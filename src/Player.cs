@@ -106,12 +106,12 @@ public class Player
 
         LifeNotificationSended = (int) Game.data.lives == 5;
 
-        // The hearts reminder is cancelled here and not rescheduled.
-        Game.notificationManager.CancelNotification(20002);
-
         // Recomputes elapsed time after the lives change; the remainder of 300 becomes the
         // penalty.
         UpdateLifeRecoveredAt((UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt()) % 300);
+
+        // The hearts reminder is rescheduled from the new recovery time.
+        updateLifeNotification();
     }
 
     public void HardRecoverLives()
@@ -186,7 +186,7 @@ public class Player
         }
         
         Game.data.lives++;
-        updateLifeNotification();
         UpdateLifeRecoveredAt();
+        updateLifeNotification();
     }
 }

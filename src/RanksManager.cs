@@ -50,7 +50,8 @@ public class RanksManager
 
 	void OnLevelEnd(ILevel level, System.Collections.Generic.List<IQuestObjective> questResults, RewardLevelData rewardLevelData)
 	{
-		if (!level.isWon)
+		// A manager replaced by a later data load stays subscribed; only the current one counts.
+		if (!level.isWon || Game.ranksManager != this)
 		{
 			return;
 		}

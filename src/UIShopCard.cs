@@ -108,7 +108,7 @@ public class UIShopCard : MonoBehaviour
                 {
                     if (Game.playerCoins.canSpend(Mathf.RoundToInt(_shopPrice)))
                     {
-                        Game.playerCoins.spend(Mathf.RoundToInt(_shopPrice));
+                        Game.playerCoins.spend(Mathf.RoundToInt(_shopPrice), true);
 
                         Game.data.weaponsAmmo.AddAmmo(weapon, amount);
                         Game.ui.resources.RefreshAmmoData(weapon);
@@ -145,7 +145,7 @@ public class UIShopCard : MonoBehaviour
                 {
                     if (Game.playerCoins.canSpend(Mathf.RoundToInt(_shopPrice)))
                     {
-                        Game.playerCoins.spend(Mathf.RoundToInt(_shopPrice));
+                        Game.playerCoins.spend(Mathf.RoundToInt(_shopPrice), true);
                         Game.data.weaponsAmmo.AddAmmo(WeaponType.NukeBomb0, amount);
                         Game.data.weaponsAmmo.AddAmmo(WeaponType.EMP, amount);
                         Game.data.weaponsAmmo.AddAmmo(WeaponType.Tornado, amount);
@@ -186,9 +186,9 @@ public class UIShopCard : MonoBehaviour
             case ShopCategory.UpgradePoints:
                 if (Game.playerCoins.canSpend(Mathf.RoundToInt(_shopPrice)))
                 {
-                    Game.playerCoins.spend(Mathf.RoundToInt(_shopPrice));
+                    Game.playerCoins.spend(Mathf.RoundToInt(_shopPrice), true);
 
-                    Game.playerUpgradePoints.add(amount);
+                    Game.playerUpgradePoints.add(amount, true);
 
                     string placePrefix = Game.TrueLevelManager.currentLevel == null ? "in_menu_shop_" : "in_game_shop_";
 

@@ -21,6 +21,10 @@ public class UpgradeController
 		if (targetName != null && targetName.Contains("player_"))
         {
             Game.DataLoaded += OnDataLoaded;
+            if (Game.DataIsReady)
+            {
+                OnDataLoaded();
+            }
 		}
 	}
 

@@ -54,19 +54,21 @@ public class MenuTests
     {
         string dir = GameRun.PreparedDataDir(d => { d["coins"] = 500; d["upgradePoints"] = 20; d["availableArmory"] = 2 | 512; });
         const string Upgrade = "click player_basic_rocket/_button\nwait 1\nclick _modificatorPrefab(Clone)[0]/Add\nwait 1\nclick _modificatorPrefab(Clone)[1]/Add\nwait 1\nclick _modificatorPrefab(Clone)[1]/Minus\nwait 1\nclick buyAmmo\nwait 1\nscreen\nclick armoryUpgrade/_backButton\nwait 1\n";
-        const string Module = "click _base\nwait 1\nclick player_shield/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\n";
+        const string Module = "click _base\nwait 1\nclick player_shield/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nclick player_shield/_button\nwait 1\nclick _modificatorPrefab(Clone)[0]/Add\nwait 1\n";
         GameRun run = GameRun.Play("wait 12\nclick _armory\nwait 1\n" + Upgrade + Module + "quit\n", dir);
 
         JObject data = run.Data;
-        Assert.Equal(14, (int)data["upgradePoints"]);
+        Assert.Equal(10, (int)data["upgradePoints"]);
         Assert.Equal(500 - 2 - 150, (int)data["coins"]);
         Assert.Equal(21, Ammo(data, 0));
         Assert.Equal(1 | 512, (int)data["unlocks"]);
         Assert.Equal(new[] { "damage_1" }, data["upgraedes"].Single(u => (string)u["controllerName"] == "player_basic_rocket")["upgradeNameIds"].Select(t => (string)t));
+        Assert.Equal(new[] { "shield_1" }, data["upgraedes"].Single(u => (string)u["controllerName"] == "player_shield")["upgradeNameIds"].Select(t => (string)t));
 
-        GameRun again = GameRun.Play("wait 12\nclick _armory\nwait 1\nclick player_basic_rocket/_button\nwait 1\nscreen\nclick armoryUpgrade/_backButton\nclick _base\nwait 1\nscreen\n", dir);
+        GameRun again = GameRun.Play("wait 12\nclick _armory\nwait 1\nclick player_basic_rocket/_button\nwait 1\nscreen\nclick armoryUpgrade/_backButton\nclick _base\nwait 1\nscreen\nclick player_shield/_button\nwait 1\nscreen\n", dir);
         Assert.Contains("_modificatorPrefab(Clone)[0]/price: 6", Screens(again)[0]);
         Assert.Contains("button _baseView/_baseContainer/player_shield/_button", Screens(again)[1]);
+        Assert.Contains("_modificatorPrefab(Clone)[0]/price: 8", Screens(again)[2]);
     }
 
     private const string Cards = "_coinsTab/_coinsContainer/";

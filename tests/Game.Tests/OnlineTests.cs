@@ -82,6 +82,21 @@ public class OnlineTests
     }
 
     [Fact]
+    public void RankUpAfterAFacebookLoginShowsTheNewRank()
+    {
+        using (new ApiServer())
+        {
+            string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = new JArray(Enumerable.Range(2, 13).Select(i => new JObject { ["levelNumber"] = i, ["stars"] = 3 })));
+            GameRun run = GameRun.Play("wait 12\nclick _profile\nwait 1\nclick _facebookLoginButton\nwait 2\nclick profile/_backButton\nwait 1\n"
+                + "click level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\nscreen\n# aim\nclick victoryPopup/_okButton\nwait 3\nscreen\n",
+                dir, onMark: GameRun.Aim("[victoryPopup]", 120));
+
+            Assert.Contains("[newRankPopup]", GameRun.LastScreen(run.Output));
+            Assert.Equal(1, (int)run.Data["earnedRanks"]);
+        }
+    }
+
+    [Fact]
     public void WithoutServerTheBootFallsBackToOffline()
     {
         string dir = GameRun.PreparedDataDir(d => { d["coins"] = 500; d["availableArmory"] = 2; });
