@@ -72,7 +72,8 @@ public static class Display
         foreach (BaseAircraft aircraft in Object.FindObjectsOfType<BaseAircraft>().Where(a => a.config != null))
         {
             Vector3 p = aircraft.transform.position;
-            output.WriteLine("aircraft " + aircraft.name + " at (" + F(p.x) + ", " + F(p.y) + ") hp " + F(aircraft.hp));
+            bool hidden = aircraft.GetComponentInChildren<StealthModule>() is StealthModule stealth && !stealth.isVisable;
+            output.WriteLine("aircraft " + aircraft.name + " at (" + F(p.x) + ", " + F(p.y) + ") hp " + F(aircraft.hp) + (hidden ? " (hidden)" : string.Empty));
         }
         foreach (Projectile projectile in Object.FindObjectsOfType<Projectile>())
         {

@@ -41,7 +41,8 @@ public static partial class Scenes
         lastTooltip.gameObject.AddComponent<Animator>();
         lastTooltip.gameObject.AddComponent<CanvasGroup>();
 
-        States(ui.freezerTutorial, 5, ui.freezerTutorial.onSkipClick);
+        // The freezer tutorial's shoot button is part of its first state, the one that asks for the shot.
+        Part<Button>(ui.freezerTutorial, "_shootButton", States(ui.freezerTutorial, 5, ui.freezerTutorial.onSkipClick)[0].transform);
 
         GameObject storyImage = Template("storyImagePrefab");
         storyImage.AddComponent<Animator>();
@@ -58,6 +59,9 @@ public static partial class Scenes
         Set(victory, "levelInfoImageHolder", Add<HorizontalLayoutGroup>("levelInfoImageHolder", victory.content.transform).transform);
         Set(victory, "levelInfoQuestHolder", Add<VerticalLayoutGroup>("levelInfoQuestHolder", victory.content.transform).transform);
         Set(victory, "winStars", Enumerable.Range(1, 3).Select(i => Obj("star " + i, victory.content.transform, false)).ToList());
+        // OK and Replay come at the end of the victory sequence.
+        Part<Button>(victory, "_okButton", victory.content.transform).gameObject.SetActive(false);
+        Part<Button>(victory, "_replayButton", victory.content.transform).gameObject.SetActive(false);
 
         foreach (UIWindowLevelInfo info in new UIWindowLevelInfo[] { ui.popupLevelInfo, ui.popupTimedLevelInfo, ui.popupEndlessLevelInfo })
         {
@@ -66,6 +70,10 @@ public static partial class Scenes
             enemyImage.AddComponent<Image>();
             Set(info, "levelInfoImagePrefab", enemyImage);
         }
+        var endless = ui.popupEndlessLevelInfo;
+        Part<Text>(endless, "header", PartObject(endless, "headerHolder", endless.content.transform).transform);
+        GameObject finish = PartObject(endless, "finishScreen", endless.content.transform);
+        foreach (string field in new[] { "waves", "score", "rewards", "enemiesKilled" }) Part<Text>(endless, field, finish.transform);
 
         var ranks = ui.ranksPopup;
         Set(ranks, "ranksHolder", Add<HorizontalLayoutGroup>("ranksHolder", ranks.content.transform).transform);
@@ -192,7 +200,9 @@ public static partial class Scenes
     {
         Tabs(shop, "_rockets", "_coins", "_specials");
         Part<Transform>(shop, "_weaponsContainer", Part<ScrollRect>(shop, "_rocketsTab", shop.content.transform).transform);
-        Part<Transform>(shop, "_coinsContainer", Part<ScrollRect>(shop, "_coinsTab", shop.content.transform).transform);
+        // One tab view is shown at a time; the shop switches them with its tabs.
+        Part<Transform>(shop, "_coinsContainer", Part<ScrollRect>(shop, "_coinsTab", shop.content.transform).transform).parent.gameObject.SetActive(false);
+        Part<ScrollRect>(shop, "_specialsTab", shop.content.transform).gameObject.SetActive(false);
 
         foreach (string field in new[] { "_cardWeaponPrefab", "_cardGearsPrefab", "_cardCoinsPrefab" })
         {

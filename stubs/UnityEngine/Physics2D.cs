@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's 2D physics: overlap queries over the enabled colliders of
-// active objects (circles exactly, boxes and polygons by their bounds), and the trigger and
+// active objects (circles and polygons by their shapes, others by their bounds), and the trigger and
 // collision Enter/Stay/Exit messages between overlapping colliders, one of which has a body.
 using System;
 using System.Collections.Generic;
@@ -40,12 +40,57 @@ namespace UnityEngine
             return dx * dx + dy * dy <= radius * radius;
         }
 
+        /// <summary>The shape's corners in world space: the corners of its bounds.</summary>
+        internal virtual Vector2[] Outline
+        {
+            get
+            {
+                Bounds b = bounds;
+                return new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.max.x, b.min.y), new Vector2(b.max.x, b.max.y), new Vector2(b.min.x, b.max.y) };
+            }
+        }
+
         internal bool Overlaps(Collider2D other)
         {
             if (other is CircleCollider2D circle) return OverlapsCircle(circle.Center, circle.WorldRadius);
             if (this is CircleCollider2D self) return other.OverlapsCircle(self.Center, self.WorldRadius);
-            Bounds a = bounds, b = other.bounds;
-            return a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
+            Vector2[] a = Outline, b = other.Outline;
+            if (a.Any(p => Inside(b, p)) || b.Any(p => Inside(a, p))) return true;
+            for (int i = 0; i < a.Length; i++)
+            {
+                for (int j = 0; j < b.Length; j++)
+                {
+                    if (Crosses(a[i], a[(i + 1) % a.Length], b[j], b[(j + 1) % b.Length])) return true;
+                }
+            }
+            return false;
+        }
+
+        internal static bool Inside(Vector2[] polygon, Vector2 p)
+        {
+            bool inside = false;
+            for (int i = 0, j = polygon.Length - 1; i < polygon.Length; j = i++)
+            {
+                if ((polygon[i].y > p.y) != (polygon[j].y > p.y)
+                    && p.x < (polygon[j].x - polygon[i].x) * (p.y - polygon[i].y) / (polygon[j].y - polygon[i].y) + polygon[i].x)
+                {
+                    inside = !inside;
+                }
+            }
+            return inside;
+        }
+
+        internal static float DistanceToSegment(Vector2 p, Vector2 a, Vector2 b)
+        {
+            Vector2 ab = b - a;
+            float t = ab.sqrMagnitude == 0f ? 0f : Mathf.Clamp01(Vector2.Dot(p - a, ab) / ab.sqrMagnitude);
+            return (p - (a + ab * t)).magnitude;
+        }
+
+        private static bool Crosses(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
+        {
+            float Side(Vector2 o, Vector2 p, Vector2 q) => (p.x - o.x) * (q.y - o.y) - (p.y - o.y) * (q.x - o.x);
+            return Side(a, b, c) * Side(a, b, d) < 0f && Side(c, d, a) * Side(c, d, b) < 0f;
         }
     }
 
@@ -76,6 +121,23 @@ namespace UnityEngine
         public Vector2[] points = new Vector2[0];
 
         public void SetPath(int index, Vector2[] path) { points = path.ToArray(); }
+
+        internal override Vector2[] Outline
+        {
+            get { return points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray(); }
+        }
+
+        internal override bool OverlapsCircle(Vector2 point, float radius)
+        {
+            Vector2[] outline = Outline;
+            if (outline.Length == 0) return false;
+            if (Inside(outline, point)) return true;
+            for (int i = 0; i < outline.Length; i++)
+            {
+                if (DistanceToSegment(point, outline[i], outline[(i + 1) % outline.Length]) <= radius) return true;
+            }
+            return false;
+        }
 
         public override Bounds bounds
         {

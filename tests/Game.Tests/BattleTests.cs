@@ -18,7 +18,7 @@ public class BattleTests
     public void CampaignLevelIsWonAndTheNextLevelOpens()
     {
         string dir = GameRun.PreparedDataDir();
-        GameRun run = GameRun.Play(OpenLevel1 + "screen\n# aim\nscreen\nclick victoryPopup/_okButton\nwait 3\nscreen\n", dir, onMark: GameRun.Aim("[victoryPopup]", 120));
+        GameRun run = GameRun.Play(OpenLevel1 + "screen\n# aim\nwait 6\nscreen\nclick victoryPopup/_okButton\nwait 3\nscreen\n", dir, onMark: GameRun.Aim("[victoryPopup]", 120));
 
         JObject data = run.Data;
         Assert.Equal(3, (int)data["starsPerLevel"].Single(s => (int)s["levelNumber"] == 1)["stars"]);
@@ -169,6 +169,25 @@ public class BattleTests
     }
 
     [Fact]
+    public void StealthBomberIsHiddenUntilItIsInTheRadarsArea()
+    {
+        string dir = GameRun.PreparedDataDir(d =>
+        {
+            d["starsPerLevel"] = JArray.Parse(Passed(16));
+            d["unlocks"] = 1 | 2048;
+            d["upgraedes"] = JArray.Parse("[{\"controllerName\":\"player_radar\",\"upgradeNameIds\":[\"area_1\",\"area_2\",\"area_3\"]}]");
+        });
+        const string Start = "wait 12\nclick level(Clone)[16]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
+        GameRun run = GameRun.Play(Start + string.Concat(Enumerable.Repeat("wait 1\nscreen\n", 25)), dir);
+
+        // Undamaged, the bomber shows only near the tower (5 units) or inside the radar's area.
+        var seen = System.Text.RegularExpressions.Regex.Matches(run.Output, @"aircraft bomber1-f117!z at \(([-\d.]+), ([-\d.]+)\) hp 30.0( \(hidden\))?\n")
+            .Select(m => (distance: Math.Sqrt(Math.Pow(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 2) + Math.Pow(double.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), 2)), hidden: m.Groups[3].Success)).ToList();
+        Assert.Contains(seen, s => s.hidden);
+        Assert.Contains(seen, s => !s.hidden && s.distance > 6);
+    }
+
+    [Fact]
     public void SurvivalLevelIsWonByLastingItsTime()
     {
         string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(6)));
@@ -198,7 +217,7 @@ public class BattleTests
         Assert.Contains("text _waveRewardEndless: +", run.Output);
         string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
         string finish = screens[screens.Length - 2];
-        Assert.Contains("text header: New high score!", finish);
+        Assert.Contains("text headerHolder/header: New high score!", finish);
         Assert.Contains("[endlessStatistics]", screens[screens.Length - 1]);
         JObject data = run.Data;
         Assert.True((int)data["highScoreEndless"] > 0);

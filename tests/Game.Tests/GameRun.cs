@@ -30,7 +30,15 @@ public sealed class GameRun
     /// <summary>A data folder whose tutorial is done, with the saved profile changed by edit.</summary>
     public static string PreparedDataDir(Action<JObject> edit = null)
     {
-        GameRun first = Play("wait 1\nquit\n");
+        // The profile is saved once the offline API check has failed, which takes real time.
+        string dir = NewDataDir();
+        string prefsPath = Path.Combine(dir, "prefs.json");
+        GameRun first = Play("wait 1\n# saved\nquit\n", dir, onMark: (mark, output) =>
+        {
+            if (File.Exists(prefsPath) && File.ReadAllText(prefsPath).Contains("GameData")) return null;
+            System.Threading.Thread.Sleep(20);
+            return "wait 0.1\n# saved\n";
+        });
         JObject prefs = first.Prefs;
         JObject data = first.Data;
         edit?.Invoke(data);

@@ -145,7 +145,7 @@ public class MenuTests
     {
         string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = Stars(Enumerable.Range(2, 13).ToArray()));
         const string Ranks = "wait 12\nclick _ranksButton\nwait 1\nscreen\nclick rankPrefab(Clone)[1]/rankButon\nwait 1\nscreen\nclick rankPopup/_backButton\nwait 1\nclick ranksPopup/_backButton\nwait 1\n";
-        const string Level1 = "click level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\nscreen\n# aim\nclick victoryPopup/_okButton\nwait 3\nscreen\n";
+        const string Level1 = "click level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\nscreen\n# aim\nwait 6\nclick victoryPopup/_okButton\nwait 3\nscreen\n";
         GameRun run = GameRun.Play(Ranks + Level1, dir, onMark: GameRun.Aim("[victoryPopup]", 120));
 
         string[] screens = Screens(run);

@@ -88,7 +88,7 @@ public class OnlineTests
         {
             string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = new JArray(Enumerable.Range(2, 13).Select(i => new JObject { ["levelNumber"] = i, ["stars"] = 3 })));
             GameRun run = GameRun.Play("wait 12\nclick _profile\nwait 1\nclick _facebookLoginButton\nwait 2\nclick profile/_backButton\nwait 1\n"
-                + "click level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\nscreen\n# aim\nclick victoryPopup/_okButton\nwait 3\nscreen\n",
+                + "click level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\nscreen\n# aim\nwait 6\nclick victoryPopup/_okButton\nwait 3\nscreen\n",
                 dir, onMark: GameRun.Aim("[victoryPopup]", 120));
 
             Assert.Contains("[newRankPopup]", GameRun.LastScreen(run.Output));

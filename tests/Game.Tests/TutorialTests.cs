@@ -31,14 +31,17 @@ public class TutorialTests
             d["starsPerLevel"] = JArray.Parse("[{\"levelNumber\":1,\"stars\":3},{\"levelNumber\":2,\"stars\":3}]");
         });
         const string Unlock = "wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 3\nscreen\n";
-        GameRun run = GameRun.Play(Unlock + "click freezerTutorial/_skipButton\nwait 2\nclick freezerTutorial/_shootButton\nwait 3\nscreen\nclick freezerTutorial/_skipButton\nwait 2\nscreen\n", dir);
+        GameRun run = GameRun.Play(Unlock + "click _shootButton\nwait 3\nscreen\n# aim\nclick freezerTutorial/_skipButton\nwait 2\nscreen\n", dir, onMark: GameRun.Aim("button state 2", 60));
 
         string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
         Assert.Contains("[freezerTutorial]", screens[0]);
         Assert.Equal(3, Regex.Matches(screens[0], "aircraft plane1!z").Count);
+        Assert.Contains("button state 0/_shootButton", screens[0]);
         Assert.Matches("aircraft plane1!z at \\([^)]*\\) hp 25.0", screens[1]);
-        Assert.DoesNotContain("[freezerTutorial]", screens[2]);
-        Assert.Contains("text _weaponName: Freezer rocket", screens[2]);
-        Assert.Contains("text _freezerRocket/_textCounter/_text:  5 ", screens[2]);
+        Assert.DoesNotContain("_shootButton", screens[1]);
+        Assert.DoesNotContain("aircraft", screens[screens.Length - 2]);
+        Assert.DoesNotContain("[freezerTutorial]", screens[screens.Length - 1]);
+        Assert.Contains("text _weaponName: Freezer rocket", screens[screens.Length - 1]);
+        Assert.Contains("text _freezerRocket/_textCounter/_text:  5 ", screens[screens.Length - 1]);
     }
 }
