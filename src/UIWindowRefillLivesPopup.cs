@@ -51,7 +51,7 @@ public class UIWindowRefillLivesPopup : UIWindow
 		
 		if (Game.playerCoins.canSpend(oneHeartPrice))
 		{
-			Game.playerCoins.spend(oneHeartPrice, true);
+			Game.playerCoins.spend(oneHeartPrice);
 			// Coins are redrawn right after spending, without animation, before the heart
 			// animations start.
 			Game.ui.resources.refreshResourcesSilently();
@@ -79,7 +79,7 @@ public class UIWindowRefillLivesPopup : UIWindow
 		
 		if (Game.playerCoins.canSpend(allHeartsPrice))
 		{
-			Game.playerCoins.spend(allHeartsPrice, true);
+			Game.playerCoins.spend(allHeartsPrice);
 			Game.ui.resources.refreshResourcesSilently();
 			Game.player.HardRecoverLives();
 

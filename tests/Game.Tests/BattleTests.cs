@@ -121,7 +121,11 @@ public class BattleTests
         Assert.Contains(Slots + "[1]/Ammo: 9", screens[2]);
     }
 
-    private const string OpenLevel6 = "wait 12\nclick level(Clone)[5]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
+    /// <summary>Opens the map's level button index, which introduces a new enemy.</summary>
+    private static string OpenLevelWithNewEnemy(int index)
+    {
+        return "wait 12\nclick level(Clone)[" + index + "]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
+    }
 
     [Fact]
     public void ModulesAidJetsAndTheSuperPlaneHelpInBattle()
@@ -131,7 +135,7 @@ public class BattleTests
             d["starsPerLevel"] = JArray.Parse(Passed(5));
             d["unlocks"] = 1 | 512 | 1024 | 2048 | 4096;
         });
-        string script = OpenLevel6 + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 35));
+        string script = OpenLevelWithNewEnemy(5) + string.Concat(Enumerable.Repeat("wait 3\nscreen\n# pick\n", 35));
         bool tapped = false, picked = false;
         GameRun run = GameRun.Play(script, dir, onMark: (mark, output) =>
         {
@@ -160,7 +164,7 @@ public class BattleTests
             d["starsPerLevel"] = JArray.Parse(Passed(5));
             d["unlocks"] = 1 | 4096;
         });
-        GameRun run = GameRun.Play(OpenLevel6 + "wait 6\nscreen\n", dir);
+        GameRun run = GameRun.Play(OpenLevelWithNewEnemy(5) + "wait 6\nscreen\n", dir);
 
         string screen = GameRun.LastScreen(run.Output);
         Assert.Contains("_moduleStatus: Reinforcements enabled", screen);
@@ -177,8 +181,7 @@ public class BattleTests
             d["unlocks"] = 1 | 2048;
             d["upgraedes"] = JArray.Parse("[{\"controllerName\":\"player_radar\",\"upgradeNameIds\":[\"area_1\",\"area_2\",\"area_3\"]}]");
         });
-        const string Start = "wait 12\nclick level(Clone)[16]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nclick newEntityPreviewPopup/_okButton\nwait 1\nclick newEnemyPopup/_backButton\n";
-        GameRun run = GameRun.Play(Start + string.Concat(Enumerable.Repeat("wait 1\nscreen\n", 25)), dir);
+        GameRun run = GameRun.Play(OpenLevelWithNewEnemy(16) + string.Concat(Enumerable.Repeat("wait 1\nscreen\n", 25)), dir);
 
         // Undamaged, the bomber shows only near the tower (5 units) or inside the radar's area.
         var seen = System.Text.RegularExpressions.Regex.Matches(run.Output, @"aircraft bomber1-f117!z at \(([-\d.]+), ([-\d.]+)\) hp 30.0( \(hidden\))?\n")
