@@ -111,7 +111,9 @@ public class UIModificator : MonoBehaviour
 
             _squares[_currentIndex].gameObject.SetActive(false);
 
-            upgradeController.RemoveUpgrade(_upgrades[_currentIndex].upgradeNameId);
+            upgradeController.RemoveUpgrade(_upgrades[_currentIndex + _shiftIdx].upgradeNameId);
+            price.text = _upgradePrices[_currentIndex].ToString();
+            buttonStateCheck();
             // Upgrade data and progress are both saved at once, so a removal lasts past a restart.
             Game.upgradesInfo.Save();
             Game.SaveProgress();
@@ -198,7 +200,7 @@ public class UIModificator : MonoBehaviour
 
         Add.gameObject.SetActive(true);
 
-        if (_currentIndex == _upgrades.Count)
+        if (_currentIndex == _upgrades.Count - _shiftIdx)
         {
             Add.gameObject.SetActive(false);
         }

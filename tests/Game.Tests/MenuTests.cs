@@ -71,6 +71,17 @@ public class MenuTests
         Assert.Contains("_modificatorPrefab(Clone)[0]/price: 8", Screens(again)[2]);
     }
 
+    [Fact]
+    public void TowerHealthMinusTakesBackTheLastLevelAndOffersItAgain()
+    {
+        string dir = GameRun.PreparedDataDir(d => { d["upgradePoints"] = 40; d["availableArmory"] = 8192; d["unlocks"] = 1 | 8192; d["upgraedes"] = JArray.Parse("[{\"controllerName\":\"player_base\",\"upgradeNameIds\":[\"hp+5\",\"hp+10\",\"hp+15\"]}]"); });
+        GameRun run = GameRun.Play("wait 12\nclick _armory\nwait 1\nclick _base\nwait 1\nclick player_tower/_button\nwait 1\nclick _modificatorPrefab(Clone)[0]/Add\nwait 1\nclick _modificatorPrefab(Clone)[0]/Minus\nwait 1\nscreen\nquit\n", dir);
+
+        Assert.Equal(new[] { "hp+5", "hp+10", "hp+15" }, run.Data["upgraedes"].Single(u => (string)u["controllerName"] == "player_base")["upgradeNameIds"].Select(t => (string)t));
+        Assert.Contains("_modificatorPrefab(Clone)[0]/price: 12\n", Screens(run)[0]);
+        Assert.Contains("button _modificatorContainer/_modificatorPrefab(Clone)[0]/Add\n", Screens(run)[0]);
+    }
+
     private const string Cards = "_coinsTab/_coinsContainer/";
 
     [Fact]
