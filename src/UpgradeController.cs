@@ -30,6 +30,7 @@ public class UpgradeController
 
     void OnDataLoaded()
     {
+        Game.DataLoaded -= OnDataLoaded;
         if (!Game.upgradesInfo.isControllerRegistered(this))
         {
             Game.upgradesInfo.RegisterController(this);
@@ -147,7 +148,7 @@ public class UpgradeController
         }
         else
         {
-            Debug.LogWarning("Trying remove Upgrade, which don't exist[" + upgrade.upgradeNameId + "]");
+            Debug.LogWarning("Trying remove Upgrade, which don't exist[" + upgrade?.upgradeNameId + "]");
         }
     }
 
@@ -160,7 +161,6 @@ public class UpgradeController
 		{
 			return;
 		}
-		// The flag is never cleared here, so upgrades added later are removed on the next tick.
 		_removeAll = true;
 	}
 
@@ -189,6 +189,7 @@ public class UpgradeController
 				continue;
 			}
 		}
+		_removeAll = false;
 	}
 
 	public void FixedUpdate()

@@ -71,4 +71,20 @@ public class RuleTests
         Assert.Empty(controller.upgrades);
         Assert.Equal(10f, speed.Value);
     }
+
+    [Fact]
+    public void UpgradesAddedAfterARemoveAllStayAndAnUnknownIdIsOnlyWarned()
+    {
+        var controller = new UpgradeController("aircraft 2", new ModPropertyHolder());
+        var slow = new Upgrade { name = "slow", upgradeNameId = "slow", duration = 1f, ModificatorList = new List<ModModificator>() };
+
+        controller.AddUpgrade(slow);
+        controller.RemoveUpgrades();
+        controller.FixedUpdate();
+        Assert.Empty(controller.upgrades);
+        controller.AddUpgrade(slow);
+        controller.FixedUpdate();
+        controller.RemoveUpgrade("fast");
+        Assert.Single(controller.upgrades);
+    }
 }
