@@ -71,6 +71,16 @@ public class UILivesPanel : MonoBehaviour
         Game.player.OnLifesUp += animateHeartUp;
     }
 
+    void OnDisable()
+    {
+        // Deactivation stops the blink coroutine, so startBlinking may start it again.
+        _coroutineBlink = null;
+        if (Game.player != null)
+        {
+            Game.player.OnLifesUp -= animateHeartUp;
+        }
+    }
+
     public void animateHeartUp()
     {
         // With five lives there is no empty slot for the new heart to fly to.
