@@ -656,6 +656,7 @@ public class GameData
         _earnedRanks = gd.earnedRanks;
         _starsPerLevel = gd.starsPerLevel;
         _facebookData = gd.facebookData;
+        _facebookToken = gd.facebookToken;
         _weaponsAmmo = gd.weaponsAmmo;
         _weaponsAmmo.OnAmmoChange += Save;
         _upgrades = gd.upgrades;
@@ -908,8 +909,6 @@ public class GameDataJson
         wavesEndlessMax = gd.wavesEndlessMax;
         starsPerLevel = gd.starsPerLevel;
         facebookData = gd.facebookData;
-        // facebookToken is written here, but SilentSet never reads it back, so it does not survive
-        // a reload.
         facebookToken = gd.facebookToken;
         weaponsAmmo = gd.weaponsAmmo;
         upgrades = gd.upgrades;

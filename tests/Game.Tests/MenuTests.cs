@@ -181,7 +181,7 @@ public class MenuTests
     [Fact]
     public void ProgressIsKeptForTheNextRun()
     {
-        string dir = GameRun.PreparedDataDir(d => { d["starsPerLevel"] = Stars(1, 2); d["coins"] = 300; d["availableArmory"] = 2; });
+        string dir = GameRun.PreparedDataDir(d => { d["starsPerLevel"] = Stars(1, 2); d["coins"] = 300; d["availableArmory"] = 2; d["facebookToken"] = "token"; });
         GameRun.Play("wait 12\nclick openSupplyButton\nwait 1\nclick box\nwait 3\nclick popupBonus/_backButton\nwait 1\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nquit\n", dir);
         JObject saved = JObject.Parse((string)JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "prefs.json")))["GameData"]);
 
@@ -194,6 +194,7 @@ public class MenuTests
         Assert.Contains("stars chapterContainer/level(Clone)[1]: 3", screen);
         Assert.Equal(saved["unlocks"], run.Data["unlocks"]);
         Assert.Equal(saved["lives"], run.Data["lives"]);
+        Assert.Equal("token", (string)run.Data["facebookToken"]);
     }
 
     [Fact]
