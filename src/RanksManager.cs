@@ -91,8 +91,8 @@ public class RanksManager
 	void checkStarsNumber()
 	{
 		// Only one rank is gained per call; extra stars carry over but can't trigger a second rank
-		// until more stars are added.
-		if (stars >= starsToNextRank)
+		// until more stars are added. None is gained past the top rank.
+		if (stars >= starsToNextRank && (int)Game.data.earnedRanks + 1 < Config<RanksConfig>.instance.ranks.Count)
 		{
 			stars -= starsToNextRank;
 			earnNewRank();

@@ -157,6 +157,17 @@ public class MenuTests
     }
 
     [Fact]
+    public void NoRankIsEarnedPastTheTopRank()
+    {
+        string dir = GameRun.PreparedDataDir(d => { d["earnedRanks"] = 2; d["starsPerLevel"] = Stars(2, 3); });
+        const string Win = "click _pauseButton\nclick _instaWin\nclick pausePopup/_backButton\nwait 14\nclick victoryPopup/_okButton\nwait 3\n";
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\n" + Win, dir);
+
+        Assert.Equal(2, (int)run.Data["earnedRanks"]);
+        Assert.DoesNotContain("ArgumentOutOfRangeException", run.Log);
+    }
+
+    [Fact]
     public void ProfileStatsAndSettings()
     {
         string dir = GameRun.PreparedDataDir(d => { d["shots"] = 8; d["hits"] = 4; d["kills"] = 3; d["comboHits"] = 1; d["totalScore"] = 120; });
