@@ -188,12 +188,12 @@ public class Quest : IQuestObjective
     }
 
     /// <summary>
-    /// Resets progress and rebuilds all state from the config; the failed state is not cleared
-    /// here.
+    /// Resets progress and the failed state and rebuilds all state from the config.
     /// </summary>
     public void Refresh()
     {
         currentNumericValue = 0;
+        _isFailed = false;
         questType = _currentConfig.questType;
         targetNumericValue = _currentConfig.numericQParam;
         exceptWeapon = _currentConfig.stringQParam;
@@ -212,17 +212,15 @@ public class Quest : IQuestObjective
             case QuestType.MakeHitsInARow:
                 targetNumericValue = _currentConfig.numericQParam;
                 isCompleted = false;
-                // The description is looked up a second time through STRING.Get, so it is used as
-                // a key again.
-                description = string.Format(STRING.Get(description), intQParam);
+                description = string.Format(STRING.Get(_currentConfig.questDescription), intQParam);
                 break;
             case QuestType.LowHP:
                 isCompleted = true;
-                description = string.Format(STRING.Get(description), intQParam);
+                description = string.Format(STRING.Get(_currentConfig.questDescription), intQParam);
                 break;
             case QuestType.DestroyOnlySingleType:
                 isCompleted = true;
-                description = string.Format(STRING.Get(description), stringQParam);
+                description = string.Format(STRING.Get(_currentConfig.questDescription), stringQParam);
                 break;
             case QuestType.TargetHunt:
                 isCompleted = false;
@@ -232,7 +230,7 @@ public class Quest : IQuestObjective
             case QuestType.TargetExclusiveHunt:
                 isCompleted = false;
 
-                description = string.Format(STRING.Get(description), stringQParam);
+                description = string.Format(STRING.Get(_currentConfig.questDescription), stringQParam);
                 break;
             case QuestType.DontUseConcreteWeapon:
             case QuestType.SurviveUntilEnd:

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Rules the jobs rest on, where a fault would go unseen in a battle: the damage
-/// fall-off of a blast, the aircraft's path along a spline, and the stacking and expiry of
-/// upgrades.</summary>
+/// fall-off of a blast, the aircraft's path along a spline, a quest's retry, and the stacking and
+/// expiry of upgrades.</summary>
 public class RuleTests
 {
     [Fact]
@@ -43,6 +43,17 @@ public class RuleTests
         float end = once.nodes[once.nodes.Count - 2].Time;
         Assert.Equal(points[3], once.GetHermiteAtTime(end + 5f));
         Assert.Equal(loop.GetHermiteAtTime(2f), loop.GetHermiteAtTime(end + 2f));
+    }
+
+    [Fact]
+    public void FailedExclusiveHuntCountsAgainAfterARefresh()
+    {
+        var quest = new Quest(new QuestConfig { questType = QuestType.TargetExclusiveHunt, questDescription = "quest_hunt_jets", numericQParam = 1, stringQParam = "jet1!z" });
+        quest.updateProgress(new QuestConfig { questType = QuestType.TargetExclusiveHunt, stringQParam = "plane1!z" });
+        quest.Refresh();
+        quest.updateProgress(new QuestConfig { questType = QuestType.TargetExclusiveHunt, stringQParam = "jet1!z" });
+
+        Assert.Equal(1f, quest.progress);
     }
 
     [Fact]
