@@ -108,8 +108,8 @@ public static class StringConstants {
   public const string UPGRADE_DAMAGE_REDUCE = "damage_reduce";
   public const string UPGRADE_DURATION = "duration";
   public const string UPGRADE_SLOWDOWN = "slowdown";
-  public const string UPGRADE_HP = "Reload time";
-  public const string UPGRADE_RELOAD_TIME = "Health points";
+  public const string UPGRADE_HP = "Health points";
+  public const string UPGRADE_RELOAD_TIME = "Reload time";
   public const string UPGRADE_HIT_AREA = "Hit area";
 
   //Statistics group
