@@ -119,6 +119,7 @@ public class BattleTests
         Assert.Contains("_specialWeaponsContainer/weapon slot(Clone)[0] [on]", screens[1]);
         Assert.Contains("_specialWeaponsContainer/weapon slot(Clone)[0]/Ammo: 4", screens[2]);
         Assert.Contains(Slots + "[1]/Ammo: 9", screens[2]);
+        Assert.Equal(4, (int)run.Data["weaponsAmmo"]["weaponsAmmo"].Single(a => (int)a["weaponType"] == 17)["ammoCount"]);
     }
 
     /// <summary>Opens the map's level button index, which introduces a new enemy.</summary>

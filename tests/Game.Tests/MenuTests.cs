@@ -119,6 +119,10 @@ public class MenuTests
         run = GameRun.Play("wait 12\nclick resources/livesPanel/refill\nwait 1\nclick refillButtonAllLives\nwait 1\nscreen\n", poor);
         Assert.Contains("[goToShopPopup]", Screens(run)[0]);
         Assert.Equal(3, (int)run.Data["lives"]);
+
+        string waiting = GameRun.PreparedDataDir(d => { d["lives"] = 3; d["lifeRecoveredAt"] = now - 200; d["coins"] = 400; });
+        run = GameRun.Play("wait 12\nclick resources/livesPanel/refill\nwait 1\nclick refillButtonOneLife\nwait 1\n", waiting);
+        Assert.Contains("Notification scheduled 20002 in 303 s", run.Log);
     }
 
     [Fact]
