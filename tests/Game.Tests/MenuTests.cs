@@ -130,6 +130,10 @@ public class MenuTests
         run = GameRun.Play("wait 12\nclick resources/livesPanel/refill\nwait 1\nclick refillButtonAllLives\nwait 1\nscreen\n", poor);
         Assert.Contains("[goToShopPopup]", Screens(run)[0]);
         Assert.Equal(3, (int)run.Data["lives"]);
+
+        string waiting = GameRun.PreparedDataDir(d => { d["lives"] = 3; d["lifeRecoveredAt"] = now - 200; d["coins"] = 400; });
+        run = GameRun.Play("wait 12\nclick resources/livesPanel/refill\nwait 1\nclick refillButtonOneLife\nwait 1\n", waiting);
+        Assert.Contains("Notification scheduled 20002 in 303 s", run.Log);
     }
 
     [Fact]
@@ -168,6 +172,17 @@ public class MenuTests
     }
 
     [Fact]
+    public void NoRankIsEarnedPastTheTopRank()
+    {
+        string dir = GameRun.PreparedDataDir(d => { d["earnedRanks"] = 2; d["starsPerLevel"] = Stars(2, 3); });
+        const string Win = "click _pauseButton\nclick _instaWin\nclick pausePopup/_backButton\nwait 14\nclick victoryPopup/_okButton\nwait 3\n";
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\n" + Win, dir);
+
+        Assert.Equal(2, (int)run.Data["earnedRanks"]);
+        Assert.DoesNotContain("ArgumentOutOfRangeException", run.Log);
+    }
+
+    [Fact]
     public void ProfileStatsAndSettings()
     {
         string dir = GameRun.PreparedDataDir(d => { d["shots"] = 8; d["hits"] = 4; d["kills"] = 3; d["comboHits"] = 1; d["totalScore"] = 120; });
@@ -192,7 +207,7 @@ public class MenuTests
     [Fact]
     public void ProgressIsKeptForTheNextRun()
     {
-        string dir = GameRun.PreparedDataDir(d => { d["starsPerLevel"] = Stars(1, 2); d["coins"] = 300; d["availableArmory"] = 2; });
+        string dir = GameRun.PreparedDataDir(d => { d["starsPerLevel"] = Stars(1, 2); d["coins"] = 300; d["availableArmory"] = 2; d["facebookToken"] = "token"; });
         GameRun.Play("wait 12\nclick openSupplyButton\nwait 1\nclick box\nwait 3\nclick popupBonus/_backButton\nwait 1\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nquit\n", dir);
         JObject saved = JObject.Parse((string)JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "prefs.json")))["GameData"]);
 
@@ -205,6 +220,7 @@ public class MenuTests
         Assert.Contains("stars chapterContainer/level(Clone)[1]: 3", screen);
         Assert.Equal(saved["unlocks"], run.Data["unlocks"]);
         Assert.Equal(saved["lives"], run.Data["lives"]);
+        Assert.Equal("token", (string)run.Data["facebookToken"]);
     }
 
     [Fact]
