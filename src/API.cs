@@ -192,7 +192,13 @@ public class API : MonoBehaviour {
 
         _isRequestRunning = true;
         IRestResponse response = null;
-        ThreadPool.QueueUserWorkItem(r => { response = client.Execute((Request) r); }, call.Request);
+        ThreadPool.QueueUserWorkItem(r => {
+            try {
+                response = client.Execute((Request) r);
+            } catch (Exception e) {
+                response = new RestResponse {ErrorException = e, ResponseStatus = ResponseStatus.Error};
+            }
+        }, call.Request);
         while (response == null) {
             yield return null;
         }
@@ -267,7 +273,7 @@ public class API : MonoBehaviour {
         strBuilder.Append(">> ");
         strBuilder.Append(request.Method);
         strBuilder.Append(" ");
-        strBuilder.Append(client.BuildUri(request));
+        strBuilder.Append(client?.BuildUri(request));
         strBuilder.Append(" | ");
         strBuilder.Append(stopwatch.Elapsed.TotalSeconds);
         strBuilder.Append(" sec");

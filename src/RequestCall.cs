@@ -29,7 +29,9 @@ public class RequestCall<TResult> : RequestCall where TResult : class {
     }
 
     public RequestCall<TResult> AddCallback(VoidDelegate callback) {
-        Callback += VoidCallbackWrapper;
+        if (VoidCallback == null) {
+            Callback += VoidCallbackWrapper;
+        }
         VoidCallback += callback;
         return this;
     }

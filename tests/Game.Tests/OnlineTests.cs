@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -25,6 +28,15 @@ public class OnlineTests
             Assert.StartsWith("player-", (string)player["id"]);
             Assert.Equal((string)player["id"], (string)run.Data["id"]);
         }
+    }
+
+    [Fact]
+    public void VoidCallbacksOfARequestCallRunOncePerResponse()
+    {
+        int runs = 0;
+        var call = new RequestCall<GameData>(null).AddCallback(() => runs++).AddCallback(() => runs++);
+        ((RequestDelegate<GameData>)call.GetType().GetField("Callback", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(call))(null);
+        Assert.Equal(2, runs);
     }
 
     [Fact]
@@ -78,6 +90,28 @@ public class OnlineTests
             Assert.Contains("button _facebookLogoutButton", screens[1]);
             Assert.Contains("button _facebookLoginButton", screens[2]);
             Assert.Null((string)GameServer.Players[DeviceId(dir)]["facebookData"]?["id"]);
+        }
+    }
+
+    [Fact]
+    public void AfterAnApiLevelMismatchAFacebookLoginPlaysOnOffline()
+    {
+        string dir = GameRun.PreparedDataDir();
+        WebApplication app = WebApplication.CreateBuilder(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" }).Build();
+        app.MapGet("/ara/api", () => Results.Json(new { APILevel = GameServer.ApiLevel + 1 }));
+        app.StartAsync().GetAwaiter().GetResult();
+        Environment.SetEnvironmentVariable("GAME_API_URL", app.Urls.First());
+        try
+        {
+            GameRun run = GameRun.Play("wait 12\nclick _profile\nwait 1\nclick _facebookLoginButton\nwait 2\nscreen\n", dir);
+
+            Assert.Contains("API Level does not allowed", run.Log);
+            Assert.Contains("button _facebookLogoutButton", run.Output);
+        }
+        finally
+        {
+            app.StopAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("GAME_API_URL", null);
         }
     }
 
