@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
-[SerializeField]
+[System.Serializable]
 public class FacebookData {
     public string id;
     public string first_name;
@@ -15,7 +15,7 @@ public class FacebookData {
     public FacebookFriends friends;
 }
 
-[SerializeField]
+[System.Serializable]
 public class AgeRange {
     public int min;
     public int max;
