@@ -786,7 +786,7 @@ public class Game : MonoBehaviour
         if (debugCaller != caller)
         {
             debugCaller = caller;
-            Game.ui.main.debugText.text += "-----" + debugCaller.ToString() + "\n";
+            Game.ui.main.debugText.text += "-----" + debugCaller + "\n";
         }
 
         Game.ui.main.debugText.text += data + "\n";

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 /// <summary>The start: a first launch shows the preloader, then the tutorial with its opening
@@ -38,5 +40,22 @@ public class BootTests
         Assert.Contains("text _coins/_text:  0 ", run.Output);
         Assert.Contains("text _upgradePoints/_text:  0 ", run.Output);
         Assert.DoesNotContain("[tutorial]", run.Output);
+    }
+
+    [Fact]
+    public void DebugTextHeadsEachCallersMessages()
+    {
+        string dir = GameRun.NewDataDir();
+        File.WriteAllText(Path.Combine(dir, "prefs.json"), "{\"IS_FIRST_LAUNCH\": 0}");
+        Func<string, Type> type = null;
+        GameRun run = GameRun.Play("wait 12\n# debug\nscreen\n", dir, t => type = t, (mark, output) =>
+        {
+            MethodInfo debug = type("Game, Game").GetMethod("debug");
+            debug.Invoke(null, new object[] { "first", "map" });
+            debug.Invoke(null, new object[] { "second", null });
+            return null;
+        });
+
+        Assert.Contains("-----map first ----- second", run.Output);
     }
 }
