@@ -34,9 +34,11 @@ public class AppsFlyerAnalyticsManager : MonoBehaviour, IAnalyticsWrapper
         // Back (Escape) sends the app to the background instead of quitting.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            AndroidJavaClass class_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject obj_Activity = class_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            obj_Activity.Call<bool>("moveTaskToBack", true);
+            using (AndroidJavaClass class_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject obj_Activity = class_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                obj_Activity.Call<bool>("moveTaskToBack", true);
+            }
         }
     }
 }
