@@ -546,8 +546,11 @@ public class Game : MonoBehaviour
             if (Application.platform == RuntimePlatform.Android)
             {
                 ui.popupOkNo.Show(STRING.Get(StringIDs.quit.ToString()), STRING.Get(StringIDs.quit_the_game.ToString()), () => {
-                    AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-                    activity.Call<bool>("moveTaskToBack", true);
+                    using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                    using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+                    {
+                        activity.Call<bool>("moveTaskToBack", true);
+                    }
                 }, null);
             }
             else
