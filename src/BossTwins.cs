@@ -97,10 +97,10 @@ public class BossTwins : MonoBehaviour
 
     private void shootingLaser()
     {
-        if (ShootLeft)
+        if (ShootLeft && LaserGoalL != null)
         {
             // One laser per side is spawned, and only when a goal is set; later frames reuse it.
-            if(LaserWiaponL == null && LaserGoalL != null)
+            if(LaserWiaponL == null)
             {
             LaserWiaponL = Instantiate(Laser);
             LaserStartL = LaserWiaponL.GetComponent<LaserOnOff>().startLaserPos;
@@ -115,9 +115,9 @@ public class BossTwins : MonoBehaviour
             LaserEndL.transform.LookAt(LaserL.transform);          
             LaserStartL.transform.transform.LookAt(LaserGoalL.transform);
         }
-        if (ShootRhigt)
+        if (ShootRhigt && LaserGoalR != null)
         {
-            if (LaserWiaponR == null && LaserGoalR != null)
+            if (LaserWiaponR == null)
             {
             LaserWiaponR = Instantiate(Laser);
             LaserStartR = LaserWiaponR.GetComponent<LaserOnOff>().startLaserPos;
@@ -142,7 +142,10 @@ public class BossTwins : MonoBehaviour
             Destroy(LaserStartLPrt);
             // Lerp only approaches the goal, so a 0.1 tolerance decides when the laser is gone.
             if(distanceL < 0.1)
+            {
             Destroy(LaserWiaponL);
+            Destroy(LaserStartL);
+            }
         }
         if (!ShootRhigt && LaserWiaponR != null)
         {
@@ -151,7 +154,10 @@ public class BossTwins : MonoBehaviour
             
             Destroy(LaserStartRPrt);
             if (distanceR < 0.1)
+            {
                 Destroy(LaserWiaponR);
+                Destroy(LaserStartR);
+            }
         }
         
     }

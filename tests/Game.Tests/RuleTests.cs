@@ -25,6 +25,34 @@ public class RuleTests
     }
 
     [Fact]
+    public void TwinBossLaserFiresWhereAGoalIsSetAndLeavesNothingWhenRetracted()
+    {
+        var laser = new GameObject("laser");
+        var ends = laser.AddComponent<LaserOnOff>();
+        ends.startLaserPos = new GameObject("start");
+        ends.goalLaserPos = new GameObject("goal");
+        ends.laserPrtStart = new GameObject("particles");
+        foreach (var end in new[] { ends.startLaserPos, ends.goalLaserPos, ends.laserPrtStart }) end.transform.SetParent(laser.transform);
+        var twins = new GameObject("twins").AddComponent<BossTwins>();
+        typeof(BossTwins).GetField("Laser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(twins, laser);
+        twins.Anim = twins.gameObject.AddComponent<Animator>();
+        twins.LaserL = new GameObject("left gun").transform;
+        twins.LaserR = new GameObject("right gun").transform;
+        twins.LaserGoalR = new GameObject("target");
+        twins.LaserGoalR.transform.position = new Vector3(5f, 0f, 0f);
+
+        // The left gun has no goal yet; the right one still fires.
+        twins.ShootLeft = true;
+        twins.ShootRhigt = true;
+        Engine.Step();
+        Assert.Equal(1, twins.LaserR.childCount);
+
+        twins.ShootRhigt = false;
+        Engine.Run(1f);
+        Assert.Equal(0, twins.LaserR.childCount);
+    }
+
+    [Fact]
     public void SplinePassesThroughItsPointsAndLoopsOrStops()
     {
         var points = new[] { new Vector3(0f, 0f, 0f), new Vector3(3f, 4f, 0f), new Vector3(6f, 0f, 0f), new Vector3(9f, 4f, 0f) };
