@@ -360,7 +360,7 @@ public class AircraftImproved : BaseAircraft
 
             float X = realPos.x + alpha * Mathf.Cos(shift * Mathf.Deg2Rad);
             float Y = realPos.y + alpha * Mathf.Sin(shift * Mathf.Deg2Rad);
-            Vector2 finalPos = new Vector2(X, Y);
+            Vector3 finalPos = new Vector3(X, Y, transform.position.z);
 
             transform.position = finalPos;
         }

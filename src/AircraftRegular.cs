@@ -289,7 +289,7 @@ public class AircraftRegular : BaseAircraft
             realPos += movementDelta;
             float x = realPos.x + radius * Mathf.Cos(result * Mathf.Deg2Rad);
             float y = realPos.y + radius * Mathf.Sin(result * Mathf.Deg2Rad);
-            Vector2 targetPosition = new Vector2(x, y);
+            Vector3 targetPosition = new Vector3(x, y, transform.position.z);
 
             transform.position = targetPosition;
         }
