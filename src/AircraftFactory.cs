@@ -32,9 +32,8 @@ public class AircraftFactory : MonoBehaviour {
             string trigger = "ded" + Random.Range(1, 4);
             if (instance.animator != null) {
                 instance.animator.SetTrigger(trigger);
-                // Copies without an animator are not tracked and so are never destroyed here.
-                aircrafts.Add(instance);
             }
+            aircrafts.Add(instance);
         }
         yield return new WaitForSeconds(2f);
         foreach (var a in aircrafts) {
