@@ -137,7 +137,7 @@ public class BaseAircraft : MonoBehaviour, IModPropertyHolder, IAircraft, IDamag
     /// </summary>
     protected void OnDrawGizmos()
     {
-        if (!_drawDebug)
+        if (!_drawDebug || spline == null)
             return;
 
         Debug.DrawRay(transform.position, normal * 2, Color.yellow);
