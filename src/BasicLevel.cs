@@ -93,6 +93,7 @@ public class BasicLevel : ILevel
         {
             foreach (IAircraft e in _enemies)
             {
+                e.Destroyed = null;
                 e.DestrWithCleanRockets();
                 GameObject.Destroy(e.getGameObject);
             }
@@ -129,8 +130,8 @@ public class BasicLevel : ILevel
             _crt = null;
         }
 
-        // A fresh list replaces the old one instead of calling Clear. Destroyed handlers that fire
-        // later then remove from the old list and do not affect the new level.
+        // A fresh list replaces the old one instead of calling Clear. The old enemies' Destroyed
+        // handlers were dropped above, so their later destruction does not affect the new level.
         _enemies = new List<IAircraft>();
         _spawnCooldown = 0;
 
