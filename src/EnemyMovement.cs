@@ -40,9 +40,7 @@ public class EnemyMovement : MonoBehaviour {
 
 	void MoveToNode()
 	{
-		// The target is in world space but this position is local, so the two only agree when the
-		// object has no parent.
-		Vector3 dir = transformTargetNode.position - transform.localPosition;
+		Vector3 dir = transformTargetNode.position - transform.position;
 		float distThisFrame = speed * Time.deltaTime;
 		// The node counts as reached when it is within this frame's travel distance, which stops
 		// the object overshooting it.
@@ -69,9 +67,8 @@ public class EnemyMovement : MonoBehaviour {
 			{
 				pathNodeIndex ++;
 			}
-			// The index goes back to 0 on reaching the last child, so the last node is never the
-			// target.
-			if (pathNodeIndex == pathGo.transform.childCount - 1)
+			// The index goes back to 0 once the last child has been reached, so the path loops.
+			if (pathNodeIndex == pathGo.transform.childCount)
 			{
 				pathNodeIndex =0;
 			}

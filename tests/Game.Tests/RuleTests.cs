@@ -46,6 +46,42 @@ public class RuleTests
     }
 
     [Fact]
+    public void EnemyUnderAMovedParentWalksToEveryNodeOfItsPath()
+    {
+        var nodes = new Transform[3];
+        EnemyMovement enemy = null;
+        Engine.RegisterScene("enemy path", () =>
+        {
+            var path = new GameObject("path");
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                nodes[i] = new GameObject("node " + i).transform;
+                nodes[i].SetParent(path.transform);
+                nodes[i].position = new Vector3(i == 2 ? 0f : 3f, i == 0 ? 0f : 3f, 0f);
+            }
+            var parent = new GameObject("parent");
+            parent.transform.position = new Vector3(5f, 5f, 0f);
+            enemy = new GameObject("enemy").AddComponent<EnemyMovement>();
+            enemy.transform.SetParent(parent.transform);
+            enemy.transform.position = Vector3.zero;
+            enemy.path = path;
+            enemy.stateOn = true;
+        });
+        Engine.LoadScene("enemy path");
+
+        var closest = new[] { float.MaxValue, float.MaxValue, float.MaxValue };
+        for (int frame = 0; frame < 300; frame++)
+        {
+            Engine.Step();
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                closest[i] = Mathf.Min(closest[i], Vector3.Distance(enemy.transform.position, nodes[i].position));
+            }
+        }
+        Assert.All(closest, distance => Assert.True(distance < 0.2f));
+    }
+
+    [Fact]
     public void UpgradesStackUpToTheirLimitAndExpire()
     {
         var speed = new ModProperty(false) { BaseValue = 10f };
