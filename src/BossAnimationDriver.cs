@@ -215,11 +215,6 @@ public class BossAnimationDriver : MonoBehaviour
     void Update()
     {
      
-        // With zero direction the frame returns early, so attack and animation flags are not
-        // processed until the boss moves.
-        if (_xDirection == 0)
-            return;
-
         if (_xDirection > 0)
         {
             _roll += Time.deltaTime;
@@ -230,7 +225,7 @@ public class BossAnimationDriver : MonoBehaviour
         }
         else if (_roll > 0.2f)
         {
-            _roll += Time.deltaTime;
+            _roll -= Time.deltaTime;
         }
         else if (_roll < 0.2f)
         {

@@ -82,6 +82,24 @@ public class RuleTests
     }
 
     [Fact]
+    public void StandingBossPlaysItsDeathAndLevelsItsRoll()
+    {
+        BossAnimationDriver driver = null;
+        Engine.RegisterScene("boss driver", () => driver = new GameObject("boss").AddComponent<BossAnimationDriver>());
+        Engine.LoadScene("boss driver");
+
+        driver.XDirection = 1f;
+        Engine.Run(1f);
+        driver.XDirection = 0f;
+        driver.dead = true;
+        Engine.Run(1f);
+
+        AnimatorStateInfo boss = driver.transform.Find("AnimatorBoss").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+        Assert.Contains(new[] { "dead1", "dead2", "dead3" }, state => boss.IsName(state));
+        Assert.InRange(driver.transform.Find("_animator").GetComponent<Animator>().GetFloat("LeftRight"), 0f, 0.2f);
+    }
+
+    [Fact]
     public void UpgradesStackUpToTheirLimitAndExpire()
     {
         var speed = new ModProperty(false) { BaseValue = 10f };
