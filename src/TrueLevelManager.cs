@@ -270,8 +270,8 @@ public class TrueLevelManager : MonoBehaviour
                 foreach (var enemy in wave.enemies)
                 {
                     // An enemy id may carry a suffix after '!'. Only the part before it is
-                    // compared and stored, but _newEnemy keeps the full id, and that full id is
-                    // later looked up in the enemies config.
+                    // compared and stored; _newEnemy keeps the full id, and its config is later
+                    // found by the same part before '!'.
                     if (!Game.data.endlessAircrafts.availableAircrafts.Contains(enemy.Split('!')[0]))
                     {
                         Game.data.endlessAircrafts.availableAircrafts.Add(enemy.Split('!')[0]);
@@ -312,7 +312,7 @@ public class TrueLevelManager : MonoBehaviour
             {
                 AircraftConfig enemyConfig = null;
                 foreach (var aircraft in
-                    Config<EnemiesConfig>.instance.aircrafts.Where(x => x.id == _newEnemy))
+                    Config<EnemiesConfig>.instance.aircrafts.Where(x => x.id.Split('!')[0] == _newEnemy.Split('!')[0]))
                 {
                     enemyConfig = aircraft;
                 }

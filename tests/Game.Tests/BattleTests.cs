@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -119,6 +120,21 @@ public class BattleTests
         Assert.Contains("_specialWeaponsContainer/weapon slot(Clone)[0] [on]", screens[1]);
         Assert.Contains("_specialWeaponsContainer/weapon slot(Clone)[0]/Ammo: 4", screens[2]);
         Assert.Contains(Slots + "[1]/Ammo: 9", screens[2]);
+    }
+
+    [Fact]
+    public void NewEnemyOfAnotherVariantIsIntroducedByItsConfig()
+    {
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(2)));
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[2]\nwait 2\nclick popupLevelInfo/_okButton\nwait 2\nscreen\n", dir, before: type =>
+        {
+            // Level 3 brings in the improved variant of its new enemy.
+            type("LevelsConfig, Game").GetMethod("Init").Invoke(null, null);
+            dynamic config = type("LevelsConfig, Game").GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+            config.levels[3].waves[1].enemies[1] = "plane2!i";
+        });
+
+        Assert.Contains("[newEntityPreviewPopup]\n  text header: New enemy\n", GameRun.LastScreen(run.Output));
     }
 
     /// <summary>Opens the map's level button index, which introduces a new enemy.</summary>
