@@ -56,11 +56,14 @@ public class FreezerTutorialLevel : ILevel
 		{
 			foreach (IAircraft iAircraft in this._enemies)
 			{
+				iAircraft.Destroyed = null;
 				iAircraft.Destr();
 				UnityEngine.Object.Destroy(iAircraft.getGameObject);
 			}
 		}
 		this._enemies = new List<IAircraft>();
+		this.totalEnemiesSpawned = 0;
+		this.totalEnemiesEliminated = 0;
 	}
 	public LevelState state()
 	{

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
@@ -21,16 +22,22 @@ public class TutorialTests
         Assert.Equal(2, (int)run.Data["kills"]);
     }
 
-    [Fact]
-    public void FreezerTutorialFollowsUnlockingTheFreezerRocket()
+    private const string Unlock = "wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 3\nscreen\n";
+
+    private static string FreezerDataDir()
     {
-        string dir = GameRun.PreparedDataDir(d =>
+        return GameRun.PreparedDataDir(d =>
         {
             d["coins"] = 500;
             d["availableArmory"] = 2;
             d["starsPerLevel"] = JArray.Parse("[{\"levelNumber\":1,\"stars\":3},{\"levelNumber\":2,\"stars\":3}]");
         });
-        const string Unlock = "wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 3\nscreen\n";
+    }
+
+    [Fact]
+    public void FreezerTutorialFollowsUnlockingTheFreezerRocket()
+    {
+        string dir = FreezerDataDir();
         GameRun run = GameRun.Play(Unlock + "click _shootButton\nwait 3\nscreen\n# aim\nclick freezerTutorial/_skipButton\nwait 2\nscreen\n", dir, onMark: GameRun.Aim("button state 2", 60));
 
         string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
@@ -43,5 +50,20 @@ public class TutorialTests
         Assert.DoesNotContain("[freezerTutorial]", screens[screens.Length - 1]);
         Assert.Contains("text _weaponName: Freezer rocket", screens[screens.Length - 1]);
         Assert.Contains("text _freezerRocket/_textCounter/_text:  5 ", screens[screens.Length - 1]);
+    }
+
+    [Fact]
+    public void FreezerTutorialStartedAgainSpawnsItsThreePlanes()
+    {
+        Func<string, Type> type = null;
+        GameRun run = GameRun.Play(Unlock + "# restart\nwait 3\nscreen\n", FreezerDataDir(), before: t => type = t, onMark: (mark, output) =>
+        {
+            object manager = type("Game, Game").GetProperty("TrueLevelManager").GetValue(null);
+            object level = manager.GetType().GetProperty("currentLevel").GetValue(manager);
+            level.GetType().GetMethod("restart").Invoke(level, null);
+            return null;
+        });
+
+        Assert.Equal(3, Regex.Matches(GameRun.LastScreen(run.Output), "aircraft plane1!z").Count);
     }
 }
