@@ -305,7 +305,6 @@ public class PlayerBase : MonoBehaviour, IModPropertyHolder, IDamageReceiver
             return;
         }
 
-        checkSmokes();
 		if (isAffectedByShield)
         {
             // damageReduce is a fraction: 0.25 lets 75% of the damage through. The result is
@@ -320,6 +319,7 @@ public class PlayerBase : MonoBehaviour, IModPropertyHolder, IDamageReceiver
             _hp += Mathf.FloorToInt(damage);
         }
 		_hp -= Mathf.FloorToInt(damage);
+        checkSmokes();
         Game.QuestManager.UpdateQuests(new QuestConfig{questType = QuestType.MinHealth,
             numericQParam = _hp});
 

@@ -75,8 +75,21 @@ public class ShieldModule : BaseModule {
 		foreach (var level in levels) {
 			_shieldAnimator.SetBool(level, false);
 		}
-		_shieldAnimator.gameObject.SetActive(false);
+		// Hidden once the stop animation is over, so it plays; a shield turned on meanwhile stays.
+		Game.ActiveEquipment.modulesHolder.StartCoroutine(stopAnim());
 		Debug.Log("make stop trigger");		
+	}
+
+	private IEnumerator stopAnim() {
+		yield return null;
+
+		while (_shieldAnimator.IsInTransition(0) || _shieldAnimator.GetCurrentAnimatorStateInfo(0).IsName("stop") && _shieldAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) {
+			yield return null;
+		}
+
+		if (!isModuleUp) {
+			_shieldAnimator.gameObject.SetActive(false);
+		}
 	}
 
 	public override ModuleType getModuleType() {

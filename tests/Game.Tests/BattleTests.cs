@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -154,6 +155,41 @@ public class BattleTests
         Assert.Contains("aircraft plane1!i", run.Output);
         var hp = System.Text.RegularExpressions.Regex.Matches(run.Output, @"tower hp (\d+)/").Select(m => int.Parse(m.Groups[1].Value)).ToList();
         Assert.Contains(hp.Zip(hp.Skip(1)), pair => pair.Second > pair.First);
+    }
+
+    /// <summary>A member of a game object of the run, public or not, or a static one of a type.</summary>
+    private static object Get(object of, string name)
+    {
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        Type type = of as Type ?? of.GetType();
+        object target = of is Type ? null : of;
+        return type.GetProperty(name, Any) != null ? type.GetProperty(name, Any).GetValue(target) : type.GetField(name, Any).GetValue(target);
+    }
+
+    [Fact]
+    public void AHitBelowTheThresholdsSmokesTheTowerAndPlaysTheShieldsStop()
+    {
+        string dir = GameRun.PreparedDataDir(d =>
+        {
+            d["starsPerLevel"] = JArray.Parse(Passed(5));
+            d["unlocks"] = 1 | 512;
+        });
+        Func<string, Type> type = null;
+        var looks = new System.Collections.Generic.List<bool[]>();
+        GameRun.Play(OpenLevelWithNewEnemy(5) + "wait 1\n# hit\nwait 0.5\n# look\nwait 1\n# look\n", dir, before: t => type = t, onMark: (mark, output) =>
+        {
+            // The shield takes 30% off, so the hit leaves the tower 9 hp, below both smokes and the
+            // shield's threshold.
+            object tower = Get(type("Game, Game"), "playerBase");
+            if (mark == "hit") tower.GetType().GetMethod("ReceiveDamage").Invoke(tower, new object[] { null, null, 130f });
+            object holder = Get(Get(type("Game, Game"), "ActiveEquipment"), "modulesHolder");
+            object shield = holder.GetType().GetMethod("getModuleByType").Invoke(holder, new[] { Enum.Parse(type("ModuleType, Game"), "shield") });
+            if (mark == "look") looks.Add(new[] { "_firstSmoke", "_secondSmoke" }.Select(n => Get(tower, n)).Append(Get(Get(shield, "_shieldAnimator"), "gameObject")).Select(go => (bool)Get(go, "activeSelf")).ToArray());
+            return null;
+        });
+
+        Assert.Equal(new[] { true, true, true }, looks[0]);
+        Assert.Equal(new[] { true, true, false }, looks[1]);
     }
 
     [Fact]
