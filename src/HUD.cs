@@ -21,6 +21,8 @@ public class HUD : UIWindow
 
 	private const float	hideWaveIn = 5f;
 
+	private Coroutine	_hideWave;
+
 
 	/// <summary>
 	/// Aircraft whose HP label Update repositions every frame. Entries leave when the aircraft is
@@ -101,8 +103,8 @@ public class HUD : UIWindow
 			{
 				if (air == null || air.hp <= 0)
 				{
-					if (air != null)
-					Destroy(air.textHp);
+					if (air != null && air.textHp != null)
+					Destroy(air.textHp.gameObject);
 					removeList.Add(air);
 					continue;
 				}
@@ -179,14 +181,16 @@ public class HUD : UIWindow
     {		
 		_wave.transform.parent.gameObject.SetActive(true);
         _wave.text = STRING.Get(StringIDs.wave.ToString()) + " " + index;
-		StartCoroutine(HideTextIn(hideWaveIn));
+		if (_hideWave != null) StopCoroutine(_hideWave);
+		_hideWave = StartCoroutine(HideTextIn(hideWaveIn));
     }
 
 	public void SetWaveText(string waveDescription)
 	{
 		_wave.transform.parent.gameObject.SetActive(true);
 		_wave.text = STRING.Get(waveDescription);
-		StartCoroutine(HideTextIn(hideWaveIn));
+		if (_hideWave != null) StopCoroutine(_hideWave);
+		_hideWave = StartCoroutine(HideTextIn(hideWaveIn));
 	}
 
 	public void	SetEndlessWaveText(LevelWave wave, int index, int reward)
@@ -207,7 +211,8 @@ public class HUD : UIWindow
             _waveAnimator.SetTrigger("endless");
         }
 		
-		StartCoroutine(HideTextIn(hideWaveIn));
+		if (_hideWave != null) StopCoroutine(_hideWave);
+		_hideWave = StartCoroutine(HideTextIn(hideWaveIn));
     }
 
 	private IEnumerator HideTextIn(float seconds)

@@ -99,6 +99,15 @@ public class BattleTests
         Assert.Equal(4, (int)run.Data["lives"]);
     }
 
+    [Fact]
+    public void ARestartedLevelShowsItsFirstWaveForItsFiveSeconds()
+    {
+        string dir = GameRun.PreparedDataDir();
+        GameRun run = GameRun.Play(OpenLevel1.Replace("wait 6\n", "wait 3\n") + "click _pauseButton\nwait 0.5\nclick _restartButton\nwait 0.5\nclick popupLevelInfo/_okButton\nwait 5\nscreen\n", dir);
+
+        Assert.Contains("text _wave panel/_wave: Wave 1", GameRun.LastScreen(run.Output));
+    }
+
     private const string Slots = "_landscapePanel/_regularWeaponsContainer panel/_regularWeaponsContainer/weapon slot(Clone)";
 
     [Fact]
