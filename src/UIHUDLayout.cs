@@ -236,8 +236,12 @@ public class UIHUDLayout : MonoBehaviour
         UpdateLevel();
         UpdateScore();
         UpdateHP();
-        // Stopping all coroutines also cancels HP pip, shake, alarm and module display, but leaves
-        // their handle fields set, so those guarded by a null handle will not restart.
+        // Stopping all coroutines also cancels HP pip, shake, alarm and module display; their
+        // handles and the displaying flag are cleared first so they can start again.
+        _coroutineShow = null;
+        _shakeTheDropCoroutine = null;
+        _criticalHP = null;
+        isModuleDisplayingState = false;
         StopAllCoroutines();
     }
 
@@ -351,6 +355,8 @@ public class UIHUDLayout : MonoBehaviour
         {
             StopCoroutine(_moduleStateDisplaying);
         }
+        // Set again here, as a refresh between the enqueue and this call clears it.
+        isModuleDisplayingState = true;
         _moduleStateDisplaying = StartCoroutine(displaySingleModuleState());
     }
 
@@ -433,10 +439,12 @@ public class UIHUDLayout : MonoBehaviour
     {
         if (base.gameObject.activeInHierarchy)
         {
-            // Handles are cleared before StopAllCoroutines so the pip and shake can start again
-            // after the refill.
+            // Handles and the module displaying flag are cleared before StopAllCoroutines so the
+            // pip, shake, alarm and module messages can start again after the refill.
             _coroutineShow = null;
             _shakeTheDropCoroutine = null;
+            _criticalHP = null;
+            isModuleDisplayingState = false;
             StopAllCoroutines();
             _hpDrop.gameObject.SetActive(value: false);
             Image hpDrop = _hpDrop;
