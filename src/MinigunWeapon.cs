@@ -38,6 +38,7 @@ public class MinigunWeapon : BaseWeapon
         } else
         {
             _particlesController = prtCtrl;
+            _particles = prtCtrl.GetComponent<ParticleSystem>();
         }
     }
 

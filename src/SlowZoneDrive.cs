@@ -70,7 +70,7 @@ public class SlowZoneDrive : MonoBehaviour {
             return;
 
         if (livingTime>0)
-            livingTime -= Time.fixedDeltaTime;
+            livingTime -= Time.deltaTime;
         else Destroy(gameObject);
 
         if (!isPrtChildrenOff)
