@@ -84,13 +84,13 @@ public class WeaponAmmoList
     }
 
     /// <summary>
-    /// A zero or negative amount leaves the count unchanged, so this cannot set ammo to 0.
+    /// A negative amount leaves the count unchanged.
     /// </summary>
     public bool SetAmmo( WeaponType wt, int amount )
     {
         WeaponAmmo wa = getWeaponAmmo( wt );
 
-        if ( amount > 0 )
+        if ( amount >= 0 )
         {
             wa.ammoCount = amount;
         }

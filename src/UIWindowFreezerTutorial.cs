@@ -91,7 +91,7 @@ public class UIWindowFreezerTutorial : UIWindow
 		_prevState.SetActive(false);
 
 		// Beyond the end of the states, the last shown state object is shown again.
-		if (currentTipIndex < _states.Length + 3)
+		if (currentTipIndex < _states.Length + 2)
 		{
 			_prevState = _states[currentTipIndex - 2];
 		}
@@ -127,14 +127,14 @@ public class UIWindowFreezerTutorial : UIWindow
 	{
 		if (_freezerTutorialLevel == null) return;
 
-		// Both weapons are refilled to REFILL_AMMO whenever they run empty, so the player cannot
-		// get stuck.
-		if (Game.ActiveEquipment.regularWeapons[0].getAmmo() <= 0)
+		// Both weapons are refilled to REFILL_AMMO whenever they run empty while the tutorial level
+		// is in progress, so the player cannot get stuck; the ammo put back at its end stays.
+		if (_freezerTutorialLevel.state() == LevelState.InProgress && Game.ActiveEquipment.regularWeapons[0].getAmmo() <= 0)
 		{
 			Game.data.weaponsAmmo.SetAmmo(WeaponType.Rocket0, REFILL_AMMO);
 		}
 
-		if (Game.ActiveEquipment.regularWeapons[1].getAmmo() <= 0)
+		if (_freezerTutorialLevel.state() == LevelState.InProgress && Game.ActiveEquipment.regularWeapons[1].getAmmo() <= 0)
 		{
 			Game.data.weaponsAmmo.SetAmmo(WeaponType.Rocket1, REFILL_AMMO);
 		}

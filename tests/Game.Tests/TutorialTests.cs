@@ -29,6 +29,7 @@ public class TutorialTests
             d["coins"] = 500;
             d["availableArmory"] = 2;
             d["starsPerLevel"] = JArray.Parse("[{\"levelNumber\":1,\"stars\":3},{\"levelNumber\":2,\"stars\":3}]");
+            d["weaponsAmmo"]["weaponsAmmo"][0]["ammoCount"] = 0;
         });
         const string Unlock = "wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick unlockPopup/_okButton\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 3\nscreen\n";
         GameRun run = GameRun.Play(Unlock + "click _shootButton\nwait 3\nscreen\n# aim\nclick freezerTutorial/_skipButton\nwait 2\nscreen\n", dir, onMark: GameRun.Aim("button state 2", 60));
@@ -43,5 +44,7 @@ public class TutorialTests
         Assert.DoesNotContain("[freezerTutorial]", screens[screens.Length - 1]);
         Assert.Contains("text _weaponName: Freezer rocket", screens[screens.Length - 1]);
         Assert.Contains("text _freezerRocket/_textCounter/_text:  5 ", screens[screens.Length - 1]);
+        // The basic rockets that the tutorial refilled go back to the none the player had.
+        Assert.Equal(0, (int)run.Data["weaponsAmmo"]["weaponsAmmo"][0]["ammoCount"]);
     }
 }
