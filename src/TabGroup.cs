@@ -37,10 +37,9 @@ public class TabGroup : MonoBehaviour
             // Tabs are matched by object identity, so exactly one tab ends up selected.
             bool active = _tabButtons[i].GetInstanceID() == tabButton.GetInstanceID();
             _tabButtons[i].SetActive(active);
-            // Raised once for every tab in the group on each click, right after that tab's state
-            // is set.
-            if (OnButtonClick != null) OnButtonClick(_tabButtons[i].gameObject);
         }      
+        // Raised once on each click, with the clicked tab, after every tab's state is set.
+        if (OnButtonClick != null) OnButtonClick(tabButton.gameObject);
     }
 
     private void OnDisable()

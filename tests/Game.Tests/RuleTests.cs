@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Rules the jobs rest on, where a fault would go unseen in a battle: the damage
-/// fall-off of a blast, the aircraft's path along a spline, and the stacking and expiry of
-/// upgrades.</summary>
+/// fall-off of a blast, the aircraft's path along a spline, the tab that a tab group reports, and
+/// the stacking and expiry of upgrades.</summary>
 public class RuleTests
 {
     [Fact]
@@ -43,6 +43,25 @@ public class RuleTests
         float end = once.nodes[once.nodes.Count - 2].Time;
         Assert.Equal(points[3], once.GetHermiteAtTime(end + 5f));
         Assert.Equal(loop.GetHermiteAtTime(2f), loop.GetHermiteAtTime(end + 2f));
+    }
+
+    [Fact]
+    public void TabGroupReportsTheClickedTabOnce()
+    {
+        var group = new GameObject("tabs");
+        group.SetActive(false);
+        var tabGroup = group.AddComponent<TabGroup>();
+        var tabs = new[] { new GameObject("tab 0").AddComponent<TabButton>(), new GameObject("tab 1").AddComponent<TabButton>() };
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        typeof(TabGroup).GetField("_tabButtons", flags).SetValue(tabGroup, tabs);
+        typeof(TabGroup).GetField("_activeTabButton", flags).SetValue(tabGroup, tabs[1]);
+        group.SetActive(true);
+        var reported = new List<GameObject>();
+        tabGroup.OnButtonClick += go => reported.Add(go);
+
+        tabs[0].OnButtonClick();
+
+        Assert.Equal(new[] { tabs[0].gameObject }, reported);
     }
 
     [Fact]
