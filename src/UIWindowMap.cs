@@ -46,7 +46,7 @@ public class UIWindowMap : UIWindow {
             }
 
             var offset = 0;
-            if (Game.GetScreenAspect() == ScreenAspects.ratio_4x3)
+            if (Game.GetScreenAspect() == ScreenAspects.ratio_16x9)
             {
                  offset = -75;
             }
