@@ -169,9 +169,8 @@ public class UIWindowUITutorial : UIWindow
 		{
 			if (isDataLoaded)
 			{
-				// The loop bound comes from weapon 0's upgrade count, while i indexes
-				// regularWeapons; any weapon with at least one upgrade ends the walkthrough.
-				for (int i = 0; i < Game.ActiveEquipment.regularWeapons[0].getUpgradeController().upgrades.Count; i++)
+				// Any regular weapon with at least one upgrade ends the walkthrough.
+				for (int i = 0; i < Game.ActiveEquipment.regularWeapons.Count; i++)
 				{
 					if (Game.ActiveEquipment.regularWeapons[i].getUpgradeController().upgrades.Count > 0)
 					{

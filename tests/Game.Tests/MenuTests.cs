@@ -71,6 +71,15 @@ public class MenuTests
         Assert.Contains("_modificatorPrefab(Clone)[0]/price: 8", Screens(again)[2]);
     }
 
+    [Fact]
+    public void UpgradingTheSecondRocketEndsTheUpgradeWalkthrough()
+    {
+        string dir = GameRun.PreparedDataDir(d => { d["unlocks"] = 1 | 2; d["upgradePoints"] = 20; d["starsPerLevel"] = Stars(1, 2, 3); });
+        GameRun run = GameRun.Play("wait 12\nclick _armory\nwait 1\nclick player_freezer_rocket/_button\nwait 1\nclick _modificatorPrefab(Clone)[0]/Add\nwait 1\nquit\n", dir);
+
+        Assert.Equal(1, (int?)run.Prefs["HAS_ACHIEVED_FIRST_UPGRADE"]);
+    }
+
     private const string Cards = "_coinsTab/_coinsContainer/";
 
     [Fact]
