@@ -245,8 +245,10 @@ public class UIWindowUITutorial : UIWindow
 				resetMarker();
 				levelMarkerSpike = true;
 			}
-			else
+			else if (!Game.ui.map.isVisible || Game.ui.armory.isVisible || Game.ui.armoryUpgrade.isVisible)
 			{
+				// Cleared only once the map is covered or hidden, so the marker is reset once each
+				// time the map is back on top.
 				levelMarkerSpike = false;
 			}
 			// Opening the upgrade screen while the hint is shown counts as completion and removes
