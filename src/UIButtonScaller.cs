@@ -27,6 +27,7 @@ public class UIButtonScaller : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     #endregion
     #region Private fields
     private IEnumerator _unpressingCoroutine;
+    private IEnumerator _watcherCoroutine;
     private const float PRESS_SCALE = 0.9f;
     private const float PRESS_TIME = 0.5f;
     private Vector2 _rectTrueSize;
@@ -72,15 +73,20 @@ public class UIButtonScaller : MonoBehaviour, IPointerDownHandler, IPointerUpHan
             return;
         }
             
-        // All coroutines run on the shared spike host, so this also ends the animations and
-        // watcher of any other button. OnPress checks whether this button has been destroyed.
-        UIButtonScallerSpike.Instance.StopAllCoroutines();
+        // All coroutines run on the shared spike host, so only this button's own animations and
+        // watcher are ended; another button still growing back finishes. OnPress checks whether
+        // this button has been destroyed.
+        if (_pressingCoroutine != null) UIButtonScallerSpike.Instance.StopCoroutine(_pressingCoroutine);
+        if (_unpressingCoroutine != null) UIButtonScallerSpike.Instance.StopCoroutine(_unpressingCoroutine);
+        if (_watcherCoroutine != null) UIButtonScallerSpike.Instance.StopCoroutine(_watcherCoroutine);
+        _unpressing = false;
 
         _pressingCoroutine = OnPress();
         // Computed once per press. Static buttons reuse this hitbox until they are released.
         _hitboxRect = RectTransformToScreenSpace(_rectTransform);
         UIButtonScallerSpike.Instance.StartCoroutine(_pressingCoroutine);
-        UIButtonScallerSpike.Instance.StartCoroutine(Watcher());
+        _watcherCoroutine = Watcher();
+        UIButtonScallerSpike.Instance.StartCoroutine(_watcherCoroutine);
     }
 
     public Rect RectTransformToScreenSpace(RectTransform rt)
@@ -106,6 +112,8 @@ public class UIButtonScaller : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     {
         while(true)
         {
+            if (this == null) yield break;
+
             Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             // Buttons that are not static may move while held, so their hitbox is rebuilt every
             // frame.
@@ -138,15 +146,20 @@ public class UIButtonScaller : MonoBehaviour, IPointerDownHandler, IPointerUpHan
                 _pressing = false;
             }
 
-            // This loop never ends by itself. It stops only when OnPointerUp or the next
-            // OnPointerDown stops all coroutines on the host.
+            // This loop ends by itself only once this button is destroyed. Otherwise it stops when
+            // OnPointerUp or this button's next OnPointerDown stops it.
             yield return null;
         }
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        UIButtonScallerSpike.Instance.StopAllCoroutines();
+        // Ends this button's watcher and shrink, whose flag is cleared here as it cannot clear it
+        // itself; other buttons' animations go on.
+        if (_watcherCoroutine != null) UIButtonScallerSpike.Instance.StopCoroutine(_watcherCoroutine);
+        if (_pressingCoroutine != null) UIButtonScallerSpike.Instance.StopCoroutine(_pressingCoroutine);
+        if (_unpressingCoroutine != null) UIButtonScallerSpike.Instance.StopCoroutine(_unpressingCoroutine);
+        _pressing = false;
         _unpressingCoroutine = OnUnpress();
         UIButtonScallerSpike.Instance.StartCoroutine(_unpressingCoroutine);     
     }
