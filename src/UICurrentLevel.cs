@@ -45,11 +45,18 @@ public class UICurrentLevel : MonoBehaviour {
 		{
             _target.GetComponent<Button>().targetGraphic = _target.transform.GetComponentInChildren<Image>();
 			_target = target;
-			// Without animation, the marker stays under the previous button. Only startReveal
-			// reparents it.
+			// Without animation, and with no fade under way, the marker moves under the new button
+			// at once; a fade under way moves it when its reveal starts.
 			if (isAnimate)
 			{
 				startFade();
+			}
+			else if (!isFading)
+			{
+				transform.SetParent(_target.transform, false);
+				transform.localPosition = Vector3.zero;
+				_target.button.targetGraphic = transform.GetChild(0).GetComponent<Image>();
+				level.text = _target.levelNumber.ToString();
 			}
 		}
 		else
