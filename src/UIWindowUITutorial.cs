@@ -169,9 +169,8 @@ public class UIWindowUITutorial : UIWindow
 		{
 			if (isDataLoaded)
 			{
-				// The loop bound comes from weapon 0's upgrade count, while i indexes
-				// regularWeapons; any weapon with at least one upgrade ends the walkthrough.
-				for (int i = 0; i < Game.ActiveEquipment.regularWeapons[0].getUpgradeController().upgrades.Count; i++)
+				// Any regular weapon with at least one upgrade ends the walkthrough.
+				for (int i = 0; i < Game.ActiveEquipment.regularWeapons.Count; i++)
 				{
 					if (Game.ActiveEquipment.regularWeapons[i].getUpgradeController().upgrades.Count > 0)
 					{
@@ -246,8 +245,10 @@ public class UIWindowUITutorial : UIWindow
 				resetMarker();
 				levelMarkerSpike = true;
 			}
-			else
+			else if (!Game.ui.map.isVisible || Game.ui.armory.isVisible || Game.ui.armoryUpgrade.isVisible)
 			{
+				// Cleared only once the map is covered or hidden, so the marker is reset once each
+				// time the map is back on top.
 				levelMarkerSpike = false;
 			}
 			// Opening the upgrade screen while the hint is shown counts as completion and removes

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Rules the jobs rest on, where a fault would go unseen in a battle: the damage
-/// fall-off of a blast, the aircraft's path along a spline, a quest's retry, and the stacking and
-/// expiry of upgrades.</summary>
+/// fall-off of a blast, the aircraft's path along a spline, a quest's retry, the tab that a tab
+/// group reports, and the stacking and expiry of upgrades.</summary>
 public class RuleTests
 {
     [Fact]
@@ -136,6 +136,25 @@ public class RuleTests
         AnimatorStateInfo boss = driver.transform.Find("AnimatorBoss").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
         Assert.Contains(new[] { "dead1", "dead2", "dead3" }, state => boss.IsName(state));
         Assert.InRange(driver.transform.Find("_animator").GetComponent<Animator>().GetFloat("LeftRight"), 0f, 0.2f);
+    }
+
+    [Fact]
+    public void TabGroupReportsTheClickedTabOnce()
+    {
+        var group = new GameObject("tabs");
+        group.SetActive(false);
+        var tabGroup = group.AddComponent<TabGroup>();
+        var tabs = new[] { new GameObject("tab 0").AddComponent<TabButton>(), new GameObject("tab 1").AddComponent<TabButton>() };
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        typeof(TabGroup).GetField("_tabButtons", flags).SetValue(tabGroup, tabs);
+        typeof(TabGroup).GetField("_activeTabButton", flags).SetValue(tabGroup, tabs[1]);
+        group.SetActive(true);
+        var reported = new List<GameObject>();
+        tabGroup.OnButtonClick += go => reported.Add(go);
+
+        tabs[0].OnButtonClick();
+
+        Assert.Equal(new[] { tabs[0].gameObject }, reported);
     }
 
     [Fact]

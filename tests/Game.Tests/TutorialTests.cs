@@ -31,6 +31,7 @@ public class TutorialTests
             d["coins"] = 500;
             d["availableArmory"] = 2;
             d["starsPerLevel"] = JArray.Parse("[{\"levelNumber\":1,\"stars\":3},{\"levelNumber\":2,\"stars\":3}]");
+            d["weaponsAmmo"]["weaponsAmmo"][0]["ammoCount"] = 0;
         });
     }
 
@@ -50,6 +51,8 @@ public class TutorialTests
         Assert.DoesNotContain("[freezerTutorial]", screens[screens.Length - 1]);
         Assert.Contains("text _weaponName: Freezer rocket", screens[screens.Length - 1]);
         Assert.Contains("text _freezerRocket/_textCounter/_text:  5 ", screens[screens.Length - 1]);
+        // The basic rockets that the tutorial refilled go back to the none the player had.
+        Assert.Equal(0, (int)run.Data["weaponsAmmo"]["weaponsAmmo"][0]["ammoCount"]);
     }
 
     [Fact]
