@@ -65,6 +65,7 @@ public class UIWindowBonus : UIWindow
     {
         base.OnShowing();
         message.SetActive(true);
+        isShowNextCrate = false;
         nextSupply.text = string.Empty;
         nextSupply.gameObject.SetActive(true);
     }

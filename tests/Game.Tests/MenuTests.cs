@@ -22,6 +22,12 @@ public class MenuTests
         return (int)data["weaponsAmmo"]["weaponsAmmo"].Single(a => (int)a["weaponType"] == weaponType)["ammoCount"];
     }
 
+    /// <summary>The running game's WindowManager, for a direct call where no touch reaches.</summary>
+    private static dynamic Ui(Func<string, Type> game)
+    {
+        return game("Game, Game").GetProperty("ui").GetValue(null);
+    }
+
     [Fact]
     public void MapShowsStarsLocksAndTheCurrentLevel()
     {
@@ -138,6 +144,20 @@ public class MenuTests
         Assert.InRange((int)data["upgradePoints"], 1, 3);
         Assert.InRange(Ammo(data, 0), 25, 30);
         Assert.Contains("Notification scheduled 40004 in 3600 s", run.Log);
+    }
+
+    [Fact]
+    public void NextSupplyCrateCountsDownOnlyOnceOpened()
+    {
+        // At the mark the hour to the next crate has passed, and the counter finishes as at its last tick.
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = Stars(1, 2));
+        Func<string, Type> game = null;
+        GameRun run = GameRun.Play("wait 12\nclick openSupplyButton\nwait 1\nclick box\nwait 3\nclick popupBonus/_backButton\nwait 1\n# hour\nclick openSupplyButton\nwait 1\nscreen\nclick box\nwait 3\nscreen\n", dir,
+            before: type => game = type, onMark: (mark, output) => { Ui(game).main.bonusCounter.Finish(); return null; });
+
+        string[] screens = Screens(run);
+        Assert.DoesNotContain("Next supply in", screens[0]);
+        Assert.Contains("text nextSupply: Next supply in 59m", screens[1]);
     }
 
     [Fact]
