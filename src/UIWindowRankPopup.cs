@@ -17,6 +17,7 @@ public class UIWindowRankPopup : UIWindow
 	[SerializeField] private Transform rankAmmoRewardContainerEarned;
 	
 	private RankConfig config;
+	private Action _callbackNo;
 
 	protected override void OnInitialize()
 	{
@@ -31,6 +32,7 @@ public class UIWindowRankPopup : UIWindow
 		// configParam defaults to null but is read right away, so callers must always pass a
 		// config.
 		config = configParam;
+		_callbackNo = closeCallback;
 		
 		rankName.text = STRING.Get(config.name);
 		// The "private" rank has no reward, so its reward header, coin gain and ammo rewards are
@@ -52,6 +54,7 @@ public class UIWindowRankPopup : UIWindow
 		base.OnHiding();
 		
 		Game.ui.ranksPopup.Show();
+		if (_callbackNo != null) _callbackNo();
 	}
 
 	protected override void OnHid()

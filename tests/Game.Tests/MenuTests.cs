@@ -177,6 +177,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void RankPopupRunsTheCloseCallbackItIsGiven()
+    {
+        string dir = GameRun.PreparedDataDir();
+        Func<string, Type> game = null;
+        bool closed = false;
+        GameRun.Play("wait 12\n# show\nwait 1\nclick rankPopup/_backButton\nwait 1\n", dir, before: type => game = type, onMark: (mark, output) =>
+        {
+            dynamic ranks = game("RanksConfig, Game").BaseType.GetProperty("instance").GetValue(null);
+            Ui(game).rankPopup.Show(false, ranks.ranks[1], false, (Action)(() => closed = true), null, null);
+            return null;
+        });
+
+        Assert.True(closed);
+    }
+
+    [Fact]
     public void ProfileStatsAndSettings()
     {
         string dir = GameRun.PreparedDataDir(d => { d["shots"] = 8; d["hits"] = 4; d["kills"] = 3; d["comboHits"] = 1; d["totalScore"] = 120; });
