@@ -91,8 +91,8 @@ public class UIWindowRanks : UIWindow
 				: Game.data.earnedRanks - minRankOffsert;
 			_ranksContent.anchoredPosition =
 				new Vector2(
-					-rankPrefab.GetComponent<RectTransform>().sizeDelta.x * scrollPos
-					-ranksHolder.GetComponent<HorizontalLayoutGroup>().spacing,
+					-(rankPrefab.GetComponent<RectTransform>().sizeDelta.x
+					+ranksHolder.GetComponent<HorizontalLayoutGroup>().spacing) * scrollPos,
 					_ranksContent.anchoredPosition.y
 				);
 		}
