@@ -157,7 +157,7 @@ public class UIWindowShop : UIWindow
 		if (selected && !_coinsTab.gameObject.activeInHierarchy)
 		{
 			HideWindowsExceptOne(_coinsTab.gameObject);
-			currentTab = ShopCategory.UpgradePoints;
+			currentTab = ShopCategory.Coins;
 		}
 
 		ActivateCoinCards();
@@ -204,7 +204,7 @@ public class UIWindowShop : UIWindow
 	{
 		if (revealCardsCoroutine != null)
 		{
-			StopCoroutine(animateCards(animators));
+			StopCoroutine(revealCardsCoroutine);
 		}
 
 		revealCardsCoroutine = StartCoroutine(animateCards(animators));
