@@ -33,7 +33,7 @@ public class UIWindowPopupOkNo : UIWindow {
 
         _callbackOk = closeOk;
         _callbackNo = closeNo;
-        hasPausedTheGame = false;
+        hasPausedTheGame = hasPausedTheGame && Game.pause;
         // Records whether this dialog did the pausing, so Hide unpauses only in that case and
         // never undoes someone else's pause.
         if(!Game.ui.map.isVisible && !Game.pause) Game.SetPause(hasPausedTheGame = true);
@@ -42,7 +42,7 @@ public class UIWindowPopupOkNo : UIWindow {
     public override void Hide(bool showCallerWindow = true)
     {
         base.Hide(showCallerWindow);
-        if (hasPausedTheGame) Game.SetPause(false);
+        if (hasPausedTheGame) Game.SetPause(hasPausedTheGame = false);
     }
 
     private void OnOkClick() {

@@ -244,4 +244,23 @@ public class MenuTests
         Assert.Contains("Analytics.CustomEvent show_window_UIWindowShop", run.Log);
         Assert.Contains("FB.LogAppEvent show_window_UIWindowShop", run.Log);
     }
+
+    [Fact]
+    public void OkNoPopupShownTwiceInABattleUnpausesWhenClosed()
+    {
+        // The back key opens this dialog only on Android; at the mark a second back press shows it again.
+        string dir = GameRun.PreparedDataDir();
+        Func<string, Type> game = null;
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\n# back\nscreen\nclick popupOkNo/_noButton\nwait 1\nscreen\n", dir,
+            before: type => game = type, onMark: (mark, output) =>
+            {
+                for (int i = 0; i < 2; i++) Ui(game).popupOkNo.Show("Quit", "Quit the game?", null, null, null, "OK", null);
+                return null;
+            });
+
+        string[] screens = Screens(run);
+        Assert.Contains("(paused)", screens[0]);
+        Assert.Contains("[popupOkNo]", screens[0]);
+        Assert.DoesNotContain("(paused)", screens[1]);
+    }
 }
