@@ -327,12 +327,12 @@ public class UIWindowVictory : UIWindow
 
         if (level.getConfig().name != "-1")
         {
+            yield return new WaitForSeconds(5f * animationSequenceSpeed);
+
             // Counts the score up only if the player has not sped up, because
             // speedUpAnimationSequence already shows it.
             if (Mathf.Approximately(animationSequenceBaseSpeed, animationSequenceSpeed))
             {
-                yield return new WaitForSeconds(5f * animationSequenceSpeed);
-
                 // Resets the counter to 0 so the count starts from zero on every victory.
                 textCounter.RefreshSilently(0, 0f);
                 textCounter.prefix = Char.ToUpper(STRING.Get(StringIDs.score.ToString())[0]) + STRING.Get(StringIDs.score.ToString()).Substring(1) + ": ";

@@ -31,6 +31,26 @@ public class BattleTests
     }
 
     [Fact]
+    public void SpeedUpJustBeforeTheScoreCountShowsTheScoreOnce()
+    {
+        // One kill for a score, the rest by the pause menu's instant win; the speed-up comes just
+        // before the score would start counting, about 4 s after the victory popup appears.
+        string dir = GameRun.PreparedDataDir();
+        var aim = GameRun.Aim("KILLS 1", 120);
+        int looks = 400;
+        GameRun run = GameRun.Play(OpenLevel1 + "screen\n# aim\nclick _pauseButton\nclick _instaWin\nclick pausePopup/_backButton\n# won\n", dir, onMark: (mark, output) =>
+        {
+            if (mark == "aim") return aim(mark, output);
+            if (!GameRun.LastScreen(output).Contains("[victoryPopup]") && looks-- > 0) return "wait 0.02\nscreen\n# won\n";
+            return "wait 3.95\nclick _speedUpButton\n" + string.Concat(Enumerable.Repeat("wait 0.02\nscreen\n", 30));
+        });
+
+        string[] scores = System.Text.RegularExpressions.Regex.Matches(run.Output, @"textCounter/_text: Score:  (\d+)").Select(m => m.Groups[1].Value).ToArray();
+        Assert.NotEmpty(scores);
+        Assert.All(scores, score => Assert.Equal(scores[scores.Length - 1], score));
+    }
+
+    [Fact]
     public void ReplayingALevelPaysHalfItsReward()
     {
         string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = JArray.Parse(Passed(1)));
