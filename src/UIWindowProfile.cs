@@ -70,7 +70,13 @@ public class UIWindowProfile : UIWindow
                 Game.Send(new GameRecord(GameRecordType.None, "facebook_logout"));
                 Game.analyticsHelper.SendEvent(new AnalyticsEvent("facebook_logout") );
                         UpdateView();
-            } );
+            } )
+            .Catch( ex =>
+            {
+                Debug.LogError( ex.Message );
+                UpdateView();
+            } )
+            .Done();
 	}
 
     void UpdateView()

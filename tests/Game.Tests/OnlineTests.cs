@@ -82,6 +82,18 @@ public class OnlineTests
     }
 
     [Fact]
+    public void FacebookLogoutWithTheServerDownShowsTheLoginButton()
+    {
+        var server = new ApiServer();
+        string dir = GameRun.PreparedDataDir();
+        GameRun run = GameRun.Play("wait 12\nclick _profile\nwait 1\nclick _facebookLoginButton\nwait 2\n# server down\nclick _facebookLogoutButton\nwait 2\nscreen\n", dir,
+            onMark: (mark, output) => { server.Dispose(); return null; });
+
+        Assert.Contains("button _facebookLoginButton", GameRun.LastScreen(run.Output));
+        Assert.Contains("Request failed", run.Log);
+    }
+
+    [Fact]
     public void RankUpAfterAFacebookLoginShowsTheNewRank()
     {
         using (new ApiServer())
