@@ -22,6 +22,12 @@ public class MenuTests
         return (int)data["weaponsAmmo"]["weaponsAmmo"].Single(a => (int)a["weaponType"] == weaponType)["ammoCount"];
     }
 
+    /// <summary>The running game's WindowManager, for a direct call where no touch reaches.</summary>
+    private static dynamic Ui(Func<string, Type> game)
+    {
+        return game("Game, Game").GetProperty("ui").GetValue(null);
+    }
+
     [Fact]
     public void MapShowsStarsLocksAndTheCurrentLevel()
     {
@@ -165,6 +171,20 @@ public class MenuTests
     }
 
     [Fact]
+    public void NextSupplyCrateCountsDownOnlyOnceOpened()
+    {
+        // At the mark the hour to the next crate has passed, and the counter finishes as at its last tick.
+        string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = Stars(1, 2));
+        Func<string, Type> game = null;
+        GameRun run = GameRun.Play("wait 12\nclick openSupplyButton\nwait 1\nclick box\nwait 3\nclick popupBonus/_backButton\nwait 1\n# hour\nclick openSupplyButton\nwait 1\nscreen\nclick box\nwait 3\nscreen\n", dir,
+            before: type => game = type, onMark: (mark, output) => { Ui(game).main.bonusCounter.Finish(); return null; });
+
+        string[] screens = Screens(run);
+        Assert.DoesNotContain("Next supply in", screens[0]);
+        Assert.Contains("text nextSupply: Next supply in 59m", screens[1]);
+    }
+
+    [Fact]
     public void RanksListRankPopupAndTheNewRankAfterALevel()
     {
         string dir = GameRun.PreparedDataDir(d => d["starsPerLevel"] = Stars(Enumerable.Range(2, 13).ToArray()));
@@ -189,6 +209,22 @@ public class MenuTests
 
         Assert.Equal(2, (int)run.Data["earnedRanks"]);
         Assert.DoesNotContain("ArgumentOutOfRangeException", run.Log);
+    }
+
+    [Fact]
+    public void RankPopupRunsTheCloseCallbackItIsGiven()
+    {
+        string dir = GameRun.PreparedDataDir();
+        Func<string, Type> game = null;
+        bool closed = false;
+        GameRun.Play("wait 12\n# show\nwait 1\nclick rankPopup/_backButton\nwait 1\n", dir, before: type => game = type, onMark: (mark, output) =>
+        {
+            dynamic ranks = game("RanksConfig, Game").BaseType.GetProperty("instance").GetValue(null);
+            Ui(game).rankPopup.Show(false, ranks.ranks[1], false, (Action)(() => closed = true), null, null);
+            return null;
+        });
+
+        Assert.True(closed);
     }
 
     [Fact]
@@ -243,5 +279,24 @@ public class MenuTests
         Assert.Contains("AppsFlyer.trackRichEvent show_window_UIWindowShop", run.Log);
         Assert.Contains("Analytics.CustomEvent show_window_UIWindowShop", run.Log);
         Assert.Contains("FB.LogAppEvent show_window_UIWindowShop", run.Log);
+    }
+
+    [Fact]
+    public void OkNoPopupShownTwiceInABattleUnpausesWhenClosed()
+    {
+        // The back key opens this dialog only on Android; at the mark a second back press shows it again.
+        string dir = GameRun.PreparedDataDir();
+        Func<string, Type> game = null;
+        GameRun run = GameRun.Play("wait 12\nclick level(Clone)[0]\nwait 2\nclick nextButton\nwait 2\nclick nextButton\nwait 2\nclick popupLevelInfo/_okButton\nwait 6\n# back\nscreen\nclick popupOkNo/_noButton\nwait 1\nscreen\n", dir,
+            before: type => game = type, onMark: (mark, output) =>
+            {
+                for (int i = 0; i < 2; i++) Ui(game).popupOkNo.Show("Quit", "Quit the game?", null, null, null, "OK", null);
+                return null;
+            });
+
+        string[] screens = Screens(run);
+        Assert.Contains("(paused)", screens[0]);
+        Assert.Contains("[popupOkNo]", screens[0]);
+        Assert.DoesNotContain("(paused)", screens[1]);
     }
 }
