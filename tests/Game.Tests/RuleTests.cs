@@ -3,8 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Rules the jobs rest on, where a fault would go unseen in a battle: the damage
-/// fall-off of a blast, the aircraft's path along a spline, a quest's retry, the tab that a tab
-/// group reports, and the stacking and expiry of upgrades.</summary>
+/// fall-off of a blast, the twin boss's lasers, the aircraft's path along a spline and an enemy's
+/// along its nodes, a quest's retry, the boss's animations, the tab that a tab group reports, and
+/// the stacking, expiry and removal of upgrades.</summary>
 public class RuleTests
 {
     [Fact]
