@@ -329,53 +329,53 @@ public class Game : MonoBehaviour
         return val.ToString();
     }
 
-    IEnumerator Post(GameRecord gdtd)
+    IEnumerator Post(GameRecord record)
     {
         WWWForm form = new WWWForm();
-        form.AddField("entry.1311640597", gdtd.levelNumber);
-        form.AddField("entry.2103831708", gdtd.deviceId);
-        form.AddField("entry.1778604493", gdtd.action);
-        form.AddField("entry.1716590055", gdtd.ranks);
-        form.AddField("entry.1599800388", gdtd.stars);
+        form.AddField("entry.1311640597", record.levelNumber);
+        form.AddField("entry.2103831708", record.deviceId);
+        form.AddField("entry.1778604493", record.action);
+        form.AddField("entry.1716590055", record.ranks);
+        form.AddField("entry.1599800388", record.stars);
 
 
         // Totals are sent only when the record carries a nonzero delta of the same kind.
-        if (gdtd.coins != 0)
-            form.AddField("entry.1899942333", gdtd.totalCoins);
-        if (gdtd.upgradePoints != 0)
-            form.AddField("entry.1678673374", gdtd.totalUpgrades);
+        if (record.coins != 0)
+            form.AddField("entry.1899942333", record.totalCoins);
+        if (record.upgradePoints != 0)
+            form.AddField("entry.1678673374", record.totalUpgrades);
 
-        switch (gdtd.type)
+        switch (record.type)
         {
             case GameRecordType.LevelEnd:
-                form.AddField("entry.1467731179", I2S(gdtd.coins));
-                form.AddField("entry.1870671129", I2S(gdtd.upgradePoints));
-                form.AddField("entry.1089075218", I2S(gdtd.rocket1));
-                form.AddField("entry.1961060404", I2S(gdtd.rocket2));
-                form.AddField("entry.221447590", I2S(gdtd.emp));
+                form.AddField("entry.1467731179", I2S(record.coins));
+                form.AddField("entry.1870671129", I2S(record.upgradePoints));
+                form.AddField("entry.1089075218", I2S(record.rocket1));
+                form.AddField("entry.1961060404", I2S(record.rocket2));
+                form.AddField("entry.221447590", I2S(record.emp));
                 break;
             case GameRecordType.SpendCoins:
-                form.AddField("entry.1467731179", I2S(gdtd.coins));
+                form.AddField("entry.1467731179", I2S(record.coins));
                 break;
 
             case GameRecordType.SpendUpgradePoints:
-                form.AddField("entry.1870671129", I2S(gdtd.upgradePoints));
+                form.AddField("entry.1870671129", I2S(record.upgradePoints));
                 break;
             case GameRecordType.inAppPurchase:
-                form.AddField("entry.1467731179", I2S(gdtd.coins));
+                form.AddField("entry.1467731179", I2S(record.coins));
                 break;
             case GameRecordType.SupplyCrates:
-                form.AddField("entry.1467731179", I2S(gdtd.coins));
-                form.AddField("entry.1870671129", I2S(gdtd.upgradePoints));
-                form.AddField("entry.1089075218", I2S(gdtd.rocket1));
-                form.AddField("entry.1961060404", I2S(gdtd.rocket2));
+                form.AddField("entry.1467731179", I2S(record.coins));
+                form.AddField("entry.1870671129", I2S(record.upgradePoints));
+                form.AddField("entry.1089075218", I2S(record.rocket1));
+                form.AddField("entry.1961060404", I2S(record.rocket2));
                 break;
             case GameRecordType.PurchaseLifes:
-                form.AddField("entry.1467731179", I2S(gdtd.coins));
+                form.AddField("entry.1467731179", I2S(record.coins));
                 break;
             case GameRecordType.InsufficientFunds:
-                form.AddField("entry.1467731179", I2S(gdtd.coins));
-                form.AddField("entry.1870671129", I2S(gdtd.upgradePoints));
+                form.AddField("entry.1467731179", I2S(record.coins));
+                form.AddField("entry.1870671129", I2S(record.upgradePoints));
                 break;
             default:
                 Debug.LogError("unexpected data");
@@ -612,11 +612,11 @@ public class Game : MonoBehaviour
 
     IEnumerator ShakeScreenCoroutine(System.Action callback)
     {
-        CameraShaker cs = _mainCamera.GetComponent<CameraShaker>();
-        cs.enabled = true;
+        CameraShaker shaker = _mainCamera.GetComponent<CameraShaker>();
+        shaker.enabled = true;
 
-        yield return new WaitForSeconds(cs.shakeDuration);
-        cs.enabled = false;
+        yield return new WaitForSeconds(shaker.shakeDuration);
+        shaker.enabled = false;
 
         if(callback != null)
         {
@@ -780,7 +780,7 @@ public class Game : MonoBehaviour
 
     static object debugCaller = null;
 
-    public static void debug(string data, object caller)
+    public static void debug(string message, object caller)
     {
         if (!Game.ui.main.debugText.transform.parent.gameObject.activeSelf)
             Game.ui.main.debugText.transform.parent.gameObject.SetActive(true);
@@ -792,6 +792,6 @@ public class Game : MonoBehaviour
             Game.ui.main.debugText.text += "-----" + debugCaller + "\n";
         }
 
-        Game.ui.main.debugText.text += data + "\n";
+        Game.ui.main.debugText.text += message + "\n";
     }
 }
