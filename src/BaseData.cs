@@ -20,11 +20,11 @@ public class BaseDataList<TData, TClass> : BaseData where TClass : BaseDataList<
     public BaseDataList() { }
 
     public static TClass CreateEmpty() {
-        var obj = new TClass();
-        obj.Result = new List<TData>();
-        obj.Meta = new Meta();
+        var emptyList = new TClass();
+        emptyList.Result = new List<TData>();
+        emptyList.Meta = new Meta();
 
-        return obj;
+        return emptyList;
     }
 }
 

@@ -33,9 +33,9 @@ public class Chest : MonoBehaviour
     /// Random.Range with ints excludes the maximum, so maxReward itself is never rolled; the result
     /// is rounded up after scaling.
     /// </summary>
-    private int getRandomRangeReward(int minReward, int maxReward, float multiplayer = 1f)
+    private int getRandomRangeReward(int minReward, int maxReward, float multiplier = 1f)
     {
-        return Mathf.CeilToInt(Random.Range(minReward, maxReward) * multiplayer);
+        return Mathf.CeilToInt(Random.Range(minReward, maxReward) * multiplier);
     }
 
     /// <summary>

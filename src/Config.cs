@@ -34,11 +34,11 @@ public class Config<T> where T : class, new() {
 		if (Game.Override()) {
 			Import(configName) ;
 		} else {
-			TextAsset text = Resources.Load(configName) as TextAsset;
-			if (text != null) {
+			TextAsset configAsset = Resources.Load(configName) as TextAsset;
+			if (configAsset != null) {
 				// Replaces the default object, so fields absent from the JSON take the initializer
 				// values in their declarations.
-				_instance = JsonConvert.DeserializeObject<T>(text.text);
+				_instance = JsonConvert.DeserializeObject<T>(configAsset.text);
 			}
 		}
     }

@@ -65,7 +65,7 @@ public class Player
     /// </summary>
     private int UpdateLifeRecoveredAt(int penalty = 0)
     {
-        var previousRecoveredAt = UnixTimestamp.GetTotalSeconds();
+        var now = UnixTimestamp.GetTotalSeconds();
         Game.data.lifeRecoveredAt = UnixTimestamp.GetTotalSeconds() - penalty;
 
         // Hearts saved in prefs below 5 while lives are now full means a refill just finished, so
@@ -76,7 +76,7 @@ public class Player
             _isAnimateAllHearts = true;
         }
 
-        return previousRecoveredAt;
+        return now;
     }
 
     /// <summary>

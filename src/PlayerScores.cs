@@ -50,8 +50,8 @@ public class PlayerScores {
 		}
         // From the 3rd hit in a row on, the score is singleHitScore × multiplier^(hits−3), rounded
         // up. With a base of 10 and ×1.5, the 5th hit gives 10×2.25=22.5, which rounds up to 23.
-        int kills = Mathf.CeilToInt(Config<BonusConfigs>.instance.singleHitScore*Mathf.Pow(Config<BonusConfigs>.instance.hitsInARowMultiplier,(hitsInARow-MIN_HITS_IN_A_ROW)));
-        levelScores += kills;
+        int hitScore = Mathf.CeilToInt(Config<BonusConfigs>.instance.singleHitScore*Mathf.Pow(Config<BonusConfigs>.instance.hitsInARowMultiplier,(hitsInARow-MIN_HITS_IN_A_ROW)));
+        levelScores += hitScore;
         // After the level ends, the high score keeps tracking later points.
         if (isLevelEnded) {
             updateHighScores();

@@ -58,8 +58,8 @@ public class RanksManager
 		
 		int sessionStars = questResults.Count(x=>x.isCompleted);
 		
-		StarsPerLevel bd = Game.data.starsPerLevel.FirstOrDefault(x=>x.levelNumber==level.getConfig().number);
-		if (bd == null)
+		StarsPerLevel levelStars = Game.data.starsPerLevel.FirstOrDefault(x=>x.levelNumber==level.getConfig().number);
+		if (levelStars == null)
 		{
 			// The first level ever cleared adds no stars to the rank count, but its stars are
 			// still recorded.
@@ -69,10 +69,10 @@ public class RanksManager
 			}
 			Game.data.starsPerLevel.Add(new StarsPerLevel() {levelNumber=level.getConfig().number, stars=sessionStars});
 		}
-		else if(bd.stars < sessionStars)
+		else if(levelStars.stars < sessionStars)
 		{
-			addStars(sessionStars-bd.stars);
-			bd.stars=sessionStars;
+			addStars(sessionStars-levelStars.stars);
+			levelStars.stars=sessionStars;
 		}
 	}
 

@@ -16,9 +16,9 @@ public class UpgradeFactory : MonoBehaviour {
 	/// </summary>
 	public void Init(){
 		instance = this;	
-		var text = Resources.Load("UpgradesConfig") as TextAsset;
-		if(text != null){
-			config = JsonConvert.DeserializeObject<UpgradesConfig>(text.text);	
+		var configAsset = Resources.Load("UpgradesConfig") as TextAsset;
+		if(configAsset != null){
+			config = JsonConvert.DeserializeObject<UpgradesConfig>(configAsset.text);	
 		}
 	}
 
