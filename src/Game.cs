@@ -213,7 +213,7 @@ public class Game : MonoBehaviour
         {
             // The inspector allows 0 to 4, but assignments through this property are clamped to
             // 0..1. Listeners receive the clamped value.
-            _instance._speed = Mathf.Clamp(value, (float)0.0, (float)1.0);
+            _instance._speed = Mathf.Clamp(value, 0f, 1f);
             if (SpeedChanged != null)
             {
                 SpeedChanged(_instance._speed);
@@ -587,11 +587,11 @@ public class Game : MonoBehaviour
     {
         // Matches within ±0.1 of each ratio: 16/9 ≈ 1.78 and 13/6 ≈ 2.17. Any other aspect,
         // including tablets, falls back to 4:3.
-        if (Math.Abs(mainCamera.aspect - 16.0f / 9.0f) < (float)0.1)
+        if (Math.Abs(mainCamera.aspect - 16.0f / 9.0f) < 0.1f)
         {
             return ScreenAspects.ratio_16x9;
         }
-        if (Math.Abs(mainCamera.aspect - 13.0f / 6.0f) < (float)0.1)
+        if (Math.Abs(mainCamera.aspect - 13.0f / 6.0f) < 0.1f)
         {
             return ScreenAspects.ratio_iPhoneX;
         }
