@@ -26,8 +26,7 @@ public class UpgradeFactory : MonoBehaviour {
 		var upgrade = config.upgrades.FirstOrDefault(x => x.upgradeNameId == upgradeNameId);
 		if (upgrade != null){
 		    // The second argument is passed as null.
-		    Upgrade playerUpgrade = new Upgrade(upgrade, null);
-			return playerUpgrade;
+		    return new Upgrade(upgrade, null);
 		}
 		
 		Debug.LogError("Upgrade not found: " + upgradeNameId);
