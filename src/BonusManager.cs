@@ -23,7 +23,7 @@ public class BonusManager
         }
 
         Game.notificationManager.SendLocal(waitDuration, "Tower One",
-            STRING.Get(StringIDs.notification_supply.ToString()), 40004);
+            STRING.Get(StringIDs.notification_supply.ToString()), Game.Supply);
         return waitDuration;
     }
 

@@ -754,7 +754,7 @@ public class Game : MonoBehaviour
         {
             // Animates the hearts only when lives went from under 5 to full while the app was
             // away.
-            if (PlayerPrefs.GetInt("hearts") < 5 && data.lives == 5)
+            if (PlayerPrefs.GetInt("hearts") < GameData.MaxLives && data.lives == GameData.MaxLives)
             {
                 ui.resources.uiLivesPanel.animateAllHearts();
                 PlayerPrefs.SetInt("hearts", data.lives);

@@ -32,7 +32,7 @@ public class Player
     /// </summary>
     public int lifeRespawnIn()
     {
-        return 300 - (UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt());
+        return GameData.LifeRecoverTime - (UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt());
     }
 
     public bool isAnimateAllHearts
@@ -70,8 +70,8 @@ public class Player
 
         // Hearts saved in prefs below 5 while lives are now full means a refill just finished, so
         // all hearts get animated.
-        if (PlayerPrefs.GetInt("hearts") < 5 &&
-            (int) Game.data.lives == 5)
+        if (PlayerPrefs.GetInt("hearts") < GameData.MaxLives &&
+            (int) Game.data.lives == GameData.MaxLives)
         {
             _isAnimateAllHearts = true;
         }
@@ -87,13 +87,13 @@ public class Player
     {
         // Runs only when at least one full period has passed; lives above 5 from other sources are
         // left alone.
-        if ((int) Game.data.lives > 5 ||
+        if ((int) Game.data.lives > GameData.MaxLives ||
             !Mathf.Approximately(lives01(), 1f))
         {
             return;
         }
 
-        if ((int) Game.data.lives < 5 && OnLifesUp != null)
+        if ((int) Game.data.lives < GameData.MaxLives && OnLifesUp != null)
         {
             OnLifesUp();
         }
@@ -102,13 +102,13 @@ public class Player
         // Adds one life per elapsed period; e.g. 700 s gives two lives and leaves 100 s toward the
         // third.
         data.lives = (int) data.lives +
-            (UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt()) / 300;
+            (UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt()) / GameData.LifeRecoverTime;
 
-        LifeNotificationSended = (int) Game.data.lives == 5;
+        LifeNotificationSended = (int) Game.data.lives == GameData.MaxLives;
 
         // Recomputes elapsed time after the lives change; the remainder of 300 becomes the
         // penalty.
-        UpdateLifeRecoveredAt((UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt()) % 300);
+        UpdateLifeRecoveredAt((UnixTimestamp.GetTotalSeconds() - getLifeRecoveredAt()) % GameData.LifeRecoverTime);
 
         // The hearts reminder is rescheduled from the new recovery time.
         updateLifeNotification();
@@ -117,9 +117,9 @@ public class Player
     public void HardRecoverLives()
     {
         Game.ui.resources.uiLivesPanel.animateAllHearts();
-        Game.data.lives = 5;
+        Game.data.lives = GameData.MaxLives;
 
-        Game.notificationManager.CancelNotification(20002);
+        Game.notificationManager.CancelNotification(Game.LivesRecovered);
 
         UpdateLifeRecoveredAt();
     }
@@ -130,7 +130,7 @@ public class Player
     /// </summary>
     public void RemoveLife()
     {
-        if ((int) Game.data.lives == 5)
+        if ((int) Game.data.lives == GameData.MaxLives)
         {
             UpdateLifeRecoveredAt();
         }
@@ -143,9 +143,9 @@ public class Player
 
     private void updateLifeNotification()
     {
-        Game.notificationManager.CancelNotification(20002);
+        Game.notificationManager.CancelNotification(Game.LivesRecovered);
 
-        if ((int) Game.data.lives >= 5)
+        if ((int) Game.data.lives >= GameData.MaxLives)
         {
             return;
         }
@@ -154,12 +154,12 @@ public class Player
         // missing heart, plus a small delay; e.g. 2 lives with 120 s left gives 120 + 2*300 + 3 =
         // 723.
         var waitDuration = lifeRespawnIn() +
-                           (5 -
+                           (GameData.MaxLives -
                             (
                                 (int) Game.data.lives +
-                                1)) * 300 + NOTIFICATION_DELAY;
+                                1)) * GameData.LifeRecoverTime + NOTIFICATION_DELAY;
         Game.notificationManager.SendLocal(waitDuration, "Tower One",
-            STRING.Get(StringIDs.notification_hearts.ToString()), 20002);
+            STRING.Get(StringIDs.notification_hearts.ToString()), Game.LivesRecovered);
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ public class Player
     
     public void addLife()
     {
-        if ((int) Game.data.lives >= 5)
+        if ((int) Game.data.lives >= GameData.MaxLives)
         {
             return;
         }
