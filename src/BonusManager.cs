@@ -22,7 +22,7 @@ public class BonusManager
             waitDuration = updateWaitDuration();
         }
 
-        Game.notificationManager.SendLocal(waitDuration, "Tower One",
+        Game.notificationManager.SendLocal(waitDuration, StringConstants.GAME_TITLE,
             STRING.Get(StringIDs.notification_supply.ToString()), Game.Supply);
         return waitDuration;
     }

@@ -158,7 +158,7 @@ public class Player
                             (
                                 (int) Game.data.lives +
                                 1)) * GameData.LifeRecoverTime + NOTIFICATION_DELAY;
-        Game.notificationManager.SendLocal(waitDuration, "Tower One",
+        Game.notificationManager.SendLocal(waitDuration, StringConstants.GAME_TITLE,
             STRING.Get(StringIDs.notification_hearts.ToString()), Game.LivesRecovered);
     }
 

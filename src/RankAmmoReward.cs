@@ -9,7 +9,7 @@ public class RankAmmoReward : MonoBehaviour {
     {
         // The emp weapon uses the emp_avatar sprite rather than one named emp.
         if (weapon == "emp")
-            weapon = "emp_avatar";
+            weapon = StringConstants.EMP_AVATAR_SPRITENAME;
         _weaponIcon.sprite = SpriteHolder.GetSprite(weapon);
         _ammoText.text = "+" + ammo;
     }

@@ -13,19 +13,19 @@ public static class UnlockManager
 
     static UnlockManager()
     {
-        unlockNames.Add(UnlockList.Unlock01, "player_basic_rocket");
-        unlockNames.Add(UnlockList.Unlock02, "player_freezer_rocket");
-        unlockNames.Add(UnlockList.Unlock03, "Heavy Rocket");
-        unlockNames.Add(UnlockList.Unlock04, "player_emp");
-        unlockNames.Add(UnlockList.Unlock05, "tornado");
-        unlockNames.Add(UnlockList.Unlock06, "bomb");
+        unlockNames.Add(UnlockList.Unlock01, StringConstants.UNLOCK_01);
+        unlockNames.Add(UnlockList.Unlock02, StringConstants.UNLOCK_02);
+        unlockNames.Add(UnlockList.Unlock03, StringConstants.UNLOCK_03);
+        unlockNames.Add(UnlockList.Unlock04, StringConstants.UNLOCK_04);
+        unlockNames.Add(UnlockList.Unlock05, StringConstants.UNLOCK_05);
+        unlockNames.Add(UnlockList.Unlock06, StringConstants.UNLOCK_06);
 
         
-        unlockNames.Add(UnlockList.Unlock10, "player_shield");
-        unlockNames.Add(UnlockList.Unlock11, "player_minigun");
-        unlockNames.Add(UnlockList.Unlock12, "Radar");
-        unlockNames.Add(UnlockList.Unlock13, "Reinforcements");
-        unlockNames.Add(UnlockList.Unlock14, "player_tower");
+        unlockNames.Add(UnlockList.Unlock10, StringConstants.UNLOCK_10);
+        unlockNames.Add(UnlockList.Unlock11, StringConstants.UNLOCK_11);
+        unlockNames.Add(UnlockList.Unlock12, StringConstants.UNLOCK_12);
+        unlockNames.Add(UnlockList.Unlock13, StringConstants.UNLOCK_13);
+        unlockNames.Add(UnlockList.Unlock14, StringConstants.UNLOCK_14);
 
         unlockWeaponTypes.Add(UnlockList.Unlock01, WeaponType.Rocket0);
         unlockWeaponTypes.Add(UnlockList.Unlock02, WeaponType.Rocket1);

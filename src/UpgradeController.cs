@@ -18,7 +18,7 @@ public class UpgradeController
 		_holder = holder;
 		
 		upgrades = new List<Upgrade>();
-		if (targetName != null && targetName.Contains("player_"))
+		if (targetName != null && targetName.Contains(StringConstants.PLAYER_PREFIX))
         {
             Game.DataLoaded += OnDataLoaded;
             if (Game.DataIsReady)
