@@ -22,8 +22,8 @@ public class BonusManager
             waitDuration = updateWaitDuration();
         }
 
-        Game.notificationManager.SendLocal(waitDuration, "Tower One",
-            STRING.Get(StringIDs.notification_supply.ToString()), 40004);
+        Game.notificationManager.SendLocal(waitDuration, StringConstants.GAME_TITLE,
+            STRING.Get(StringIDs.notification_supply.ToString()), Game.Supply);
         return waitDuration;
     }
 

@@ -16,9 +16,9 @@ public class UpgradeFactory : MonoBehaviour {
 	/// </summary>
 	public void Init(){
 		instance = this;	
-		var text = Resources.Load("UpgradesConfig") as TextAsset;
-		if(text != null){
-			config = JsonConvert.DeserializeObject<UpgradesConfig>(text.text);	
+		var configAsset = Resources.Load("UpgradesConfig") as TextAsset;
+		if(configAsset != null){
+			config = JsonConvert.DeserializeObject<UpgradesConfig>(configAsset.text);	
 		}
 	}
 
@@ -26,8 +26,7 @@ public class UpgradeFactory : MonoBehaviour {
 		var upgrade = config.upgrades.FirstOrDefault(x => x.upgradeNameId == upgradeNameId);
 		if (upgrade != null){
 		    // The second argument is passed as null.
-		    Upgrade playerUpgrade = new Upgrade(upgrade, null);
-			return playerUpgrade;
+		    return new Upgrade(upgrade, null);
 		}
 		
 		Debug.LogError("Upgrade not found: " + upgradeNameId);
