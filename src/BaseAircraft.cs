@@ -4,7 +4,6 @@ using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using Color = UnityEngine.Color;
 using Random = UnityEngine.Random;
-using Git4Unity = UnityEngine.Gizmos;
 using Rigidbody2D = UnityEngine.Rigidbody2D;
 using UnityEngine;
 using UnityEngine.UI;
@@ -150,8 +149,8 @@ public class BaseAircraft : MonoBehaviour, IModPropertyHolder, IAircraft, IDamag
             var t = i * 10f / 100f;
             var nextPos = spline.GetHermiteAtTime(t);
             var dist = (nextPos - previous).magnitude * 2;
-            Git4Unity.color = new Color(dist, 0, 0, 1f);
-            Git4Unity.DrawLine(previous, nextPos);
+            Gizmos.color = new Color(dist, 0, 0, 1f);
+            Gizmos.DrawLine(previous, nextPos);
 
             previous = nextPos;
         }
