@@ -168,10 +168,10 @@ public class AircraftBoss : BaseAircraft
     /// </summary>
     private void OnMaxHpChanged()
     {
-        var p = hp;
-        var m = hpMax;
+        var oldHp = hp;
+        var oldHpMax = hpMax;
         hpMax = maxHp.IntValue;
-        hp = (p * hpMax) / m;
+        hp = (oldHp * hpMax) / oldHpMax;
     }
 
     /// <summary>

@@ -127,8 +127,8 @@ public class AircraftImproved : BaseAircraft
                     return;
                 }
 
-                GameObject p = ParticlesFactory.CreateParticles(sourceWeapon.explosionParticle);
-                p.transform.position = transform.position;
+                GameObject explosion = ParticlesFactory.CreateParticles(sourceWeapon.explosionParticle);
+                explosion.transform.position = transform.position;
 
                 StopAllCoroutines();
                 if (source != null)
@@ -164,10 +164,10 @@ public class AircraftImproved : BaseAircraft
 
     private void OnMaxHpChanged()
     {
-        var p = hp;
-        var m = hpMax;
+        var oldHp = hp;
+        var oldHpMax = hpMax;
         hpMax = maxHp.IntValue;
-        hp = (p * hpMax) / m;
+        hp = (oldHp * hpMax) / oldHpMax;
     }
 
     protected override void Fire()
@@ -355,11 +355,11 @@ public class AircraftImproved : BaseAircraft
 
             float angleTmp = offset.x;
             float shift = (angleTmp + movementAngle) % 360;
-            float alpha = offset.y;
+            float radius = offset.y;
             realPos += dPos;
 
-            float X = realPos.x + alpha * Mathf.Cos(shift * Mathf.Deg2Rad);
-            float Y = realPos.y + alpha * Mathf.Sin(shift * Mathf.Deg2Rad);
+            float X = realPos.x + radius * Mathf.Cos(shift * Mathf.Deg2Rad);
+            float Y = realPos.y + radius * Mathf.Sin(shift * Mathf.Deg2Rad);
             Vector3 finalPos = new Vector3(X, Y, transform.position.z);
 
             transform.position = finalPos;

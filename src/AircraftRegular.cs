@@ -236,15 +236,14 @@ public class AircraftRegular : BaseAircraft
 
         var perFrameTime = Time.deltaTime * movementSpeed * multipliedSpeed;
         int safety = 0;
-        float distanceSq = 0;
+        float sampledDistance = 0;
         // Steps time forward until the sampled point actually differs from the current one,
         // because a zero distance would divide by zero below; gives up after 25 tries and skips
         // this frame's move.
-        while (distanceSq == 0)
+        while (sampledDistance == 0)
         {
             nextPos = spline.GetHermiteAtTime(currentTime + perFrameTime);
-            // Despite its name this is a plain distance, not a square.
-            distanceSq = Vector3.Distance(nextPos, realPos);
+            sampledDistance = Vector3.Distance(nextPos, realPos);
 
             if (currentTime >= spline.nodes[_currentIndex + 1].Time)
             {
@@ -258,7 +257,7 @@ public class AircraftRegular : BaseAircraft
                     currentTime = 0;
                 }
             }
-            if (distanceSq == 0)
+            if (sampledDistance == 0)
                 currentTime += perFrameTime;
             safety++;
             if (safety == 25)
@@ -316,7 +315,7 @@ public class AircraftRegular : BaseAircraft
 
         // Advances spline time by the ratio of distance travelled to distance sampled, keeping the
         // sample parameter in step with real movement.
-        currentTime += perFrameTime * (movementDelta.magnitude / distanceSq);
+        currentTime += perFrameTime * (movementDelta.magnitude / sampledDistance);
         // When the main UI is visible, aircraft and their projectiles are cleared.
         if (Game.ui.main.isVisible)
         {
