@@ -58,8 +58,7 @@ public class AircraftImproved : BaseAircraft
             currentTime = currentTimeParam;
         }
 
-        Vector2? startPosition = spline.GetHermiteAtTime(currentTime);
-        Vector2 pos = (Vector2)startPosition;
+        Vector2 pos = spline.GetHermiteAtTime(currentTime);
         realPos = pos;
 
         Vector3 position = new Vector3(realPos.x, realPos.y, z);
@@ -313,8 +312,7 @@ public class AircraftImproved : BaseAircraft
         // up for this frame after 25 tries.
         while (deltaMagnitude == 0)
         {
-            Vector2 localPos = spline.GetHermiteAtTime(currentTime + deltaTime);
-            nextPos = localPos;
+            nextPos = spline.GetHermiteAtTime(currentTime + deltaTime);
             deltaMagnitude = Vector3.Distance(nextPos, realPos);
             if (currentTime >= spline.nodes[_currentIndex + 1].Time)
             {

@@ -60,7 +60,7 @@ public class AircraftRegular : BaseAircraft
         Vector2 startingPosition = spline.GetHermiteAtTime(currentTime);
 
         this.realPos = startingPosition;
-        var startPosition = new Vector3(startingPosition.x, startingPosition.y, (float)z);
+        var startPosition = new Vector3(startingPosition.x, startingPosition.y, z);
         transform.position = startPosition;
 
         this.realPos = startingPosition;

@@ -11,7 +11,7 @@ public class TrueAircraftSpawner : MonoBehaviour
 		// a random angle up to ±MaxRotation.
 		bool inverted = (customSpline.allowFlip && UnityEngine.Random.Range(0f, 1f) < 0.5f);
 		float mr = customSpline.MaxRotation;
-		SplineHolder holder = (SplineHolder)Instantiate(customSpline, customSpline.transform.position, Quaternion.Euler(0, inverted ? 180 : 0, UnityEngine.Random.Range(-mr, mr)));
+		SplineHolder holder = Instantiate(customSpline, customSpline.transform.position, Quaternion.Euler(0, inverted ? 180 : 0, UnityEngine.Random.Range(-mr, mr)));
 		Transform[] transforms = holder.GetTransforms();
 		SplineInterpolator ai = new SplineInterpolator();
 		// The transforms come from the rotated copy and are applied to the original holder, after
