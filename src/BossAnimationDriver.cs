@@ -27,7 +27,7 @@ public class BossAnimationDriver : MonoBehaviour
     [SerializeField]
     private Animator AnimatorBoss;
 
-    private int r;
+    private int _deathVariant;
 
 
     private float _roll
@@ -128,9 +128,9 @@ public class BossAnimationDriver : MonoBehaviour
         if (dead == true)
         {
             // Range(0,3) yields 0, 1 or 2 only, so the default case is never reached.
-            r = UnityEngine.Random.Range(0, 3);
+            _deathVariant = UnityEngine.Random.Range(0, 3);
             dead = false;
-            switch (r)
+            switch (_deathVariant)
             {
                 case 0:
                     {

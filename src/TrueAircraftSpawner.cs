@@ -10,15 +10,15 @@ public class TrueAircraftSpawner : MonoBehaviour
 		// Half the time it is mirrored about Y, if the spline allows flipping, and it is tilted by
 		// a random angle up to ±MaxRotation.
 		bool inverted = (customSpline.allowFlip && UnityEngine.Random.Range(0f, 1f) < 0.5f);
-		float mr = customSpline.MaxRotation;
-		SplineHolder holder = Instantiate(customSpline, customSpline.transform.position, Quaternion.Euler(0, inverted ? 180 : 0, UnityEngine.Random.Range(-mr, mr)));
+		float maxRotation = customSpline.MaxRotation;
+		SplineHolder holder = Instantiate(customSpline, customSpline.transform.position, Quaternion.Euler(0, inverted ? 180 : 0, UnityEngine.Random.Range(-maxRotation, maxRotation)));
 		Transform[] transforms = holder.GetTransforms();
-		SplineInterpolator ai = new SplineInterpolator();
+		SplineInterpolator interpolator = new SplineInterpolator();
 		// The transforms come from the rotated copy and are applied to the original holder, after
 		// which the copy is destroyed.
-		customSpline.SetupSplineInterpolator(ai, transforms);
+		customSpline.SetupSplineInterpolator(interpolator, transforms);
 		Destroy(holder.gameObject);
-		return ai;
+		return interpolator;
 	}
 
     public SplineHolder CreateSplineHolder(AircraftConfig config)
@@ -34,23 +34,23 @@ public class TrueAircraftSpawner : MonoBehaviour
         int enemyId = Game.TrueLevelManager.currentLevel.totalEnemiesSpawned;
         
         SplineHolder holder = null;
-        SplineInterpolator ai;
+        SplineInterpolator interpolator;
 
         if (leader == null && splineHolder == null)
         {
             holder = CreateSplineHolder(aircraftConfig);
 
-            ai = GetRandomSplineInterpolator(holder);
+            interpolator = GetRandomSplineInterpolator(holder);
         }
         else if (leader == null)
         {
             holder = splineHolder;
-            ai = GetRandomSplineInterpolator(holder);
+            interpolator = GetRandomSplineInterpolator(holder);
         }
         else
         {
             // A follower shares its leader's interpolator object, so both fly the same path.
-            ai = leader.spline;
+            interpolator = leader.spline;
         }
 
         // A holder passed in by the caller is destroyed here too, so the caller can't reuse it.
@@ -70,7 +70,7 @@ public class TrueAircraftSpawner : MonoBehaviour
 
         
 
-        enemy.InitializeAircraft(aircraftConfig, ai, enemyId, currentTime);
+        enemy.InitializeAircraft(aircraftConfig, interpolator, enemyId, currentTime);
         return enemy;
     }
 
@@ -87,9 +87,9 @@ public class TrueAircraftSpawner : MonoBehaviour
 
         SplineHolder holder = CreateSplineHolder(config);
 
-        SplineInterpolator ai = GetRandomSplineInterpolator(holder);
+        SplineInterpolator interpolator = GetRandomSplineInterpolator(holder);
 
-        enemy.InitializeAircraft(config, ai, z, 0);
+        enemy.InitializeAircraft(config, interpolator, z, 0);
 
         if (holder != null)
         {
