@@ -58,8 +58,7 @@ public class AircraftImproved : BaseAircraft
             currentTime = currentTimeParam;
         }
 
-        Vector2? startPosition = spline.GetHermiteAtTime(currentTime);
-        Vector2 pos = (Vector2)startPosition;
+        Vector2 pos = spline.GetHermiteAtTime(currentTime);
         realPos = pos;
 
         Vector3 position = new Vector3(realPos.x, realPos.y, z);
@@ -127,8 +126,8 @@ public class AircraftImproved : BaseAircraft
                     return;
                 }
 
-                GameObject p = ParticlesFactory.CreateParticles(sourceWeapon.explosionParticle);
-                p.transform.position = transform.position;
+                GameObject explosion = ParticlesFactory.CreateParticles(sourceWeapon.explosionParticle);
+                explosion.transform.position = transform.position;
 
                 StopAllCoroutines();
                 if (source != null)
@@ -164,10 +163,10 @@ public class AircraftImproved : BaseAircraft
 
     private void OnMaxHpChanged()
     {
-        var p = hp;
-        var m = hpMax;
+        var oldHp = hp;
+        var oldHpMax = hpMax;
         hpMax = maxHp.IntValue;
-        hp = (p * hpMax) / m;
+        hp = (oldHp * hpMax) / oldHpMax;
     }
 
     protected override void Fire()
@@ -313,8 +312,7 @@ public class AircraftImproved : BaseAircraft
         // up for this frame after 25 tries.
         while (deltaMagnitude == 0)
         {
-            Vector2 localPos = spline.GetHermiteAtTime(currentTime + deltaTime);
-            nextPos = localPos;
+            nextPos = spline.GetHermiteAtTime(currentTime + deltaTime);
             deltaMagnitude = Vector3.Distance(nextPos, realPos);
             if (currentTime >= spline.nodes[_currentIndex + 1].Time)
             {
@@ -355,11 +353,11 @@ public class AircraftImproved : BaseAircraft
 
             float angleTmp = offset.x;
             float shift = (angleTmp + movementAngle) % 360;
-            float alpha = offset.y;
+            float radius = offset.y;
             realPos += dPos;
 
-            float X = realPos.x + alpha * Mathf.Cos(shift * Mathf.Deg2Rad);
-            float Y = realPos.y + alpha * Mathf.Sin(shift * Mathf.Deg2Rad);
+            float X = realPos.x + radius * Mathf.Cos(shift * Mathf.Deg2Rad);
+            float Y = realPos.y + radius * Mathf.Sin(shift * Mathf.Deg2Rad);
             Vector3 finalPos = new Vector3(X, Y, transform.position.z);
 
             transform.position = finalPos;
