@@ -12,7 +12,7 @@ public class AidBoxProjectile : Projectile
     {
         weapon = weaponParam;
         // Lives one full cooldown plus 7 s. Example: an 8 s cooldown gives 15 s.
-        livingTime = weaponParam.getMaxCooldown() + 7;
+        livingTime = weaponParam.getMaxCooldown() + RemoveTimer;
 
 
         // Records the weapon, not the box, in the level's leftover list.

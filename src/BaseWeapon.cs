@@ -72,7 +72,7 @@ public class WeaponAmmoList
         // Above 5 basic rockets, the low-ammo HUD warning and the alarm are cleared.
         if ( wt == WeaponType.Rocket0 )
         {
-            if (getAmmoByType( wt ) > 5)
+            if (getAmmoByType( wt ) > ProjectileWeapon.ammoThreshold)
             {
                 Game.ui.hud.landscapePanel.lowAmmo.SetActive( false );
                 Game.sound.StopAmmoAlarm();

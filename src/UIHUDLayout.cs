@@ -382,7 +382,7 @@ public class UIHUDLayout : MonoBehaviour
         if (Game.TrueLevelManager.currentLevel != null && !isFirstWaveShown && Game.TrueLevelManager.currentLevel.getConfig().duration == -1)
         {
             isFirstWaveShown = true;
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(WAVE_MESSAGE_DELAY);
         }
     }
 
@@ -407,7 +407,7 @@ public class UIHUDLayout : MonoBehaviour
                 }
                 // Each hit restarts the pip's two-second visible time without starting a second
                 // pip coroutine.
-                _pipTimer = 2f;
+                _pipTimer = MAX_PIP_TIMER;
             }
         }
     }
@@ -477,7 +477,7 @@ public class UIHUDLayout : MonoBehaviour
     private IEnumerator showHpDrop()
     {
         _hpDrop.gameObject.SetActive(value: true);
-        _pipTimer = 2f;
+        _pipTimer = MAX_PIP_TIMER;
         while (_pipTimer > 0f)
         {
             _pipTimer -= Time.deltaTime;
