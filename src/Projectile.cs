@@ -50,7 +50,7 @@ public class Projectile : MonoBehaviour
 	/// </summary>
 	protected void CheckCombos(Collider2D[] hits)
 	{
-		int hitsNum = 0;
+		int killCount = 0;
 		int totalCoins = 0;
 
 		foreach (var hit in hits)
@@ -61,27 +61,27 @@ public class Projectile : MonoBehaviour
 			var enemy = hit.GetComponent<BaseAircraft>();
 			if (enemy != null && enemy.hp <= 0)
 			{
-				hitsNum++;
+				killCount++;
 				totalCoins += enemy.config.coins;
 			}
 		}
 
-		if (hitsNum > 1)
+		if (killCount > 1)
 		{
 			// Only the "regular" and "special" groups are recorded; other groups are ignored.
 			switch (weapon.statisticsGroup)
 			{
 				case "regular":
 					Game.QuestManager.UpdateQuests(new QuestConfig() { questType = QuestType.MakeComboKills, numericQParam = 1 });
-					Game.ui.hud.HudComboKills.display(Camera.main.WorldToViewportPoint(transform.position), hitsNum, totalCoins);
+					Game.ui.hud.HudComboKills.display(Camera.main.WorldToViewportPoint(transform.position), killCount, totalCoins);
 					if (!Game.TrueLevelManager.isEndlessLevel)
 					{
 						Game.data.comboHits++;
-						Game.playerScores.addComboScores(hitsNum);
+						Game.playerScores.addComboScores(killCount);
 					}else
 					{
 						Game.data.comboKillsEndless++;
-						Game.playerEndlessScores.addComboScores(hitsNum);
+						Game.playerEndlessScores.addComboScores(killCount);
 					}
 					break;
 				case "special":
@@ -95,18 +95,18 @@ public class Projectile : MonoBehaviour
 	{
 		if (tag != "Player") return;
 
-		bool isMiss = false;
+		bool isHit = false;
 
 		foreach (var hit in hits)
 		{
 			if (!hit.CompareTag(tag) || hits.Length == 0)
 			{
-				isMiss = true;
+				isHit = true;
 				break;
 			}
 		}
 
-		if (!isMiss)
+		if (!isHit)
 		{
 			Game.playerScores.hitsInARow = 0;
 			Game.QuestManager.UpdateQuests(new QuestConfig() { questType = QuestType.DontMissAnyShot });
