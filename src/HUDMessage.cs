@@ -25,9 +25,9 @@ public class HUDMessage : MonoBehaviour
 	/// <summary>
 	/// Stays false until the first display records the content's layout from the scene.
 	/// </summary>
-	private bool					isFirstDisplay = false;
+	private bool					isLayoutRecorded = false;
 	private const float				HUD_MESSAGE_DURATION = 1.5f;
-	private Coroutine				_displaMessage;
+	private Coroutine				_hideMessageCoroutine;
 	private Vector2					_pivot;
 	private Vector2					_anchorMin;
 	private Vector2					_anchorMax;
@@ -85,14 +85,14 @@ public class HUDMessage : MonoBehaviour
 	{
 		// Later calls restore the recorded layout, so edge adjustments from a previous call do not
 		// carry over.
-		if (isFirstDisplay == false)
+		if (isLayoutRecorded == false)
 		{
 			_pivot = _content.GetComponent<RectTransform>().pivot;
 			_anchorMin = _content.GetComponent<RectTransform>().anchorMin;
 			_anchorMax = _content.GetComponent<RectTransform>().anchorMax;
 			_anchoredPosition = _content.GetComponent<RectTransform>().anchoredPosition;
 
-			isFirstDisplay = true;
+			isLayoutRecorded = true;
 		}
 		else
 		{
@@ -146,9 +146,9 @@ public class HUDMessage : MonoBehaviour
 		_content.SetActive(true);
 		
 		// Restarting the timer gives each display the full 1.5 seconds.
-		if (_displaMessage != null)
-			StopCoroutine(_displaMessage);
-		_displaMessage = StartCoroutine(hideMessage());
+		if (_hideMessageCoroutine != null)
+			StopCoroutine(_hideMessageCoroutine);
+		_hideMessageCoroutine = StartCoroutine(hideMessage());
 	}
 
 	private IEnumerator hideMessage()
@@ -164,8 +164,8 @@ public class HUDMessage : MonoBehaviour
 
 	public void disable()
 	{
-		if (_displaMessage != null)
-			StopCoroutine(_displaMessage);
+		if (_hideMessageCoroutine != null)
+			StopCoroutine(_hideMessageCoroutine);
 		_content.SetActive(false);
 	}
 }
