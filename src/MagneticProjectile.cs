@@ -30,13 +30,13 @@ public class MagneticProjectile : Projectile
 
         // The number of radius upgrades picks which range visual is shown; it must stay below the
         // count of ranges.
-        int gg = weapon.getUpgradeController().upgrades.Count(x => x.ModificatorList.Count(y => y.Property == ModStats.DamageRadius) != 0);
+        int radiusUpgradeCount = weapon.getUpgradeController().upgrades.Count(x => x.ModificatorList.Count(y => y.Property == ModStats.DamageRadius) != 0);
 
-        particles = ranges[gg].GetComponentsInChildren<ParticleSystem>();
+        particles = ranges[radiusUpgradeCount].GetComponentsInChildren<ParticleSystem>();
 
-        foreach (var gameo in ranges)
+        foreach (var range in ranges)
         {
-            gameo.SetActive(gameo == ranges[gg]);
+            range.SetActive(range == ranges[radiusUpgradeCount]);
         }
 
         // The first hit is delayed by travel time at 8.3 units per second. Example: 16.6 units
