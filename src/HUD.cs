@@ -135,16 +135,16 @@ public class HUD : UIWindow
 	/// </summary>
 	public void ShowHPUnderOverAircraft(BaseAircraft baseAircraft)
 	{
-		var	Object = Instantiate(_hpPrefab, content.transform, false).gameObject;
-		baseAircraft.textHp = Object.GetComponent<Text>();
+		var	hpLabel = Instantiate(_hpPrefab, content.transform, false).gameObject;
+		baseAircraft.textHp = hpLabel.GetComponent<Text>();
 		aircraftsList.Add(baseAircraft);
 	}
 
 	public void ShowHP(int hpAmount)
 	{
-		var	Object = Instantiate(_hpPrefab, content.transform, false).gameObject;
+		var	hpLabel = Instantiate(_hpPrefab, content.transform, false).gameObject;
 
-		var	text = Object.GetComponent<Text>();
+		var	text = hpLabel.GetComponent<Text>();
 		text.text = "+" + hpAmount;
 
 		Vector2		pos;
@@ -152,11 +152,11 @@ public class HUD : UIWindow
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(Game.ui.Canvas.GetComponent<RectTransform>(), Input.mousePosition, Game.ui.Canvas.worldCamera, out pos);
 		pos.y += 75;
 
-		Object.GetComponent<RectTransform>().position = Game.ui.Canvas.transform.TransformPoint(pos);
+		hpLabel.GetComponent<RectTransform>().position = Game.ui.Canvas.transform.TransformPoint(pos);
 
 		// These one-off labels are not tracked in aircraftsList. They are destroyed after 2
 		// seconds.
-		StartCoroutine(HideText(Object));
+		StartCoroutine(HideText(hpLabel));
 	}
 
 	private IEnumerator HideText(GameObject text)
