@@ -12,9 +12,9 @@ public class ParticlesFactory : MonoBehaviour {
         // Spawns each effect once off screen to warm it up; DecalDestroyer removes it after 3
         // seconds.
         foreach (var item in _particlePrefabs) {
-            GameObject instance = Instantiate(item);
-            instance.transform.position = Vector3.left * 1000;
-            DecalDestroyer destroyer = instance.AddComponent<DecalDestroyer>();
+            GameObject warmUpCopy = Instantiate(item);
+            warmUpCopy.transform.position = Vector3.left * 1000;
+            DecalDestroyer destroyer = warmUpCopy.AddComponent<DecalDestroyer>();
             destroyer.lifeTime = 3f;
         }
     }
