@@ -20,11 +20,11 @@ public class AidBoxWeapon : BaseWeapon
     /// </summary>
     protected override void OnFire(Vector3 from, Vector2 to, IDamageReceiver target = null)
     {
-        Vector3 vec3 = owner.transform.position;
-        vec3.z = 10050f;// keeps the aid box above other layers
+        Vector3 dropPosition = owner.transform.position;
+        dropPosition.z = 10050f;// keeps the aid box above other layers
 
         // The cast assumes the factory prefab for this type carries AidBoxProjectile.
-        AidBoxProjectile prj = (AidBoxProjectile)ProjectileFactory.CreateProjectile(_weaponType, vec3);
+        AidBoxProjectile prj = (AidBoxProjectile)ProjectileFactory.CreateProjectile(_weaponType, dropPosition);
         prj.Init(this);
 
         // Tracked so that Clean can destroy boxes that are still alive.
