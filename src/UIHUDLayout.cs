@@ -175,11 +175,11 @@ public class UIHUDLayout : MonoBehaviour
 
     private void AddWeaponSlot(List<UIWeaponSlot> slots, Transform container)
     {
-        UIWeaponSlot uIWeaponSlot = Object.Instantiate(_slotPrefab, container, worldPositionStays: false);
-        slots.Add(uIWeaponSlot);
-        Toggle component = uIWeaponSlot.GetComponent<Toggle>();
-        component.group = _toggleGroup;
-        component.onValueChanged.AddListener(uIWeaponSlot.OnSelect);
+        UIWeaponSlot weaponSlot = Object.Instantiate(_slotPrefab, container, worldPositionStays: false);
+        slots.Add(weaponSlot);
+        Toggle toggle = weaponSlot.GetComponent<Toggle>();
+        toggle.group = _toggleGroup;
+        toggle.onValueChanged.AddListener(weaponSlot.OnSelect);
         // Switch-off is disabled so one weapon slot stays selected.
         _toggleGroup.allowSwitchOff = false;
     }
@@ -248,18 +248,18 @@ public class UIHUDLayout : MonoBehaviour
     public void ResetCurrentWeapon()
     {
         _toggleGroup.SetAllTogglesOff();
-        UIWeaponSlot uIWeaponSlot = _regularWeaponSlots[0];
+        UIWeaponSlot startSlot = _regularWeaponSlots[0];
         if (Game.playerBase.currentWeapon != null)
         {
-            uIWeaponSlot = defineStartWeaponSlot(_regularWeaponSlots);
+            startSlot = defineStartWeaponSlot(_regularWeaponSlots);
             // Slot 0 is the fallback, so a match on regular slot 0 is treated as no match and the
             // special slots are searched.
-            if (uIWeaponSlot == _regularWeaponSlots[0])
+            if (startSlot == _regularWeaponSlots[0])
             {
-                uIWeaponSlot = defineStartWeaponSlot(_specialWeaponSlots);
+                startSlot = defineStartWeaponSlot(_specialWeaponSlots);
             }
         }
-        uIWeaponSlot.GetComponent<Toggle>().isOn = true;
+        startSlot.GetComponent<Toggle>().isOn = true;
     }
 
     private UIWeaponSlot defineStartWeaponSlot(List<UIWeaponSlot> weaponSlots)
