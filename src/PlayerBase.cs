@@ -207,7 +207,7 @@ public class PlayerBase : MonoBehaviour, IModPropertyHolder, IDamageReceiver
 
         bool isTouch = Game.playerInput.IsTouch(out Vector2 touchPos);
         bool cancel = false;
-        int hp = 0;
+        int healed = 0;
         if (isTouch)
         {
             // A touch within 0.5 units of a healing drop counts as a pickup. The tap is not used
@@ -226,7 +226,7 @@ public class PlayerBase : MonoBehaviour, IModPropertyHolder, IDamageReceiver
                     {
                         // Heals from several drops under one touch are added up and shown as one
                         // HUD number.
-                        hp += ApplyHeal(projectile.weapon.getDamage(0));
+                        healed += ApplyHeal(projectile.weapon.getDamage(0));
 
                         Destroy(collider.gameObject);
                     }
@@ -235,9 +235,9 @@ public class PlayerBase : MonoBehaviour, IModPropertyHolder, IDamageReceiver
 
             
         }
-        if (hp != 0)
+        if (healed != 0)
         {
-            Game.ui.hud.ShowHP(hp);
+            Game.ui.hud.ShowHP(healed);
         }
 
         if (_currentWeapon != null && _currentWeapon.isAvailable() && Game.TrueLevelManager.currentLevel != null)
