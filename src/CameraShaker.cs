@@ -16,8 +16,8 @@ public class CameraShaker : MonoBehaviour
     public float decreaseFactor = 1f;
 
     Vector3 originalPos;
-    float t;
-    float s;
+    float shakeTimeLeft;
+    float currentShakeAmount;
     #endregion
 
     #region Unity Lifecycle
@@ -35,8 +35,8 @@ public class CameraShaker : MonoBehaviour
     void OnEnable()
     {
         originalPos = camTransform.localPosition;
-        t = shakeDuration;
-        s = shakeAmount;
+        shakeTimeLeft = shakeDuration;
+        currentShakeAmount = shakeAmount;
     }
 
     void OnDisable()
@@ -46,19 +46,19 @@ public class CameraShaker : MonoBehaviour
 
     void Update()
     {
-        if (t > 0.0f)
+        if (shakeTimeLeft > 0.0f)
         {
-            // The offset stays within radius s; s shrinks at fadeFactor per second while t counts
-            // down at decreaseFactor.
-            camTransform.localPosition = originalPos + Random.insideUnitSphere*s;
-            if (s > 0)
-                s -= Time.deltaTime*fadeFactor;
+            // The offset stays within radius currentShakeAmount, which shrinks at fadeFactor per
+            // second while shakeTimeLeft counts down at decreaseFactor.
+            camTransform.localPosition = originalPos + Random.insideUnitSphere*currentShakeAmount;
+            if (currentShakeAmount > 0)
+                currentShakeAmount -= Time.deltaTime*fadeFactor;
 
-            t -= Time.deltaTime*decreaseFactor;
+            shakeTimeLeft -= Time.deltaTime*decreaseFactor;
         }
         else
         {
-            t = 0f;
+            shakeTimeLeft = 0f;
             camTransform.localPosition = originalPos;
         }
     }
