@@ -43,17 +43,17 @@ public class BaseCloud : MonoBehaviour
 
         _collider.radius = radius;
 
-        IAircraft homingTarget;
+        IAircraft aircraft;
         // Enemies already inside at deploy get the upgrades at once, but they are not added to
         // _targets.
         foreach (var targ in targets)
         {
-            homingTarget = targ.getAircraft;
-            if (homingTarget != null)
+            aircraft = targ.getAircraft;
+            if (aircraft != null)
             {
                 foreach (var upgrade in _upgradesToApply)
                 {
-                    homingTarget.upgradeController.AddUpgrade(upgrade, homingTarget);
+                    aircraft.upgradeController.AddUpgrade(upgrade, aircraft);
                 }
             }
         }
