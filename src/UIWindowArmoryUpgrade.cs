@@ -103,7 +103,7 @@ public class UIWindowArmoryUpgrade : UIWindow
 
         // Empty groups are dropped, so slots follow the fixed group order with gaps closed. For
         // example, if only damage and Range exist, slot 0 is damage and slot 1 is Range.
-        var upgradeData = getUpgradesPackList(_currentWeapon.upgradeList).Where(paramUpgrade => paramUpgrade.Count > 0).ToList();
+        var upgradeData = getUpgradesPackList(_currentWeapon.upgradeList).Where(pack => pack.Count > 0).ToList();
         // Controller lookup order is regular weapons, then specials, then modules by unlockIndex,
         // then the "player_tower" name. If none matches, the controller passed to the slots stays
         // null.
@@ -177,9 +177,9 @@ public class UIWindowArmoryUpgrade : UIWindow
 
     public void updateUIModificators()
     {
-        foreach (var obj in _modificators)
+        foreach (var modificator in _modificators)
         {
-            obj.buttonStateCheck();
+            modificator.buttonStateCheck();
         }
     }
 }

@@ -160,12 +160,12 @@ public class UIWindowUnlockPopup : UIWindow
 		// matching "hp+5", and throws if no pack matches.
 		if (_weaponConfig.weaponType == WeaponType.BossMain1)
 		{
-			List<string> param = new List<string>
+			List<string> upgradeNames = new List<string>
 				{
 					"hp+5"
 				};
 
-			List<List<Upgrade>> upgradesPack = Game.ui.armoryUpgrade.getUpgradesPackList(param).Where(paramUpgrade => paramUpgrade.Count > 0).ToList();
+			List<List<Upgrade>> upgradesPack = Game.ui.armoryUpgrade.getUpgradesPackList(upgradeNames).Where(pack => pack.Count > 0).ToList();
 			Game.playerBase.upgradeController.AddUpgrade(upgradesPack[0][0], null);
 
 			Game.upgradesInfo.Save();
