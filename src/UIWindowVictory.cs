@@ -144,10 +144,10 @@ public class UIWindowVictory : UIWindow
     public void shiftScoreText()
     {
         scoreTextAnimator.enabled = false;
-        RectTransform transform = textCounter.GetComponent<RectTransform>();
+        RectTransform scoreTransform = textCounter.GetComponent<RectTransform>();
         // Fixed offsets that place the score text after the animator is turned off.
-        transform.offsetMin = new Vector2(transform.offsetMin.x, 3);
-        transform.offsetMax = new Vector2(transform.offsetMax.x, -17);
+        scoreTransform.offsetMin = new Vector2(scoreTransform.offsetMin.x, 3);
+        scoreTransform.offsetMax = new Vector2(scoreTransform.offsetMax.x, -17);
     }
 
     public void Show(string headerText, int scores, LevelConfig config, Action closeOk, string okText = "OK", UIWindow callerWindowParam = null)
@@ -218,9 +218,9 @@ public class UIWindowVictory : UIWindow
     {
         base.OnHiding();
 
-        foreach (var item in winStars)
+        foreach (var star in winStars)
         {
-            item.SetActive(false);
+            star.SetActive(false);
         }
 
         textCounter._text.enabled = false;
@@ -271,18 +271,18 @@ public class UIWindowVictory : UIWindow
         // A level named "-1" takes the tutorial path, with fixed rewards and no score or replay.
         if (level.getConfig().name != "-1")
         {
-            foreach (var item in rewardLevelData.ammoRewards)
+            foreach (var ammoReward in rewardLevelData.ammoRewards)
             {
                 string rewardSprite = string.Empty;
                 // Uses the icon of the last weapon that matches the type. If none matches, the
                 // sprite name stays empty.
-                foreach (var iter in Config<WeaponsConfig>.instance.allWeapons)
+                foreach (var weapon in Config<WeaponsConfig>.instance.allWeapons)
                 {
-                    if (iter.weaponType == item.Key)
-                        rewardSprite = iter.icon;
+                    if (weapon.weaponType == ammoReward.Key)
+                        rewardSprite = weapon.icon;
                 }
 
-                createRewardItem(item.Value, rewardSprite, true);
+                createRewardItem(ammoReward.Value, rewardSprite, true);
 
                 yield return new WaitForSeconds(animationSpeedUpCoefficient * animationSequenceSpeed);
             }
