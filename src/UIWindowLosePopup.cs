@@ -80,7 +80,7 @@ public class UIWindowLosePopup : UIWindow {
         }
 
         // The countdown appears only under 5 lives; at 5 or more the text is blanked.
-        livesCounter.text = (int) Game.data.lives < 5 ? $"{STRING.Get(StringIDs.next_life_in.ToString())} {UILivesPanel.SecondsToMinutes(Game.player.lifeRespawnIn())}" : string.Empty;
+        livesCounter.text = (int) Game.data.lives < GameData.MaxLives ? $"{STRING.Get(StringIDs.next_life_in.ToString())} {UILivesPanel.SecondsToMinutes(Game.player.lifeRespawnIn())}" : string.Empty;
     }
 
     private void delayLivesPannel()

@@ -44,7 +44,7 @@ public class UIWindowRefillLivesPopup : UIWindow
 	private void buyOneLife()
 	{
 		// 5 is treated as full lives, so a purchase at 5 does nothing and spends nothing.
-		if (Game.data.lives == 5)
+		if (Game.data.lives == GameData.MaxLives)
 		{
 			return;
 		}
@@ -72,7 +72,7 @@ public class UIWindowRefillLivesPopup : UIWindow
 
 	private void buyAllLives()
 	{
-		if (Game.data.lives == 5)
+		if (Game.data.lives == GameData.MaxLives)
 		{
 			return;
 		}
