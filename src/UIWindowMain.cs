@@ -145,7 +145,7 @@ public class UIWindowMain : UIWindow {
 		});
 
 		// The endless hint refers to level 35.
-		var endlessHintText = String.Format(STRING.Get(StringIDs.unlock_level_hud.ToString()), " ", 35);//level 35 is the endless level
+		var endlessHintText = String.Format(STRING.Get(StringIDs.unlock_level_hud.ToString()), " ", TrueLevelManager.ENDLESS_LEVEL_LIMIT);//level 35 is the endless level
 		endlessLevelLimitation.GetComponentInChildren<Text>().text = STRING.Get(StringIDs.endless_mode_name.ToString()) + ":\n" + endlessHintText;
 		endlessLevelLimitation.GetComponent<Button>().onClick.AddListener(() =>
 		{
@@ -282,7 +282,7 @@ public class UIWindowMain : UIWindow {
 
 		// Only players below level 35 get the handler that lights up endless mode when level 35 is
 		// won.
-		if ((int)Game.data.currentMapLevel < 35) //35 is the number of the endless mode level
+		if ((int)Game.data.currentMapLevel < TrueLevelManager.ENDLESS_LEVEL_LIMIT) //35 is the number of the endless mode level
 		{
 			Game.TrueLevelManager.OnLevelEnd += ((level, results, rewards) => checkEndlessLevelAccess(level));
 
@@ -310,7 +310,7 @@ public class UIWindowMain : UIWindow {
 
 	private void checkEndlessLevelAccess(ILevel levelParam)
 	{
-		if (levelParam.getConfig().number == 35) //35 is the number of the endless mode level
+		if (levelParam.getConfig().number == TrueLevelManager.ENDLESS_LEVEL_LIMIT) //35 is the number of the endless mode level
 		{
 			if (levelParam.isWon)
 			{
