@@ -175,9 +175,9 @@ public class Counter : MonoBehaviour {
      /// </summary>
      public static Vector2 FormatSeconds(int sec)
      {
-        int hoursTotalSeconds = sec / 3600;
+        int hours = sec / 3600;
 
-        int hoursSeconds = hoursTotalSeconds * 3600;
+        int hoursSeconds = hours * 3600;
 
         int minutes = (sec - hoursSeconds) / 60;
 
