@@ -55,7 +55,7 @@ public class UILivesPanel : MonoBehaviour
     private void showHeartsRefillPopup()
     {
         // Five is the full count, so the refill popup opens only when a life is missing.
-        if (Game.data.lives < 5)
+        if (Game.data.lives < GameData.MaxLives)
         {
             Game.ui.refillLivesPopup.Show();
         }
@@ -84,7 +84,7 @@ public class UILivesPanel : MonoBehaviour
     public void animateHeartUp()
     {
         // With five lives there is no empty slot for the new heart to fly to.
-        if (Game.data.lives == 5)
+        if (Game.data.lives == GameData.MaxLives)
         {
             return;
         }
@@ -106,7 +106,7 @@ public class UILivesPanel : MonoBehaviour
             _lives[i].fillAmount = 1;
             _lives3D[i].SetActive(true);
         }
-        for (int i = from; i < 5; i++)
+        for (int i = from; i < GameData.MaxLives; i++)
         {
             _lives[i].fillAmount = 0;
             _lives3D[i].SetActive(false);
@@ -183,7 +183,7 @@ public class UILivesPanel : MonoBehaviour
     private IEnumerator animateAllHeartsCoroutine()
     {
         List<GameObject> heartList = new List<GameObject>();
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameData.MaxLives; i++)
         {
             GameObject heart = Instantiate(heartUp, transform);
             heartList.Add(heart);
@@ -214,7 +214,7 @@ public class UILivesPanel : MonoBehaviour
         // Redrawn every frame from saved data, so any fill set elsewhere is reset here on the next
         // frame.
         SetLives(Game.data.lives, Game.data.lives);
-        if (Game.data.lives >= 0 && Game.data.lives < 5)
+        if (Game.data.lives >= 0 && Game.data.lives < GameData.MaxLives)
         {
             // The first empty heart shows refill progress as a 0 to 1 fraction.
             _lives[Game.data.lives].fillAmount = Game.player.lives01();
@@ -222,7 +222,7 @@ public class UILivesPanel : MonoBehaviour
         if (_lifeRespawnIn != null)
         {
             // The timer and clock show only while at least one life is missing.
-            int lifesLeft = 5 - Game.data.lives;
+            int lifesLeft = GameData.MaxLives - Game.data.lives;
             if (lifesLeft != 0)
             {
                 clockImage.gameObject.SetActive(true);
