@@ -222,8 +222,8 @@ public class UILivesPanel : MonoBehaviour
         if (_lifeRespawnIn != null)
         {
             // The timer and clock show only while at least one life is missing.
-            int lifesLeft = GameData.MaxLives - Game.data.lives;
-            if (lifesLeft != 0)
+            int missingLives = GameData.MaxLives - Game.data.lives;
+            if (missingLives != 0)
             {
                 clockImage.gameObject.SetActive(true);
                 _lifeRespawnIn.gameObject.SetActive(true);
