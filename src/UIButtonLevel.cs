@@ -50,14 +50,14 @@ public class UIButtonLevel : MonoBehaviour
         _passedLevel.sprite = SpriteHolder.GetSprite("passed level");
         _text.color = Color.white;
 
-        int stars = Game.data.starsPerLevel.First(x => x.levelNumber == levelNumber).stars;
+        int earnedStars = Game.data.starsPerLevel.First(x => x.levelNumber == levelNumber).stars;
 
         // The stars container shows only while levelNumber is at most the number of star records.
         starsHolder.SetActive(levelNumber <= Game.data.starsPerLevel.Count);
 
 		// The star count must not exceed the length of the stars array. Only the first that many
 		// are turned on.
-		for (var i = 0; i < stars; i++)
+		for (var i = 0; i < earnedStars; i++)
 		{
             this.stars[i].gameObject.SetActive(true);
 		}
@@ -69,8 +69,8 @@ public class UIButtonLevel : MonoBehaviour
     public void Refresh()
     {
 		updateLevelStars();
-        var score = Game.data.starsPerLevel.FirstOrDefault((StarsPerLevel x) => x.levelNumber == levelNumber);
-        if (score != null)
+        var starsRecord = Game.data.starsPerLevel.FirstOrDefault((StarsPerLevel x) => x.levelNumber == levelNumber);
+        if (starsRecord != null)
         {
             starsHolder.SetActive(true);
         }
