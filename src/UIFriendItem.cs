@@ -19,13 +19,13 @@ public class UIFriendItem : MonoBehaviour {
     private GameObject _footer;
 
     // Use this for initialization
-    public void Init (GameData pp, int id, bool isLast)
+    public void Init (GameData friendData, int id, bool isLast)
     {
-        _name.text      = pp.facebookData.first_name;
+        _name.text      = friendData.facebookData.first_name;
         // Best score over all levels, or "0" when there are none.
-        _scores.text    = pp.scoresPerLevel.Count > 0 ? pp.scoresPerLevel.Max().ToString() : 0.ToString();
-        _level.text     = pp.currentMapLevel.ToString();
-        _stars.text     = pp.stars.ToString();
+        _scores.text    = friendData.scoresPerLevel.Count > 0 ? friendData.scoresPerLevel.Max().ToString() : 0.ToString();
+        _level.text     = friendData.currentMapLevel.ToString();
+        _stars.text     = friendData.stars.ToString();
         _id.text        = id.ToString();
 
         // The footer is hidden only on the last row.
