@@ -22,8 +22,8 @@ public class UIButtonSound : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        Button b = GetComponent<Button>();
-        b.onClick.AddListener(PlaySound);
+        Button button = GetComponent<Button>();
+        button.onClick.AddListener(PlaySound);
     }
 
     private void PlaySound()
