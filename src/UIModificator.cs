@@ -160,11 +160,11 @@ public class UIModificator : MonoBehaviour
             }
 
             //update every skill pool
-            foreach (Transform a in transform.parent)
+            foreach (Transform row in transform.parent)
             {
-                if (a.gameObject.activeInHierarchy)
+                if (row.gameObject.activeInHierarchy)
                 {
-                    a.GetComponent<UIModificator>().buttonStateCheck();
+                    row.GetComponent<UIModificator>().buttonStateCheck();
                 }
             }
 
