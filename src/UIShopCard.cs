@@ -66,10 +66,10 @@ public class UIShopCard : MonoBehaviour
         
         iconButton.onClick.AddListener(Click);
 
-        RectTransform iconButlonRect = iconButton.GetComponent<RectTransform>();
-        iconButlonRect.anchorMin = Vector2.zero;
+        RectTransform iconButtonRect = iconButton.GetComponent<RectTransform>();
+        iconButtonRect.anchorMin = Vector2.zero;
         // Stretches the button from the card's bottom-left corner with a size delta of one.
-        iconButlonRect.anchorMax = iconButlonRect.sizeDelta = Vector2.one;
+        iconButtonRect.anchorMax = iconButtonRect.sizeDelta = Vector2.one;
 
         return this;
     }
