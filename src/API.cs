@@ -87,10 +87,10 @@ public class API : MonoBehaviour {
         var request = new Request("api", Method.GET);
         AddPublicAuthToRequest(request);
 
-        return CreateRequestCall<APILevel>(request, APILevel => {
-            API_IS_VALID = API_LEVEL == APILevel.level;
+        return CreateRequestCall<APILevel>(request, apiLevel => {
+            API_IS_VALID = API_LEVEL == apiLevel.level;
 
-            if (APILevel.level != API_LEVEL) {
+            if (apiLevel.level != API_LEVEL) {
                 Debug.LogError("API Level does not allowed, exit!");
                 client = null;
             }
