@@ -284,10 +284,10 @@ public class API : MonoBehaviour {
 
         for (var i = 0; i < request.Parameters.Count; i++) {
             if (request.Parameters[i].Type == ParameterType.RequestBody) {
-                var parsed = request.Parameters[i].Value;
-                var str = JsonConvert.SerializeObject(parsed, Formatting.Indented);
+                var body = request.Parameters[i].Value;
+                var bodyJson = JsonConvert.SerializeObject(body, Formatting.Indented);
 
-                strBuilder.Append(str);
+                strBuilder.Append(bodyJson);
                 strBuilder.Append("\n");
             } else if (request.Parameters[i].Type == ParameterType.HttpHeader) {
                 strBuilder.Append(request.Parameters[i].Name);
