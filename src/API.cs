@@ -209,7 +209,7 @@ public class API : MonoBehaviour {
         LogRawRequest(call.Request, stopwatch);
         LogRawResponse(response);
 
-        if (response.StatusCode == (HttpStatusCode) 404 && call.NotFoundCallback != null) {
+        if (response.StatusCode == HttpStatusCode.NotFound && call.NotFoundCallback != null) {
             call.NotFoundCallback.Invoke();
             call.IsComplete = true;
             call.HasError = false;
