@@ -77,9 +77,7 @@ public class API : MonoBehaviour {
             var stringBytes = Encoding.UTF8.GetBytes(stringToSign);
             var signature = hmac.ComputeHash(stringBytes);
             var signatureEncoded = Convert.ToBase64String(signature);
-            var authValue = "UNITY " + key + ":" + signatureEncoded;
-
-            return authValue;
+            return "UNITY " + key + ":" + signatureEncoded;
         }
     }
 
@@ -173,8 +171,7 @@ public class API : MonoBehaviour {
     }
 
     private RequestCall<TResult> CreateRequestCall<TResult>(Request request, RequestDelegate<TResult> innerCallback = null) where TResult : class {
-        var newRequestCall = new RequestCall<TResult>(request).AddCallback(innerCallback);
-        return newRequestCall;
+        return new RequestCall<TResult>(request).AddCallback(innerCallback);
     }
 
     public RequestCall<TResult> SendRequest<TResult>(RequestCall<TResult> call) where TResult : class {
