@@ -29,7 +29,7 @@ public class GameRecord
 
     }
 
-    public GameRecord(GameRecordType grt, string actionParam, int levelNumberParam = 0, int coinsParam = 0, int upgradePointsParam = 0, int rocket1Param = 0, int rocket2Param = 0)
+    public GameRecord(GameRecordType recordType, string actionParam, int levelNumberParam = 0, int coinsParam = 0, int upgradePointsParam = 0, int rocket1Param = 0, int rocket2Param = 0)
     {
         timestamp = UnixTimestamp.GetTotalSeconds();
 
@@ -40,7 +40,7 @@ public class GameRecord
         else
             levelNumber = levelNumberParam;
 
-        type = grt;
+        type = recordType;
         deviceId = GameData.gameDeviceId;
         ranks = Game.data.earnedRanks;
         stars = Game.data.stars;
