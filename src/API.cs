@@ -113,7 +113,7 @@ public class API : MonoBehaviour {
         var request = new Request("players/friends/{deviceId}", Method.POST);
         request.AddUrlSegment("deviceId", deviceId);
 
-        return CreateRequestCall<FacebookFriendsData>(request, ffd => {
+        return CreateRequestCall<FacebookFriendsData>(request, friendsData => {
         });
     }
 
@@ -152,12 +152,12 @@ public class API : MonoBehaviour {
     }
 
 
-    public RequestCall<GameData> patchFacebookGameData(string deviceId, string fbId, string fbFirstName, string fbLastName, string fbEmail, FacebookFriends ffs) {
+    public RequestCall<GameData> patchFacebookGameData(string deviceId, string fbId, string fbFirstName, string fbLastName, string fbEmail, FacebookFriends fbFriends) {
         var request = new Request("players/fb/{deviceId}", Method.PATCH, new FacebookData() {
             first_name = fbFirstName,
             last_name = fbLastName,
             email = fbEmail,
-            friends = ffs,
+            friends = fbFriends,
             id = fbId
         });
 
