@@ -77,9 +77,7 @@ public class API : MonoBehaviour {
             var stringBytes = Encoding.UTF8.GetBytes(stringToSign);
             var signature = hmac.ComputeHash(stringBytes);
             var signatureEncoded = Convert.ToBase64String(signature);
-            var authValue = "UNITY " + key + ":" + signatureEncoded;
-
-            return authValue;
+            return "UNITY " + key + ":" + signatureEncoded;
         }
     }
 
@@ -87,10 +85,10 @@ public class API : MonoBehaviour {
         var request = new Request("api", Method.GET);
         AddPublicAuthToRequest(request);
 
-        return CreateRequestCall<APILevel>(request, APILevel => {
-            API_IS_VALID = API_LEVEL == APILevel.level;
+        return CreateRequestCall<APILevel>(request, apiLevel => {
+            API_IS_VALID = API_LEVEL == apiLevel.level;
 
-            if (APILevel.level != API_LEVEL) {
+            if (apiLevel.level != API_LEVEL) {
                 Debug.LogError("API Level does not allowed, exit!");
                 client = null;
             }
@@ -115,7 +113,7 @@ public class API : MonoBehaviour {
         var request = new Request("players/friends/{deviceId}", Method.POST);
         request.AddUrlSegment("deviceId", deviceId);
 
-        return CreateRequestCall<FacebookFriendsData>(request, ffd => {
+        return CreateRequestCall<FacebookFriendsData>(request, friendsData => {
         });
     }
 
@@ -154,12 +152,12 @@ public class API : MonoBehaviour {
     }
 
 
-    public RequestCall<GameData> patchFacebookGameData(string deviceId, string fbId, string fbFirstName, string fbLastName, string fbEmail, FacebookFriends ffs) {
+    public RequestCall<GameData> patchFacebookGameData(string deviceId, string fbId, string fbFirstName, string fbLastName, string fbEmail, FacebookFriends fbFriends) {
         var request = new Request("players/fb/{deviceId}", Method.PATCH, new FacebookData() {
             first_name = fbFirstName,
             last_name = fbLastName,
             email = fbEmail,
-            friends = ffs,
+            friends = fbFriends,
             id = fbId
         });
 
@@ -173,8 +171,7 @@ public class API : MonoBehaviour {
     }
 
     private RequestCall<TResult> CreateRequestCall<TResult>(Request request, RequestDelegate<TResult> innerCallback = null) where TResult : class {
-        var newRequestCall = new RequestCall<TResult>(request).AddCallback(innerCallback);
-        return newRequestCall;
+        return new RequestCall<TResult>(request).AddCallback(innerCallback);
     }
 
     public RequestCall<TResult> SendRequest<TResult>(RequestCall<TResult> call) where TResult : class {
@@ -209,7 +206,7 @@ public class API : MonoBehaviour {
         LogRawRequest(call.Request, stopwatch);
         LogRawResponse(response);
 
-        if (response.StatusCode == (HttpStatusCode) 404 && call.NotFoundCallback != null) {
+        if (response.StatusCode == HttpStatusCode.NotFound && call.NotFoundCallback != null) {
             call.NotFoundCallback.Invoke();
             call.IsComplete = true;
             call.HasError = false;
@@ -284,10 +281,10 @@ public class API : MonoBehaviour {
 
         for (var i = 0; i < request.Parameters.Count; i++) {
             if (request.Parameters[i].Type == ParameterType.RequestBody) {
-                var parsed = request.Parameters[i].Value;
-                var str = JsonConvert.SerializeObject(parsed, Formatting.Indented);
+                var body = request.Parameters[i].Value;
+                var bodyJson = JsonConvert.SerializeObject(body, Formatting.Indented);
 
-                strBuilder.Append(str);
+                strBuilder.Append(bodyJson);
                 strBuilder.Append("\n");
             } else if (request.Parameters[i].Type == ParameterType.HttpHeader) {
                 strBuilder.Append(request.Parameters[i].Name);
