@@ -8,8 +8,8 @@ public class UIWindowNewRankPopup : UIWindow {
     /// <summary>
     /// Uses earnedRanks directly as the rank index, so it must be below the rank count here.
     /// </summary>
-    public override void Show(UIWindow windiw = null) {
-        base.Show(windiw);
+    public override void Show(UIWindow callerWindow = null) {
+        base.Show(callerWindow);
         text.text = string.Format(STRING.Get(StringIDs.new_rank_plot.ToString()), STRING.Get(Config<RanksConfig>.instance.ranks[Game.data.earnedRanks].name));
         image.sprite = SpriteHolder.GetSprite( Config<RanksConfig>.instance.ranks[Game.data.earnedRanks].name);
     }

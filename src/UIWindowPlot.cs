@@ -21,7 +21,7 @@ public class UIWindowPlot : UIWindow {
     [SerializeField] private GameObject storyImageBossTargetsPrefab;
 
     private Plot plot;
-    private System.Action OnClose;
+    private System.Action callback;
     private int currentSlide;
 
     private GameObject storyImage;
@@ -90,7 +90,7 @@ public class UIWindowPlot : UIWindow {
             plot.slide = storySlides.Count - 1;
         }
 
-        OnClose = closeCallback;
+        callback = closeCallback;
         currentSlide = 0;
         characterAnimator.enabled = true;
         // A typewriter coroutine already running is reused, not doubled.
@@ -192,7 +192,7 @@ public class UIWindowPlot : UIWindow {
         }
 
         Game.SetPause(false);
-        if (OnClose != null) OnClose();
+        if (callback != null) callback();
     }
     private void hideImage() {
         if (storyImage != null) storyImage.GetComponent<Animator>().SetTrigger("hide");
