@@ -125,7 +125,7 @@ public class UIWindowPreloader : UIWindow
 	private IEnumerator LoadingProgress()
 	{
 		float timer = 0f;
-		float destroyer = 0f;
+		float holdTimer = 0f;
 		while (timer < 2.3f)
 		{
 			_loadingProgresSlider.value = timer / 2.3f;
@@ -141,13 +141,13 @@ public class UIWindowPreloader : UIWindow
 
 			yield return null;
 
-			// Once more than 0.9 s has passed, the loop holds about 5 s one time only. destroyer
+			// Once more than 0.9 s has passed, the loop holds about 5 s one time only. holdTimer
 			// stays non-zero afterwards, so this never repeats.
-			if (timer > 0.9f && destroyer == 0f)
+			if (timer > 0.9f && holdTimer == 0f)
 			{
-				while (destroyer < 5f)
+				while (holdTimer < 5f)
 				{
-					destroyer += Time.deltaTime;
+					holdTimer += Time.deltaTime;
 					yield return new WaitForEndOfFrame();
 				}
 			}
