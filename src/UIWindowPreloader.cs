@@ -71,9 +71,7 @@ public class UIWindowPreloader : UIWindow
 		    if (!string.IsNullOrEmpty(language)) result = language;
 		    else
 		    {
-			    SystemLanguage lang = Application.systemLanguage;
-		   
-			    switch (lang)
+			    switch (Application.systemLanguage)
 			    {
 				    case SystemLanguage.German:
 					    result =  "de";

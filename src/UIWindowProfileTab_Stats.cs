@@ -41,18 +41,14 @@ public class UIWindowProfileTab_Stats : BaseUIWindowTab
 	/// </summary>
 	public static string Accuracy( int hits, int shots )
 	{
-		string res = "-";
-
 		if( shots == 0 )
-			return res;
+			return "-";
 
 		float accuracy = ( hits * 100f ) / shots;
 		// Clamped so that more hits than shots still reads as 100%; the cast truncates, so 2 hits
 		// of 3 shots gives "66%".
 		accuracy = Mathf.Clamp( accuracy, 0, 100 );
 
-		res = ( int ) accuracy + "%";
-
-		return res;
+		return ( int ) accuracy + "%";
 	}
 }
