@@ -101,7 +101,7 @@ public class UIWindowProfile : UIWindow
         // and used as the index into the ranks list.
         int index = (int)Game.data.earnedRanks == 0 ? 
             0 : 
-            (int)Game.data.earnedRanks.GetDecrypted();
+            Game.data.earnedRanks.GetDecrypted();
 
         _rankimage.sprite = SpriteHolder.GetSprite(Config<RanksConfig>.instance.ranks[index].name );
         _rankName.text = STRING.Get(Config<RanksConfig>.instance.ranks[index].name);
