@@ -77,7 +77,7 @@ public class UIModificator : MonoBehaviour
             return;
         }
 
-        if (_currentIndex >= 3)
+        if (_currentIndex >= UPDATES_COUNT)
         {
             // Held at the third square's index so the price lookup stays in range.
             _currentIndex = 2;
@@ -207,11 +207,11 @@ public class UIModificator : MonoBehaviour
         else
         {
             Add.image.sprite = SpriteHolder.GetSprite("button green");
-            if (_currentIndex >= 3)
+            if (_currentIndex >= UPDATES_COUNT)
             {
                 // This writes the limit back into _currentIndex itself, one lower for the "hp+5"
                 // row.
-                _currentIndex = 3 - _shiftIdx;
+                _currentIndex = UPDATES_COUNT - _shiftIdx;
             }
 
             if (!Game.playerUpgradePoints.canSpend(_upgradePrices[_currentIndex]))
