@@ -29,7 +29,7 @@ public class UIModificator : MonoBehaviour
     int _currentIndex;
     private int[] _upgradePrices;
     private List<Upgrade> _upgrades;
-    private const int UPDATES_COUNT = 3;
+    private const int UPGRADES_COUNT = 3;
     private int _shiftIdx;
     #endregion
 
@@ -51,7 +51,7 @@ public class UIModificator : MonoBehaviour
         modificatorText.text = rawString.Contains("{") ? string.Format(STRING.Get(upgrades[0].name), "\n") : STRING.Get(upgrades[0].name);
 
         //deactivating squares
-        for (int i = 0; i < UPDATES_COUNT; i++)
+        for (int i = 0; i < UPGRADES_COUNT; i++)
         {
             _squares[i].gameObject.SetActive(false);
         }
@@ -77,7 +77,7 @@ public class UIModificator : MonoBehaviour
             return;
         }
 
-        if (_currentIndex >= UPDATES_COUNT)
+        if (_currentIndex >= UPGRADES_COUNT)
         {
             // Held at the third square's index so the price lookup stays in range.
             _currentIndex = 2;
@@ -207,11 +207,11 @@ public class UIModificator : MonoBehaviour
         else
         {
             Add.image.sprite = SpriteHolder.GetSprite("button green");
-            if (_currentIndex >= UPDATES_COUNT)
+            if (_currentIndex >= UPGRADES_COUNT)
             {
                 // This writes the limit back into _currentIndex itself, one lower for the "hp+5"
                 // row.
-                _currentIndex = UPDATES_COUNT - _shiftIdx;
+                _currentIndex = UPGRADES_COUNT - _shiftIdx;
             }
 
             if (!Game.playerUpgradePoints.canSpend(_upgradePrices[_currentIndex]))
