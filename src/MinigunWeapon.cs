@@ -86,8 +86,7 @@ public class MinigunWeapon : BaseWeapon
 
     public override float getDamage(float distance)
     {
-        float dmg = _damage.Value;
-        return dmg;
+        return _damage.Value;
     }
 
     public override void OnDestroy()

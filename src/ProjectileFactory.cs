@@ -35,7 +35,6 @@ public class ProjectileFactory : MonoBehaviour {
             Debug.LogError(weaponType + " was not found");
             return null;
         }
-        var instantiate = Instantiate(prefab, position, Quaternion.identity);
-		return instantiate;
+        return Instantiate(prefab, position, Quaternion.identity);
 	}
 }
