@@ -417,21 +417,15 @@ public class UIHUDLayout : MonoBehaviour
         // Colour bands: red up to 0.2, orange up to 0.4, yellow up to 0.6, green above.
         if (percentage <= HP_FILL_PERIOD)
         {
-            Image hpDrop = _hpDrop;
-            Color color = _hpBar.color = new Color(1f, 0f, 0.004f);
-            hpDrop.color = color;
+            _hpDrop.color = _hpBar.color = new Color(1f, 0f, 0.004f);
         }
         else if (percentage <= 0.4f)
         {
-            Image hpDrop2 = _hpDrop;
-            Color color2 = _hpBar.color = new Color(0.93f, 0.5f, 0.004f);
-            hpDrop2.color = color2;
+            _hpDrop.color = _hpBar.color = new Color(0.93f, 0.5f, 0.004f);
         }
         else
         {
-            Image hpDrop3 = _hpDrop;
-            Color color3 = _hpBar.color = ((percentage <= 0.6f) ? new Color(0.85f, 1f, 0f) : new Color(0.255f, 1f, 0f));
-            hpDrop3.color = color3;
+            _hpDrop.color = _hpBar.color = ((percentage <= 0.6f) ? new Color(0.85f, 1f, 0f) : new Color(0.255f, 1f, 0f));
         }
     }
 
@@ -447,9 +441,7 @@ public class UIHUDLayout : MonoBehaviour
             isModuleDisplayingState = false;
             StopAllCoroutines();
             _hpDrop.gameObject.SetActive(value: false);
-            Image hpDrop = _hpDrop;
-            Color color = _hpBar.color = new Color(0.255f, 1f, 0f);
-            hpDrop.color = color;
+            _hpDrop.color = _hpBar.color = new Color(0.255f, 1f, 0f);
             _hpDropText.text = Game.playerBase.hp.ToString();
             StartCoroutine(fillHpBar());
         }
