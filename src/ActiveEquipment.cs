@@ -169,9 +169,7 @@ public class ActiveEquipment
 	/// </summary>
 	public void restockWeapons(List<WeaponAmmo> ammoPack)
 	{
-		int i = 0;
-		WeaponType t = ammoPack[i].weaponType;
-		Game.data.weaponsAmmo.AddAmmo(ammoPack[i].weaponType, ammoPack[i].ammoCount - Game.data.weaponsAmmo.getAmmoByType(t));
+		Game.data.weaponsAmmo.AddAmmo(ammoPack[0].weaponType, ammoPack[0].ammoCount - Game.data.weaponsAmmo.getAmmoByType(ammoPack[0].weaponType));
 	}
 
 }
