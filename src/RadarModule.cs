@@ -17,8 +17,8 @@ public class RadarModule : BaseModule {
 
 		currentWeapon.GetModProperty(ModStats.DamageRadius).Changed += changeRadarRadius;
 
-		var radius = currentWeapon.GetModProperty(ModStats.DamageRadius).Value;
-		transform.localScale = new Vector3(radius, radius, 1);
+		var startRadius = currentWeapon.GetModProperty(ModStats.DamageRadius).Value;
+		transform.localScale = new Vector3(startRadius, startRadius, 1);
 
 		// The threshold comes from the first modules entry, not from a lookup by type.
 		mainUnitHpThreshold = Config<ModulesConfig>.instance.modules[0].mainUnitHpThreshold;
