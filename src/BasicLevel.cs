@@ -404,22 +404,22 @@ public class BasicLevel : ILevel
                     Config<EnemiesConfig>.instance.aircrafts.First(x =>
                         x.id.Split('!')[0] == planeName.Split('!')[0]);
 
-                IAircraft enemy2 = Game.AircraftSpawner.SpawnEnemy(config, planeName, null, spline);
-                _leader = enemy2;
+                IAircraft enemy = Game.AircraftSpawner.SpawnEnemy(config, planeName, null, spline);
+                _leader = enemy;
                 // Each formation gets its own group, headed by the leader that flies the spline.
                 // Members start in the group's Invisible list.
                 _leader.group = new AircraftGroup(_leader);
-                enemy2.group.Planes.Add(enemy2);
-                enemy2.group.Invisible.Add(enemy2);
-                _enemies.Add(enemy2);
-                enemy2.Destroyed += OnEnemyDestroy;
+                enemy.group.Planes.Add(enemy);
+                enemy.group.Invisible.Add(enemy);
+                _enemies.Add(enemy);
+                enemy.Destroyed += OnEnemyDestroy;
             }
             else
             {
                 AircraftConfig config =
                     Config<EnemiesConfig>.instance.aircrafts.First(x =>
                         x.id.Split('!')[0] == planeName.Split('!')[0]);
-                IAircraft enemy2 = Game.AircraftSpawner.SpawnEnemy(config, planeName, _leader);
+                IAircraft enemy = Game.AircraftSpawner.SpawnEnemy(config, planeName, _leader);
 
                 if (_currentWave.offsets.Count() >= _enemyIndex)
                 {
@@ -427,20 +427,20 @@ public class BasicLevel : ILevel
                     // has no offset; the follower at _enemyIndex 3 gets offsets[2]. The guard
                     // allows _enemyIndex equal to the offsets count, which still indexes one slot
                     // inside.
-                    enemy2.offset = _currentWave.offsets[_enemyIndex - 1];
+                    enemy.offset = _currentWave.offsets[_enemyIndex - 1];
                 }
 
                 // Followers start at the leader's position and speed, so the formation moves as
                 // one unit from the first frame.
-                enemy2.getTransform.position = _leader.getTransform.position;
+                enemy.getTransform.position = _leader.getTransform.position;
 
-                enemy2.realPos = _leader.realPos;
-                enemy2.UpdateBaseMoveSpeed(_leader.baseMovementSpeed);
-                enemy2.group = _leader.group;
-                enemy2.group.Planes.Add(enemy2);
-                enemy2.group.Invisible.Add(enemy2);
-                _enemies.Add(enemy2);
-                enemy2.Destroyed += OnEnemyDestroy;
+                enemy.realPos = _leader.realPos;
+                enemy.UpdateBaseMoveSpeed(_leader.baseMovementSpeed);
+                enemy.group = _leader.group;
+                enemy.group.Planes.Add(enemy);
+                enemy.group.Invisible.Add(enemy);
+                _enemies.Add(enemy);
+                enemy.Destroyed += OnEnemyDestroy;
             }
 
             _enemyIndex++;
@@ -474,35 +474,35 @@ public class BasicLevel : ILevel
                     Config<EnemiesConfig>.instance.aircrafts.First(x =>
                         x.id.Split('!')[0] == planeName.Split('!')[0]);
 
-                IAircraft enemy2 = Game.AircraftSpawner.SpawnEnemy(config, planeName.Split('!')[0] + "!i", null, spline);
-                _leader = enemy2;
+                IAircraft enemy = Game.AircraftSpawner.SpawnEnemy(config, planeName.Split('!')[0] + "!i", null, spline);
+                _leader = enemy;
                 _leader.group = new AircraftGroup(_leader);
-                enemy2.group.Planes.Add(enemy2);
-                enemy2.group.Invisible.Add(enemy2);
-                _enemies.Add(enemy2);
-                enemy2.Destroyed += OnEnemyDestroy;
+                enemy.group.Planes.Add(enemy);
+                enemy.group.Invisible.Add(enemy);
+                _enemies.Add(enemy);
+                enemy.Destroyed += OnEnemyDestroy;
             }
             else
             {
                 AircraftConfig config =
                     Config<EnemiesConfig>.instance.aircrafts.First(x =>
                         x.id.Split('!')[0] == planeName.Split('!')[0]);
-                IAircraft enemy2 = Game.AircraftSpawner.SpawnEnemy(config, planeName, _leader);
+                IAircraft enemy = Game.AircraftSpawner.SpawnEnemy(config, planeName, _leader);
 
                 if (_currentWave.offsets.Count() >= _enemyIndex)
                 {
-                    enemy2.offset = _currentWave.offsets[_enemyIndex - 1];
+                    enemy.offset = _currentWave.offsets[_enemyIndex - 1];
                 }
 
-                enemy2.getTransform.position = _leader.getTransform.position;
+                enemy.getTransform.position = _leader.getTransform.position;
 
-                enemy2.realPos = _leader.realPos;
-                enemy2.UpdateBaseMoveSpeed(_leader.baseMovementSpeed);
-                enemy2.group = _leader.group;
-                enemy2.group.Planes.Add(enemy2);
-                enemy2.group.Invisible.Add(enemy2);
-                _enemies.Add(enemy2);
-                enemy2.Destroyed += OnEnemyDestroy;
+                enemy.realPos = _leader.realPos;
+                enemy.UpdateBaseMoveSpeed(_leader.baseMovementSpeed);
+                enemy.group = _leader.group;
+                enemy.group.Planes.Add(enemy);
+                enemy.group.Invisible.Add(enemy);
+                _enemies.Add(enemy);
+                enemy.Destroyed += OnEnemyDestroy;
             }
 
             _enemyIndex++;

@@ -144,36 +144,36 @@ public class EndlessLevel : ILevel
 		{
 			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
-			foreach (string item2 in EndlessAircrafts.tierTwoAircrafts)
+			foreach (string item in EndlessAircrafts.tierTwoAircrafts)
 			{
-				this._currentWave.enemies.Add(item2 + "!z");
+				this._currentWave.enemies.Add(item + "!z");
 			}
 		}
 		if (7 <= this._currentWaveEndlessIndex && this._currentWaveEndlessIndex < 14)
 		{
 			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
-			foreach (string item3 in EndlessAircrafts.tierThreeAircrafts)
+			foreach (string item in EndlessAircrafts.tierThreeAircrafts)
 			{
-				this._currentWave.enemies.Add(item3 + "!z");
+				this._currentWave.enemies.Add(item + "!z");
 			}
 		}
 		if (14 <= this._currentWaveEndlessIndex && this._currentWaveEndlessIndex < 22)
 		{
 			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
-			foreach (string item4 in EndlessAircrafts.tierFourAircrafts)
+			foreach (string item in EndlessAircrafts.tierFourAircrafts)
 			{
-				this._currentWave.enemies.Add(item4 + "!z");
+				this._currentWave.enemies.Add(item + "!z");
 			}
 		}
 		if (22 <= this._currentWaveEndlessIndex)
 		{
 			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
-			foreach (string item5 in EndlessAircrafts.tierFiveAircrafts)
+			foreach (string item in EndlessAircrafts.tierFiveAircrafts)
 			{
-				this._currentWave.enemies.Add(item5 + "!z");
+				this._currentWave.enemies.Add(item + "!z");
 			}
 		}
 	}
@@ -343,28 +343,28 @@ public class EndlessLevel : ILevel
 			}
 			else
 			{
-				AircraftConfig config2 = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id.Split(new char[]
+				AircraftConfig config = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id.Split(new char[]
 				{
 					'!'
 				})[0] == planeName.Split(new char[]
 				{
 					'!'
 				})[0]);
-				IAircraft iAircraft2 = Game.AircraftSpawner.SpawnEnemy(config2, planeName, this._leader, null, 0f);
+				IAircraft follower = Game.AircraftSpawner.SpawnEnemy(config, planeName, this._leader, null, 0f);
 				// Followers use offsets[_enemyIndex - 1]; the leader uses index 0, so the first
 				// follower takes offsets[0].
 				if (this._currentWave.offsets.Count<jsonVector2>() >= this._enemyIndex)
 				{
-					iAircraft2.offset = this._currentWave.offsets[this._enemyIndex - 1];
+					follower.offset = this._currentWave.offsets[this._enemyIndex - 1];
 				}
-				iAircraft2.getTransform.position = this._leader.getTransform.position;
-				iAircraft2.realPos = this._leader.realPos;
-				iAircraft2.UpdateBaseMoveSpeed(this._leader.baseMovementSpeed);
-				iAircraft2.group = this._leader.group;
-				iAircraft2.group.Planes.Add(iAircraft2);
-				iAircraft2.group.Invisible.Add(iAircraft2);
-				this._enemies.Add(iAircraft2);
-				iAircraft2.Destroyed += this.OnEnemyDestroy;
+				follower.getTransform.position = this._leader.getTransform.position;
+				follower.realPos = this._leader.realPos;
+				follower.UpdateBaseMoveSpeed(this._leader.baseMovementSpeed);
+				follower.group = this._leader.group;
+				follower.group.Planes.Add(follower);
+				follower.group.Invisible.Add(follower);
+				this._enemies.Add(follower);
+				follower.Destroyed += this.OnEnemyDestroy;
 			}
 			this._enemyIndex++;
 			this.totalEnemiesSpawned++;
@@ -412,26 +412,26 @@ public class EndlessLevel : ILevel
 			}
 			else
 			{
-				AircraftConfig config2 = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id.Split(new char[]
+				AircraftConfig config = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id.Split(new char[]
 				{
 					'!'
 				})[0] == planeName.Split(new char[]
 				{
 					'!'
 				})[0]);
-				IAircraft iAircraft2 = Game.AircraftSpawner.SpawnEnemy(config2, planeName, this._leader, null, 0f);
+				IAircraft follower = Game.AircraftSpawner.SpawnEnemy(config, planeName, this._leader, null, 0f);
 				if (this._currentWave.offsets.Count<jsonVector2>() >= this._enemyIndex)
 				{
-					iAircraft2.offset = this._currentWave.offsets[this._enemyIndex - 1];
+					follower.offset = this._currentWave.offsets[this._enemyIndex - 1];
 				}
-				iAircraft2.getTransform.position = this._leader.getTransform.position;
-				iAircraft2.realPos = this._leader.realPos;
-				iAircraft2.UpdateBaseMoveSpeed(this._leader.baseMovementSpeed);
-				iAircraft2.group = this._leader.group;
-				iAircraft2.group.Planes.Add(iAircraft2);
-				iAircraft2.group.Invisible.Add(iAircraft2);
-				this._enemies.Add(iAircraft2);
-				iAircraft2.Destroyed += this.OnEnemyDestroy;
+				follower.getTransform.position = this._leader.getTransform.position;
+				follower.realPos = this._leader.realPos;
+				follower.UpdateBaseMoveSpeed(this._leader.baseMovementSpeed);
+				follower.group = this._leader.group;
+				follower.group.Planes.Add(follower);
+				follower.group.Invisible.Add(follower);
+				this._enemies.Add(follower);
+				follower.Destroyed += this.OnEnemyDestroy;
 			}
 			this._enemyIndex++;
 			this.totalEnemiesSpawned++;
