@@ -142,7 +142,7 @@ public class EndlessLevel : ILevel
 		}
 		if (2 <= this._currentWaveEndlessIndex && this._currentWaveEndlessIndex < 7)
 		{
-			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
+			this._currentWave.count = (int)((4f + this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
 			foreach (string item in EndlessAircrafts.tierTwoAircrafts)
 			{
@@ -151,7 +151,7 @@ public class EndlessLevel : ILevel
 		}
 		if (7 <= this._currentWaveEndlessIndex && this._currentWaveEndlessIndex < 14)
 		{
-			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
+			this._currentWave.count = (int)((4f + this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
 			foreach (string item in EndlessAircrafts.tierThreeAircrafts)
 			{
@@ -160,7 +160,7 @@ public class EndlessLevel : ILevel
 		}
 		if (14 <= this._currentWaveEndlessIndex && this._currentWaveEndlessIndex < 22)
 		{
-			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
+			this._currentWave.count = (int)((4f + this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
 			foreach (string item in EndlessAircrafts.tierFourAircrafts)
 			{
@@ -169,7 +169,7 @@ public class EndlessLevel : ILevel
 		}
 		if (22 <= this._currentWaveEndlessIndex)
 		{
-			this._currentWave.count = (int)((4f + (float)this._currentWaveEndlessIndex) * 1.2f);
+			this._currentWave.count = (int)((4f + this._currentWaveEndlessIndex) * 1.2f);
 			this._currentWave.enemies = new List<string>();
 			foreach (string item in EndlessAircrafts.tierFiveAircrafts)
 			{
@@ -196,11 +196,9 @@ public class EndlessLevel : ILevel
 			// saved rewards are written when NewWave has no listeners.
 			int num = (this._waveIndex > 1) ? (5 + this._currentWaveEndlessIndex * 2) : 0;
 			Game.playerCoins.add(num, false);
-			PlayerEndlessScores playerEndlessScores = Game.playerEndlessScores;
-			playerEndlessScores.levelCoinsRewards += num;
+			Game.playerEndlessScores.levelCoinsRewards += num;
 			Game.playerEndlessScores.waveIdx = this._currentWaveEndlessIndex;
-			GameData data = Game.data;
-			data.rewardsEndless = (int)data.rewardsEndless + num;
+			Game.data.rewardsEndless = (int)Game.data.rewardsEndless + num;
 			Game.TrueLevelManager.NewWave(this._currentWave, this._currentWaveEndlessIndex, num);
 		}
 		// Persists the incremented index, so a restart or reload continues from here.
@@ -217,8 +215,7 @@ public class EndlessLevel : ILevel
 	/// </summary>
 	public LevelState state()
 	{
-		endlessLevelStates endlessLevelStates = this._currentState;
-		if (endlessLevelStates != endlessLevelStates.Lose)
+		if (this._currentState != endlessLevelStates.Lose)
 		{
 			return LevelState.InProgress;
 		}
