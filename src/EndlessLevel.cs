@@ -194,7 +194,7 @@ public class EndlessLevel : ILevel
 			// The first wave since clear() pays nothing; later waves pay 5 + 2 * index
 			// (COINS_BASE_START and COINS_BASE_PER_LEVEL), so index 6 pays 17. No coins, scores or
 			// saved rewards are written when NewWave has no listeners.
-			int num = (this._waveIndex > 1) ? (5 + this._currentWaveEndlessIndex * 2) : 0;
+			int num = (this._waveIndex > 1) ? (COINS_BASE_START + this._currentWaveEndlessIndex * COINS_BASE_PER_LEVEL) : 0;
 			Game.playerCoins.add(num, false);
 			Game.playerEndlessScores.levelCoinsRewards += num;
 			Game.playerEndlessScores.waveIdx = this._currentWaveEndlessIndex;
