@@ -194,12 +194,12 @@ public class EndlessLevel : ILevel
 			// The first wave since clear() pays nothing; later waves pay 5 + 2 * index
 			// (COINS_BASE_START and COINS_BASE_PER_LEVEL), so index 6 pays 17. No coins, scores or
 			// saved rewards are written when NewWave has no listeners.
-			int num = (this._waveIndex > 1) ? (COINS_BASE_START + this._currentWaveEndlessIndex * COINS_BASE_PER_LEVEL) : 0;
-			Game.playerCoins.add(num, false);
-			Game.playerEndlessScores.levelCoinsRewards += num;
+			int waveReward = (this._waveIndex > 1) ? (COINS_BASE_START + this._currentWaveEndlessIndex * COINS_BASE_PER_LEVEL) : 0;
+			Game.playerCoins.add(waveReward, false);
+			Game.playerEndlessScores.levelCoinsRewards += waveReward;
 			Game.playerEndlessScores.waveIdx = this._currentWaveEndlessIndex;
-			Game.data.rewardsEndless = (int)Game.data.rewardsEndless + num;
-			Game.TrueLevelManager.NewWave(this._currentWave, this._currentWaveEndlessIndex, num);
+			Game.data.rewardsEndless = (int)Game.data.rewardsEndless + waveReward;
+			Game.TrueLevelManager.NewWave(this._currentWave, this._currentWaveEndlessIndex, waveReward);
 		}
 		// Persists the incremented index, so a restart or reload continues from here.
 		Game.data.wavesEndless = ++this._currentWaveEndlessIndex;

@@ -39,9 +39,9 @@ public class FreezerTutorialLevel : ILevel
 	/// </summary>
 	public Vector2 getUITargetPosition()
 	{
-		RectTransform component = Game.ui.Canvas.GetComponent<RectTransform>();
-		Vector2 vector = Camera.main.WorldToViewportPoint(this._targetTransform.position);
-		Vector2 result = new Vector2(vector.x * component.sizeDelta.x - component.sizeDelta.x * 0.5f, vector.y * component.sizeDelta.y - component.sizeDelta.y * 0.5f);
+		RectTransform canvasRect = Game.ui.Canvas.GetComponent<RectTransform>();
+		Vector2 viewportPoint = Camera.main.WorldToViewportPoint(this._targetTransform.position);
+		Vector2 result = new Vector2(viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
 		return result;
 	}
 	public void restart()
@@ -108,8 +108,8 @@ public class FreezerTutorialLevel : ILevel
 		case freezerTutorialLevelStates.WaitForPosition:
 		{
 			// Once any plane passes 0.96 of its path, the first such plane is stopped. A second
-			// one stops all planes, and num becomes the enemy count, which ends the wait.
-			int num = 0;
+			// one stops all planes, and stoppedCount becomes the enemy count, which ends the wait.
+			int stoppedCount = 0;
 			using (IEnumerator<IAircraft> enumerator = (from enemy in this._enemies
 			where enemy.currentTime > 0.96f
 			select enemy).GetEnumerator())
@@ -117,22 +117,22 @@ public class FreezerTutorialLevel : ILevel
 				while (enumerator.MoveNext())
 				{
 					IAircraft iAircraft = enumerator.Current;
-					if (num == 0)
+					if (stoppedCount == 0)
 					{
-						num++;
+						stoppedCount++;
 						iAircraft.getBaseAircraft.enabled = false;
 					}
 					else
 					{
-						foreach (IAircraft iAircraft2 in this._enemies)
+						foreach (IAircraft plane in this._enemies)
 						{
-							num = this._enemies.Count;
-							iAircraft2.getBaseAircraft.enabled = false;
+							stoppedCount = this._enemies.Count;
+							plane.getBaseAircraft.enabled = false;
 						}
 					}
 				}
 			}
-			if (num == this._enemies.Count)
+			if (stoppedCount == this._enemies.Count)
 			{
 				this._currentState = freezerTutorialLevelStates.ShowTargetCircle;
 			}
@@ -143,9 +143,9 @@ public class FreezerTutorialLevel : ILevel
 			// to WaitForDestroy.
 			if (!this._enemies[0].getBaseAircraft.enabled)
 			{
-				foreach (IAircraft iAircraft3 in this._enemies)
+				foreach (IAircraft plane in this._enemies)
 				{
-					iAircraft3.getBaseAircraft.enabled = true;
+					plane.getBaseAircraft.enabled = true;
 				}
 			}
 			this._currentState = freezerTutorialLevelStates.WaitForDestroy;
@@ -172,10 +172,10 @@ public class FreezerTutorialLevel : ILevel
 		{
 			return Vector2.zero;
 		}
-		RectTransform component = Game.ui.Canvas.GetComponent<RectTransform>();
+		RectTransform canvasRect = Game.ui.Canvas.GetComponent<RectTransform>();
 		// The offset places the UI marker above and slightly right of the first plane.
-		Vector2 vector = Camera.main.WorldToViewportPoint(this._enemies[0].getTransform.position + new Vector3(0.2f, 2.4f, 0f));
-		Vector2 result = new Vector2(vector.x * component.sizeDelta.x - component.sizeDelta.x * 0.5f, vector.y * component.sizeDelta.y - component.sizeDelta.y * 0.5f);
+		Vector2 viewportPoint = Camera.main.WorldToViewportPoint(this._enemies[0].getTransform.position + new Vector3(0.2f, 2.4f, 0f));
+		Vector2 result = new Vector2(viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
 		return result;
 	}
 	private void SpawnPlane(int step)

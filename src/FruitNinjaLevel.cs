@@ -231,8 +231,8 @@ public class FruitNinjaLevel : ILevel
                 spline.MaxRotation = 30f;
                 spline.transform.localRotation = Quaternion.identity;
 
-                AircraftConfig sameAircraftConfig1 = Config<EnemiesConfig>.instance.aircrafts.First(x => x.id.Split('!')[0] == planeName.Split('!')[0]);
-                IAircraft plane = Game.AircraftSpawner.SpawnEnemy(sameAircraftConfig1, planeName, null, spline); //enemy type
+                AircraftConfig sameAircraftConfig = Config<EnemiesConfig>.instance.aircrafts.First(x => x.id.Split('!')[0] == planeName.Split('!')[0]);
+                IAircraft plane = Game.AircraftSpawner.SpawnEnemy(sameAircraftConfig, planeName, null, spline); //enemy type
 
                 _leader = plane;
                 Debug.Log("make sharing speed");
@@ -242,8 +242,8 @@ public class FruitNinjaLevel : ILevel
             }
             else
             {
-                AircraftConfig sameAircraftConfig1 = Config<EnemiesConfig>.instance.aircrafts.First(x => x.id.Split('!')[0] == planeName.Split('!')[0]);
-                IAircraft plane = Game.AircraftSpawner.SpawnEnemy(sameAircraftConfig1, planeName, _leader); //enemy type
+                AircraftConfig sameAircraftConfig = Config<EnemiesConfig>.instance.aircrafts.First(x => x.id.Split('!')[0] == planeName.Split('!')[0]);
+                IAircraft plane = Game.AircraftSpawner.SpawnEnemy(sameAircraftConfig, planeName, _leader); //enemy type
                 plane.Disarm();
                 // The first follower has _enemyIndex 1 and takes offsets[0], so a follower reads
                 // offsets[_enemyIndex - 1] while that index is within the list.

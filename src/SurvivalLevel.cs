@@ -186,9 +186,9 @@ public class SurvivalLevel : ILevel
                         _enemiesDestroyTime = 0f;
                         // Enemies are removed one at a time, one per interval, front of the list
                         // first, then killed with infinite damage credited to the player.
-                        IAircraft enemiesEnum = _enemies[0];
-                        _enemies.Remove(enemiesEnum);
-                        enemiesEnum.ReceiveDamage(new ProjectileWeapon(Game.playerBase.gameObject, Config<WeaponsConfig>.instance.regular[0]), null, float.PositiveInfinity);
+                        IAircraft enemy = _enemies[0];
+                        _enemies.Remove(enemy);
+                        enemy.ReceiveDamage(new ProjectileWeapon(Game.playerBase.gameObject, Config<WeaponsConfig>.instance.regular[0]), null, float.PositiveInfinity);
                     }
                 }
                 else
