@@ -41,8 +41,7 @@ public class FreezerTutorialLevel : ILevel
 	{
 		RectTransform canvasRect = Game.ui.Canvas.GetComponent<RectTransform>();
 		Vector2 viewportPoint = Camera.main.WorldToViewportPoint(this._targetTransform.position);
-		Vector2 result = new Vector2(viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
-		return result;
+		return new Vector2(viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
 	}
 	public void restart()
 	{
@@ -67,8 +66,7 @@ public class FreezerTutorialLevel : ILevel
 	}
 	public LevelState state()
 	{
-		freezerTutorialLevelStates freezerTutorialLevelStates = this._currentState;
-		if (freezerTutorialLevelStates != freezerTutorialLevelStates.Victory)
+		if (this._currentState != freezerTutorialLevelStates.Victory)
 		{
 			return LevelState.InProgress;
 		}
@@ -175,12 +173,10 @@ public class FreezerTutorialLevel : ILevel
 		RectTransform canvasRect = Game.ui.Canvas.GetComponent<RectTransform>();
 		// The offset places the UI marker above and slightly right of the first plane.
 		Vector2 viewportPoint = Camera.main.WorldToViewportPoint(this._enemies[0].getTransform.position + new Vector3(0.2f, 2.4f, 0f));
-		Vector2 result = new Vector2(viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
-		return result;
+		return new Vector2(viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
 	}
 	private void SpawnPlane(int step)
 	{
-		float num = 0f;
 		string name = string.Empty;
 		if (step == 0)
 		{
@@ -199,7 +195,7 @@ public class FreezerTutorialLevel : ILevel
 		splineHolder.MaxRotation = 0f;
 		splineHolder.transform.localRotation = Quaternion.identity;
 		AircraftConfig config = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id == "plane1!z");
-		IAircraft iAircraft = Game.AircraftSpawner.SpawnEnemy(config, config.id, null, splineHolder, num);
+		IAircraft iAircraft = Game.AircraftSpawner.SpawnEnemy(config, config.id, null, splineHolder, 0f);
 		Upgrade upgrade = new Upgrade
 		{
 			name = "tutorial enemy hp",

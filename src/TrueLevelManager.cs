@@ -293,7 +293,6 @@ public class TrueLevelManager : MonoBehaviour
         }
       
 
-        var config = level;
         // This trims the trailing ", " after the enemy list. When no enemy names were appended, it
         // trims the two final newlines of the header instead.
         _currentLevelMessage.Remove(_currentLevelMessage.Length - 2, 2);
@@ -324,7 +323,7 @@ public class TrueLevelManager : MonoBehaviour
 
                 // The new-enemy preview leads into the enemy details popup, and only then into
                 // battle preparation.
-                System.Action showDetails = () => Game.ui.newEnemyPopup.Show(() => prepareForBattle(config), enemyConfig);
+                System.Action showDetails = () => Game.ui.newEnemyPopup.Show(() => prepareForBattle(level), enemyConfig);
                 Game.ui.newEntityPreviewPopup.Show(showDetails, showDetails
     ,headerText: STRING.Get(StringIDs.new_enemy.ToString()), nameText: LocalizationData.AircraftsDictionary[enemyConfig.simpleName],
     okText: STRING.Get(StringIDs.details.ToString()),  
@@ -332,7 +331,7 @@ public class TrueLevelManager : MonoBehaviour
             }
             else
             {
-                prepareForBattle(config);
+                prepareForBattle(level);
             }
         });
         switch (level.levelType)

@@ -83,8 +83,7 @@ public class TutorialLevel : ILevel {
 		Vector2 viewportPoint    = Camera.main.WorldToViewportPoint (_targetTransform.position);
 		// Viewport coordinates run 0..1; scaling by the canvas size and subtracting half gives a
 		// position relative to the canvas centre, e.g. x 0.75 on a 1000 wide canvas gives 250.
-		Vector2 position         = new Vector2 (viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
-		return position;
+		return new Vector2 (viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
 	}
 
 	public Vector2 getUIEnemyPosition() {
@@ -94,8 +93,7 @@ public class TutorialLevel : ILevel {
 		RectTransform canvasRect = Game.ui.Canvas.GetComponent<RectTransform> ();
 		// The offset places the pointer just above the first plane rather than on its pivot.
 		Vector2 viewportPoint    = Camera.main.WorldToViewportPoint (_enemies[0].getTransform.position + new Vector3(0.2f, 2.4f, 0f));
-		Vector2 position         = new Vector2 (viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
-		return position;
+		return new Vector2 (viewportPoint.x * canvasRect.sizeDelta.x - canvasRect.sizeDelta.x * 0.5f, viewportPoint.y * canvasRect.sizeDelta.y - canvasRect.sizeDelta.y * 0.5f);
 	}
 
 	/// <summary>
