@@ -354,7 +354,7 @@ public class TrueLevelManager : MonoBehaviour
         }
     }
 
-    private void prepareForBattle(LevelConfig lc)
+    private void prepareForBattle(LevelConfig levelConfig)
     {
         // A random background from the level config is picked only when no background is currently
         // active.
@@ -363,19 +363,19 @@ public class TrueLevelManager : MonoBehaviour
                 currentLevel.getConfig()
                     .backgrounds[Random.Range(0, currentLevel.getConfig().backgrounds.Count)]);
 
-        var bhp = Game.playerBase.maxHp.IntValue;
+        var baseHp = Game.playerBase.maxHp.IntValue;
         // The first active LowHP quest overrides the starting base HP with its parameter.
         // Otherwise the base starts at full HP.
         foreach (var quest in Game.QuestManager.activeQuests.Where(
             questObjective => questObjective.questType == QuestType.LowHP))
         {
-            bhp = (int) quest.intQParam;
+            baseHp = (int) quest.intQParam;
             break;
         }
 
-        Game.playerBase.Refresh(bhp);
+        Game.playerBase.Refresh(baseHp);
         refreshScreen();
-        Game.ActiveEquipment.restockWeapons(lc.restockAmmo);
+        Game.ActiveEquipment.restockWeapons(levelConfig.restockAmmo);
         invokeModulesAndWave();
         Game.sound.PlayCombatMusic();
     }
@@ -673,17 +673,17 @@ public class TrueLevelManager : MonoBehaviour
                 Game.ui.armory.Refresh();
                 Action showNewArmoryPopup = () =>
                 {
-                    string s = newArmory;
+                    string spriteName = newArmory;
                     switch (newArmory)
                     {
                         case "player_emp":
-                            s = "emp_avatar";
+                            spriteName = "emp_avatar";
                             break;
                         case "player_freezer_rocket":
-                            s = "player_freezer_rocket_avatar";
+                            spriteName = "player_freezer_rocket_avatar";
                             break;
                         case "player_tower":
-                            s = "Tower HP";
+                            spriteName = "Tower HP";
                             break;
                     }
 
@@ -691,7 +691,7 @@ public class TrueLevelManager : MonoBehaviour
                     // 5, 11 and 12. Those indices go straight back to the main screen.
                     if (unlockIndex != -1 && isNewArmory && (unlockIndex < 4 || unlockIndex > 5) && unlockIndex != 12 && unlockIndex != 11)
                     {
-                        Game.ui.newEntityPreviewPopup.Show(ToMainScreen, null, headerItem, newArmory, STRING.Get(StringIDs.ok.ToString()), SpriteHolder.GetSprite(s), true);
+                        Game.ui.newEntityPreviewPopup.Show(ToMainScreen, null, headerItem, newArmory, STRING.Get(StringIDs.ok.ToString()), SpriteHolder.GetSprite(spriteName), true);
                     }
                     else
                     {
@@ -841,7 +841,7 @@ public class TrueLevelManager : MonoBehaviour
     {
         int[] coefs = { -1, 1 };
         // A random sign, -1 or +1 with equal odds, decides whether the reward deviates up or down.
-        int sinistra = coefs[Random.Range(0, coefs.Length)];
+        int sign = coefs[Random.Range(0, coefs.Length)];
         int reward = baseReward;
         switch (resourceType)
         {
@@ -850,17 +850,17 @@ public class TrueLevelManager : MonoBehaviour
                 // The coin deviation is a random fraction in [0, levelRewardCoinsDeviation) of the
                 // base, rounded up. For example, a base of 100 with a fraction of 0.123 moves by
                 // 13 either way.
-                reward += sinistra * Mathf.CeilToInt(reward * coinsRandomValue);
+                reward += sign * Mathf.CeilToInt(reward * coinsRandomValue);
                 return reward;
             case PlayerResourceType.UPGRADEPOINTS:
                 float upgradePointsRandomValue = Random.Range
-                (0f, sinistra > 0 
+                (0f, sign > 0 
                     ? Config<BonusConfigs>.instance.levelRewardUpgradePointsDeviationMax 
                     : Config<BonusConfigs>.instance.levelRewardUpgradePointsDeviationMin);
                 // Upward upgrade-point deviations round down and downward ones round up, so
                 // rounding never widens the swing. Upward deviations use the Max range and
                 // downward ones use the Min range.
-                reward  += sinistra > 0 ? sinistra * Mathf.FloorToInt(reward * upgradePointsRandomValue) : sinistra * Mathf.CeilToInt(reward * upgradePointsRandomValue);
+                reward  += sign > 0 ? sign * Mathf.FloorToInt(reward * upgradePointsRandomValue) : sign * Mathf.CeilToInt(reward * upgradePointsRandomValue);
                 return reward;
             default:
                 return baseReward;
