@@ -369,7 +369,7 @@ public class TrueLevelManager : MonoBehaviour
         foreach (var quest in Game.QuestManager.activeQuests.Where(
             questObjective => questObjective.questType == QuestType.LowHP))
         {
-            baseHp = (int) quest.intQParam;
+            baseHp = quest.intQParam;
             break;
         }
 
