@@ -194,7 +194,7 @@ public class FreezerTutorialLevel : ILevel
 		splineHolder.allowFlip = false;
 		splineHolder.MaxRotation = 0f;
 		splineHolder.transform.localRotation = Quaternion.identity;
-		AircraftConfig config = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id == "plane1!z");
+		AircraftConfig config = Config<EnemiesConfig>.instance.aircrafts.First((AircraftConfig x) => x.id == AIRCRAFT);
 		IAircraft iAircraft = Game.AircraftSpawner.SpawnEnemy(config, config.id, null, splineHolder, 0f);
 		Upgrade upgrade = new Upgrade
 		{
